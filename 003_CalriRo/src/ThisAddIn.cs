@@ -1,0 +1,448 @@
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.Outlook;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Reflection;
+using System.Resources;
+using System.Threading;
+using System.Timers;
+using System.Windows.Forms;
+using Microsoft.Win32;
+
+namespace CalriRo
+{
+    [Microsoft.VisualStudio.Tools.Applications.Runtime.StartupObjectAttribute(0)]
+    [System.Security.Permissions.PermissionSet(System.Security.Permissions.SecurityAction.Demand, Name = "FullTrust")]
+    public sealed partial class ThisAddIn : Microsoft.Office.Tools.Outlook.OutlookAddInBase
+    {
+        private void InternalStartup()
+        {
+            this.Startup += new System.EventHandler(ThisAddIn_Startup);
+            this.Shutdown += new System.EventHandler(ThisAddIn_Shutdown);
+        }
+
+        /// <summary>
+        /// Exit handler of the Outlook plug-in
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void ThisAddIn_Shutdown(Object sender, System.EventArgs e)
+        {
+            //Dispose off the COM objects
+            m_Ribbon = null;
+            m_Application = null;
+            m_LastSelection = null;
+
+            // Perform application Logout on application shutdown
+            try
+            {
+                if (UserControlMain.GetInstance().Adapter.IsUserLoggedIn)
+                {
+                    UserControlMain.GetInstance().Adapter.Logout();
+                }
+
+                CalriRoLogger.LogDebug("ThisAddIn_Shutdown",
+                    "Galdevia IP Office Plug-In being shutdown");
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Constructs custom context menu for Outlook 2010
+        /// </summary>
+        /// <returns></returns>
+        protected override IRibbonExtensibility CreateRibbonExtensibilityObject()
+        {
+            try
+            {
+                //Check for Outlook version 2010 and avoid loading plug-in on other versions
+                if (this.Application != null && !string.IsNullOrEmpty(this.Application.Version) &&
+                    this.Application.Version.StartsWith("14"))
+                {
+                    CustomContextMenu customRibbon = new CustomContextMenu(m_Application);
+                    return customRibbon;
+                }
+                else
+                {
+                    return null;
+                }
+            }
+            catch (System.Exception e)
+            {
+                CalriRoLogger.LogError("CreateRibbonExtensibilityObject",
+                    "Exception occured while constructing custom context menu extensibility object.",
+                    "INNEREXCEPTION : " + e.InnerException,
+                    "STACKTRACE : " + e.StackTrace);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Handler to addin selection change event
+        /// </summary>
+        private void ThisApplication_SelectionChange()
+        {
+            try
+            {
+                CalriRoLogger.LogDebug("ThisApplication_SelectionChange",
+                    "Outlook Integration : Entering ThisApplication_SelectionChange...");
+                
+                UserControlMain mainUserControl = UserControlMain.GetInstance();
+                if (mainUserControl != null && UserControlMain.isLoggedIn)
+                {
+                    List<string> emailIDs = new List<string>();
+
+                    Explorer objExplorer = Globals.ThisAddIn.Application.ActiveExplorer();
+
+                    Selection selection = objExplorer.Selection;
+
+                    if (selection.Count == 0)
+                    {
+                        return;
+                    }
+                    if (selection.Count == 1)
+                    {
+                        IEnumerator eenum = objExplorer.Selection.GetEnumerator();
+                        while (eenum.MoveNext())
+                        {
+                            if (eenum.Current != null && eenum.Current is MailItem)
+                            {
+                                MailItem objMailItem = eenum.Current as MailItem;
+
+                                string senderEmailAddress = "";
+
+                                try
+                                {
+                                    if (objMailItem.SenderEmailType == "EX")
+                                    {
+                                        Microsoft.Office.Interop.Outlook._MailItem item = objMailItem.Reply();
+                                        senderEmailAddress = item.To;
+
+                                        //Avoid replying to the mail
+                                        item.Delete();
+                                    }
+                                    else
+                                    {
+                                        senderEmailAddress = objMailItem.SenderEmailAddress;
+                                    }
+
+                                    if (!String.IsNullOrEmpty(senderEmailAddress) && !emailIDs.Contains(senderEmailAddress))
+                                    {
+                                        emailIDs.Add(senderEmailAddress);
+                                    }
+
+                                    Recipients mailRecipients = objMailItem.Recipients;
+
+                                    foreach (Recipient recipient in mailRecipients)
+                                    {
+                                        PropertyAccessor oPropertyAccessor = recipient.PropertyAccessor;
+                                        senderEmailAddress = oPropertyAccessor.GetProperty
+                                            ("http://schemas.microsoft.com/mapi/proptag/0x39FE001E").ToString(); 
+
+                                        if (!String.IsNullOrEmpty(senderEmailAddress) && !emailIDs.Contains(senderEmailAddress))
+                                            emailIDs.Add(senderEmailAddress);
+                                    }
+                                }
+                                catch (System.Exception ex)
+                                {
+                                    CalriRoLogger.LogError("ThisApplication_SelectionChange", "Exception Details:",
+                                        "EXCEPTION : " + ex.ToString(),
+                                        "STACKTRACE : " + ex.StackTrace);
+                                }
+                            }
+                            break;
+                        }
+
+                        try
+                        {
+                            //Call Directory Service to update Participant List
+                            if (emailIDs.Count > 0 && mainUserControl != null && mainUserControl.DirectoryService != null)
+                            {
+                                //Async call to fetch participant information
+                                ThreadStart job = new ThreadStart(() =>
+                                    {
+                                        try
+                                        {
+                                            UserControlMain.GetInstance().DirectoryService.UpdateEmailParticipantList(emailIDs);
+                                        }
+                                        catch (System.Exception e)
+                                        {
+                                            CalriRoLogger.LogError("ThisApplication_SelectionChange",
+                                                "Exception while calling UpdateEmailParticipantList",
+                                                "EXCEPTION : " + e.ToString(),
+                                                "STACKTRACE : " + e.StackTrace);
+                                        }
+                                    });
+
+                                Thread thread = new Thread(job);
+                                thread.SetApartmentState(ApartmentState.STA);
+                                thread.Start();
+                            }
+                        }
+                        catch (System.Exception e)
+                        {
+                            CalriRoLogger.LogError("ThisApplication_SelectionChange",
+                                "Exception occured while Updating email participant list",
+                                "EXCEPTION : " + e.ToString(),
+                                "STACKTRACE : " + e.StackTrace);
+                        }
+                    }
+                }
+                CalriRoLogger.LogDebug("ThisApplication_SelectionChange",
+                    "Outlook Integration : Exiting ThisApplication_SelectionChange...");
+            }
+            catch (System.Exception ex)
+            {
+                CalriRoLogger.LogError("ThisApplication_SelectionChange",
+                    "Exception occured in ThisApplication_SelectionChange",
+                    "EXCEPTION : " + ex.ToString(),
+                    "STACKTRACE : " + ex.StackTrace);
+            }
+        }
+
+        /// <summary>
+        /// Show/Hide Plug-In Pane
+        /// </summary>
+        /// <param name="Ctrl"></param>
+        /// <param name="CancelDefault"></param>
+        private void btnShowHide_Click(CommandBarButton Ctrl, ref bool CancelDefault)
+        {
+            PluginPane.Visible = !PluginPane.Visible;
+        }
+
+        private void cbba_Click(CommandBarButton Ctrl, ref bool CancelDefault)
+        {
+            CalriRo.Export.ExportAppointments();
+        }
+        
+        /// <summary>
+        /// Call common call options window (ShowOptionWindow Event Handler)
+        /// </summary>
+        private void OpenCallOptionWindowButton_Click(CommandBarButton Ctrl, ref bool CancelDefault)
+        {
+            try
+            {
+                if (m_LastSelection == null)
+                {
+                    return;
+                }
+
+                if (m_LastSelection.Count != 1)
+                {
+                    return;
+                }
+
+                if (!string.IsNullOrEmpty(Ctrl.Tag))
+                {
+                    WindowCallOptions dlg = new WindowCallOptions(Ctrl.Tag.TrimEnd(' '));
+                    dlg.ShowDialog();
+                }
+            }
+            catch (System.Exception ex)
+            {
+                CalriRoLogger.LogError("OpenCallOptionWindowButton_Click",
+                    "Exception occured while showing call option window",
+                    "INNEREXCEPTION : " + ex.InnerException,
+                    "STACKTRACE : " + ex.StackTrace);
+            }
+        }
+
+        /// <summary>
+        /// Get Command Bar Button support interface for an image
+        /// </summary>
+        /// <param name="image"></param>
+        /// <returns></returns>
+        private stdole.IPictureDisp GetImage(System.Drawing.Image image)
+        {
+            stdole.IPictureDisp returnValue = null;
+            try
+            {
+                returnValue = CalriRo.ConvertImage.Convert(image);
+            }
+            catch (System.Exception) { }
+            return returnValue;
+        }
+
+        #region VSTO generated code
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        private void InitializeCachedData()
+        {
+            if (this.DataHost == null)
+                return;
+            if (((Microsoft.Office.Tools.ICachedDataProvider)(this.DataHost)).IsCacheInitialized)
+            {
+                ((Microsoft.Office.Tools.ICachedDataProvider)(this.DataHost)).FillCachedData(this);
+            }
+        }
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        private void InitializeData()
+        {
+        }
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        private void BindToData()
+        {
+        }
+        /// <summary>
+        /// Used by data binding to activate caching and updates of its value.
+        /// </summary>
+        /// <param name="MemberName">Object property.</param>
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Advanced)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        private void StartCaching(string MemberName)
+        {
+            ((Microsoft.Office.Tools.ICachedDataProvider)(this.DataHost)).StartCaching(this, MemberName);
+        }
+        /// <summary>
+        /// Used by data binding to disable caching and updates of its value.
+        /// </summary>
+        /// <param name="MemberName">Object property.</param>
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Advanced)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        private void StopCaching(string MemberName)
+        {
+            ((Microsoft.Office.Tools.ICachedDataProvider)(this.DataHost)).StopCaching(this, MemberName);
+        }
+        /// <summary>
+        /// Used by data binding to read whether a value exists in the cache.
+        /// </summary>
+        /// <param name="MemberName">Object property.</param>
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Advanced)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        private bool IsCached(string MemberName)
+        {
+            return ((Microsoft.Office.Tools.ICachedDataProvider)(this.DataHost)).IsCached(this, MemberName);
+        }
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        private void BeginInitialization()
+        {
+            this.BeginInit();
+            this.CustomTaskPanes.BeginInit();
+        }
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        private void EndInitialization()
+        {
+            this.CustomTaskPanes.EndInit();
+            this.EndInit();
+        }
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        private void InitializeControls()
+        {
+            this.CustomTaskPanes = Globals.Factory.CreateCustomTaskPaneCollection(null, null, "CustomTaskPanes", "CustomTaskPanes", this);
+        }
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        private void InitializeComponents()
+        {
+        }
+        /// <summary>
+        /// Used by the ThisAddIn_Startup method to start cached data.
+        /// </summary>
+        /// <param name="MemberName">Object property.</param>
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Advanced)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        private bool NeedsFill(string MemberName)
+        {
+            return ((Microsoft.Office.Tools.ICachedDataProvider)(this.DataHost)).NeedsFill(this, MemberName);
+        }
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        protected override void Initialize()
+        {
+            base.Initialize();
+            this.Application = this.GetHostItem<Microsoft.Office.Interop.Outlook.Application>(typeof(Microsoft.Office.Interop.Outlook.Application), "Application");
+            Globals.ThisAddIn = this;
+            try
+            {
+                UtilityFunctions.InstallOutlookIntegrationComponents();
+            }
+            catch (System.Exception e)
+            {
+                string message = e.ToString() + " Stack Trace : " + e.StackTrace;
+                Globals.ReportError(message);
+            }
+
+            //Enable visual style for the application
+            System.Windows.Forms.Application.EnableVisualStyles();
+
+            this.InitializeCachedData();
+            this.InitializeControls();
+            this.InitializeComponents();
+            this.InitializeData();
+        }
+
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        protected override void FinishInitialization()
+        {
+            this.InternalStartup();
+            this.OnStartup();
+        }
+
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        protected override void InitializeDataBindings()
+        {
+            this.BeginInitialization();
+            this.BindToData();
+            this.EndInitialization();
+        }
+
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        [System.Diagnostics.DebuggerNonUserCode]
+        [System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "10.0.0.0")]
+        protected override void OnShutdown()
+        {
+            this.CustomTaskPanes.Dispose();
+            base.OnShutdown();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,13 @@
+using System.Windows.Controls;
+
+namespace CalriRo
+{
+    public partial class UserControlBackground : UserControl
+    {
+        public UserControlBackground()
+        {
+            // Loads the XAML, whose only content is the empty LayoutRoot grid.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,100 @@
+using System.Diagnostics;
+
+namespace CalriRo.OfficeSmartTag
+{
+    /// <summary>
+    /// Holds the party the Call verb will dial; the last write to Number or Name wins.
+    /// </summary>
+    public class SmartTagCalledParty
+    {
+        #region Fields
+
+        //BOF001
+        //************************************************************
+        private readonly string applicationName = string.Empty;
+
+        private string name = string.Empty;
+        private string number = string.Empty;
+
+        //************************************************************
+
+        //EOF001
+
+        #endregion
+
+        #region Constructor/Destructor
+
+        public SmartTagCalledParty(string appName)
+        {
+            this.applicationName = appName;
+        }
+
+        #endregion
+
+        #region Properties
+
+        //BOF001
+        //************************************************************
+        private static string ProcessName
+        {
+            get
+            {
+                var ipName = string.Empty;
+
+                try
+                {
+                    ipName = Process.GetCurrentProcess().ProcessName;
+                }
+                catch
+                {
+                }
+
+                return ipName;
+            }
+        }
+
+        //************************************************************
+
+
+        public string Name
+        {
+            get
+            {
+                // A non-empty number takes precedence, so Name reports the number whenever one is
+                // set.
+                if (!string.IsNullOrEmpty(this.Number))
+                    return Number;
+
+                return this.name;
+            }
+
+            // The assigned value is discarded; setting Name only clears both the number and the
+            // name.
+            set
+            {
+                this.Number = string.Empty;
+                this.name = string.Empty;
+            }
+        }
+
+        public string Number
+        {
+            get { return this.number; }
+
+            // Setting a number always clears the stored name, so the two are never both kept.
+            set
+            {
+                this.number = value;
+                this.name = string.Empty;
+            }
+        }
+
+        public bool HasContacts
+        {
+            // Always true, so GetMenuItemName never returns the empty caption.
+            get { return true; }
+        }
+
+        #endregion
+    }
+}
