@@ -58,9 +58,6 @@ namespace DrasaVex
         // Synthesizer object
         private SpeechSynthesizer speechSyntheiszer;
 
-        // Prompt builder object which can be used by speech synthesizer
-        private PromptBuilder promptBuilder;
-
         // Current voice object
         private IVoice currentVoice;
 
@@ -182,10 +179,10 @@ namespace DrasaVex
                     this.ClearLists();
                     this.StopThreads();
                 }
-                else
+                else if (!this.isEnbled)
                 {
-                    // Every enable creates three new workers; the flag is set only after they
-                    // start.
+                    // Workers start only when speech was off, so enabling again adds none; the
+                    // flag is set only after they start.
                     this.StartThreads();
                 }
 
@@ -245,9 +242,9 @@ namespace DrasaVex
         private void ClearLists()
         {
             this.GaldeviaTTSLogger.LogDebug("ClearLists", "Started");
-            this.lowMessagesStack.Clear();
-            this.mediumMessagesQueue.Clear();
-            this.highMessagesQueue.Clear();
+            lock (lockLowObject) { this.lowMessagesStack.Clear(); }
+            lock (lockMedObject) { this.mediumMessagesQueue.Clear(); }
+            lock (lockHighObject) { this.highMessagesQueue.Clear(); }
             this.GaldeviaTTSLogger.LogDebug("ClearLists", "Completed");
         }
 
@@ -259,20 +256,31 @@ namespace DrasaVex
                 this.GaldeviaTTSLogger.LogDebug("StopThreads", "Started");
                 if (this.playMessagesLow != null)
                 {
-                    // Dispose does not cancel the loop in DoWork, and PlayLow's
-                    // CancellationPending check is the only exit the workers look at.
+                    // Dispose does not end the loop in DoWork; CancelAsync marks each worker, and
+                    // setting the events below wakes it to see that and return.
+                    this.playMessagesLow.CancelAsync();
                     this.playMessagesLow.Dispose();
                 }
 
                 if (this.playMessagesMedium != null)
                 {
+                    this.playMessagesMedium.CancelAsync();
                     this.playMessagesMedium.Dispose();
                 }
 
                 if (this.playMessagesHigh != null)
                 {
+                    this.playMessagesHigh.CancelAsync();
                     this.playMessagesHigh.Dispose();
                 }
+
+                // Gates open as at start, so the next workers are not held by a tier that stopped.
+                this.medToLowMessageReceivedEvent.Set();
+                this.highToMedMessageReceivedEvent.Set();
+                this.highToLowMessageReceivedEvent.Set();
+                this.lowMessageReceivedEvent.Set();
+                this.medMessageReceivedEvent.Set();
+                this.highMessageReceivedEvent.Set();
                 this.GaldeviaTTSLogger.LogDebug("StopThreads", "Completed");
             }
             catch (Exception e)
@@ -301,13 +309,12 @@ namespace DrasaVex
             try
             {
                 this.GaldeviaTTSLogger.LogDebug("DoTTS", "Started");
-                // The single PromptBuilder is reused by every tier, so its content is cleared
-                // before each message.
-                this.promptBuilder.ClearContent();
-                this.promptBuilder.AppendText(message as string);
+                // Each message gets its own PromptBuilder, as tiers may speak at the same time.
+                PromptBuilder promptBuilder = new PromptBuilder();
+                promptBuilder.AppendText(message as string);
                 // Speak blocks until the message has been spoken, which keeps each worker on one
                 // message at a time.
-                this.speechSyntheiszer.Speak(this.promptBuilder);
+                this.speechSyntheiszer.Speak(promptBuilder);
                 this.GaldeviaTTSLogger.LogDebug("DoTTS", "Completed with message" + message as string);
             }
             catch (Exception e)
@@ -369,7 +376,7 @@ namespace DrasaVex
                 this.GaldeviaTTSLogger.LogDebug("PlayLow", "Started");
                 while (true)
                 {
-                    if (this.playMessagesLow.CancellationPending)
+                    if (((BackgroundWorker)sender).CancellationPending)
                     {
                         e.Cancel = true;
                         return;
@@ -378,9 +385,10 @@ namespace DrasaVex
                     // Wait untill a message comes to stack
                     this.lowMessageReceivedEvent.Wait();
                     // The low worker passes only while both the medium and the high gates are
-                    // open, so it never begins a message while a higher tier has work.
+                    // open, so it never begins a message while a higher tier has work; the medium
+                    // gate is checked last, as medium work may arrive while high is speaking.
+                    this.highToLowMessageReceivedEvent.Wait();
                     this.medToLowMessageReceivedEvent.Wait();
-                    this.highToLowMessageReceivedEvent.Wait();                    
 
                     message = null;
                     lock (lockLowObject)
@@ -422,6 +430,12 @@ namespace DrasaVex
                 this.GaldeviaTTSLogger.LogDebug("PlayMedium", "Started");
                 while (true)
                 {
+                    if (((BackgroundWorker)sender).CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
+
                     // Wait untill a message comes to queue
                     this.medMessageReceivedEvent.Wait();
                     // Closes the low gate as soon as medium work is signalled, before the high
@@ -466,6 +480,12 @@ namespace DrasaVex
                 this.GaldeviaTTSLogger.LogDebug("PlayHigh", "Started");
                 while (true)
                 {
+                    if (((BackgroundWorker)sender).CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
+
                     // Wait untill a message comes to queue
                     this.highMessageReceivedEvent.Wait();
 
@@ -492,10 +512,8 @@ namespace DrasaVex
                     else
                     {
                         this.lastPlayedMessage = message;
-                        // High messages are spoken on the thread pool instead of this worker, so
-                        // the loop goes straight back to the queue and several high messages can
-                        // overlap on the shared synthesizer and PromptBuilder.
-                        ThreadPool.QueueUserWorkItem(this.DoTTS, message);
+                        // Spoken on this worker, so the lower gates stay closed until it is done.
+                        this.DoTTS(message);
                     }
                 }
             }
@@ -519,9 +537,7 @@ namespace DrasaVex
 
             // Synthesizer creation
             this.speechSyntheiszer = new SpeechSynthesizer();
-
-            // Prompt builder initialization
-            this.promptBuilder = new PromptBuilder();
+            this.voiceVolume = this.speechSyntheiszer.Volume;
 
             // Event objects initialization
             this.lowMessageReceivedEvent = new ManualResetEventSlim(false);
@@ -543,9 +559,12 @@ namespace DrasaVex
         public void PlayLast()
         {
             this.GaldeviaTTSLogger.LogDebug("PlayLast", "Started");
-            // Replays through the high tier, so it holds back medium and low messages; when
-            // nothing has been played yet the value passed is null.
-            this.PromptHigh(this.lastPlayedMessage);
+            // Replays through the high tier, so it holds back medium and low messages; nothing is
+            // replayed before a message has been played.
+            if (this.lastPlayedMessage != null)
+            {
+                this.PromptHigh(this.lastPlayedMessage);
+            }
             this.GaldeviaTTSLogger.LogDebug("PlayLast", "Completed with message" + lastPlayedMessage);
         }
         
@@ -553,16 +572,16 @@ namespace DrasaVex
         public void MuteUnmute()
         {
             this.GaldeviaTTSLogger.LogDebug("MuteUnmute", "Started");
-            // Toggling keys off the synthesizer's actual volume, so after mute a second call
+            // Toggling goes through VoiceVolume, so it reports 0 while muted and a second call
             // restores the volume saved at that time.
-            if (this.speechSyntheiszer.Volume != 0)
+            if (this.VoiceVolume != 0)
             {
-                this.lastVolume = this.speechSyntheiszer.Volume;
-                this.speechSyntheiszer.Volume = 0;
+                this.lastVolume = this.VoiceVolume;
+                this.VoiceVolume = 0;
             }
             else
             {
-                this.speechSyntheiszer.Volume = this.lastVolume;
+                this.VoiceVolume = this.lastVolume;
             }
             this.GaldeviaTTSLogger.LogDebug("MuteUnmute", "Completed");
         }

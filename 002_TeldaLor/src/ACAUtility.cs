@@ -17,7 +17,7 @@ using TeldaLor.Session;
 using TeldaLor.Properties; 
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
-using OnexPAdapter.Sti_Applicationinterface;
+using DesktopIntegration.Adapter;
 using Exception = System.Exception;
 
 namespace TeldaLor
@@ -81,7 +81,7 @@ namespace TeldaLor
             try
             {
                 MessageTTS msg = (MessageTTS)mesg;
-                if ((bool)Properties.Settings.Default[msg.Id] && GaldeviaTTS != null)
+                if ((bool)Properties.Settings.Default["Vocalize" + msg.Id] && GaldeviaTTS != null)
                 {
                     GaldeviaTTS.PromptHigh(msg.Messsage);
                 }
@@ -103,7 +103,7 @@ namespace TeldaLor
             try
             {
                 MessageTTS msg = (MessageTTS)mesg;
-                if ((bool)Properties.Settings.Default[msg.Id] && GaldeviaTTS != null)
+                if ((bool)Properties.Settings.Default["Vocalize" + msg.Id] && GaldeviaTTS != null)
                 {
                     GaldeviaTTS.PromptMedium(msg.Messsage);
                 }
@@ -125,7 +125,7 @@ namespace TeldaLor
             try
             {
                 MessageTTS msg = (MessageTTS)mesg;
-                if ((bool)Properties.Settings.Default[msg.Id] && GaldeviaTTS != null)
+                if ((bool)Properties.Settings.Default["Vocalize" + msg.Id] && GaldeviaTTS != null)
                 {
                     GaldeviaTTS.PromptLow(msg.Messsage);
                 }

@@ -1,4 +1,6 @@
 using System;
+using DesktopIntegration.Adapter;
+using InterfaceClassLibrary;
 using System.Windows;
 
 namespace TeldaLor

@@ -137,9 +137,7 @@ namespace TeldaLor
                 }
                 else if (!include_area_code_for_call)
                 {
-                    // This passes the length of the length string (e.g. 2 for "10"), not the
-                    // length value, so it matches only very short numbers.
-                    if (my_area_code.Length > 0 &&  CheckLocalCall(nNumberLen, national_phone_no_len[i].Length))
+                    if (my_area_code.Length > 0 &&  CheckLocalCall(nNumberLen, Convert.ToInt32(national_phone_no_len[i])))
                     {
                         string sExtension = CheckExtension(sNumber, sInputNumber);
                         if (sExtension != string.Empty)
@@ -156,14 +154,14 @@ namespace TeldaLor
             for (int i = 0; i < national_phone_no_len.Length; i++)
             {
                 // handling check for LD call first
-                if (nNumberLen == (national_phone_no_len[i].Length + no_to_dial_longdistance_call.Length) && sNumber.Substring(0, no_to_dial_longdistance_call.Length) == no_to_dial_longdistance_call)
+                if (nNumberLen == (Convert.ToInt32(national_phone_no_len[i]) + no_to_dial_longdistance_call.Length) && sNumber.Substring(0, no_to_dial_longdistance_call.Length) == no_to_dial_longdistance_call)
                 {
                     sNumber = sNumber.Substring(no_to_dial_longdistance_call.Length);
                     nNumberLen -= no_to_dial_longdistance_call.Length;
                     bfLongDistance = true;
                 }
 
-                if (nNumberLen == national_phone_no_len[i].Length)
+                if (nNumberLen == Convert.ToInt32(national_phone_no_len[i]))
                 {
                     if (my_area_code.Length == 0) // LD Call but my area code not available
                     {
@@ -174,7 +172,7 @@ namespace TeldaLor
                 }
                 else if (!include_area_code_for_call)
                 {
-                    if (my_area_code.Length > 0 && CheckLocalCall(nNumberLen, national_phone_no_len[i].Length))
+                    if (my_area_code.Length > 0 && CheckLocalCall(nNumberLen, Convert.ToInt32(national_phone_no_len[i])))
                     {
                         string sExtension = CheckExtension(sNumber, sInputNumber);
                         if (sExtension != string.Empty)
@@ -218,32 +216,32 @@ namespace TeldaLor
             {
                 if (!hasPlus)
                 {
-                    totalDialLen = no_to_dial_outside_line.Length + no_to_dial_longdistance_call.Length + national_phone_no_len[i].Length ;
+                    totalDialLen = no_to_dial_outside_line.Length + no_to_dial_longdistance_call.Length + Convert.ToInt32(national_phone_no_len[i]) ;
                     // Substring throws when the number is shorter than the prefixes; the length
                     // check before && prevents that.
                     if ((nNumberLen == totalDialLen) && sInputNumber.Substring(0, (no_to_dial_outside_line.Length + no_to_dial_longdistance_call.Length)) == (no_to_dial_outside_line + no_to_dial_longdistance_call))
                     {
                         return sInputNumber;
                     }
-                    totalDialLen = no_to_dial_longdistance_call.Length + national_phone_no_len[i].Length ;
+                    totalDialLen = no_to_dial_longdistance_call.Length + Convert.ToInt32(national_phone_no_len[i]) ;
                     if ((nNumberLen == totalDialLen) && sInputNumber.Substring(0, no_to_dial_longdistance_call.Length) == no_to_dial_longdistance_call)
                     {
                         return no_to_dial_outside_line + sInputNumber;
                     }
-                    totalDialLen = no_to_dial_outside_line.Length + national_phone_no_len[i].Length ;
+                    totalDialLen = no_to_dial_outside_line.Length + Convert.ToInt32(national_phone_no_len[i]) ;
                     if ((nNumberLen == totalDialLen) && sInputNumber.Substring(0, no_to_dial_outside_line.Length) == no_to_dial_outside_line)
                     {
                         return sInputNumber;
                     }
                 }
 
-                if (nNumberLen == national_phone_no_len[i].Length)
+                if (nNumberLen == Convert.ToInt32(national_phone_no_len[i]))
                 {
                     return ProcessNationalNumber(sInputNumber);
                 }
                 if (hasPlus)
                 {
-                    if (IsAreaCodeWithZero && (nNumberLen + 1 == national_phone_no_len[i].Length) && !sInputNumber.StartsWith("0"))
+                    if (IsAreaCodeWithZero && (nNumberLen + 1 == Convert.ToInt32(national_phone_no_len[i])) && !sInputNumber.StartsWith("0"))
                     {
                         string sNationalNumber = "0" + sInputNumber;
                         return ProcessNationalNumber(sNationalNumber);
@@ -498,9 +496,8 @@ namespace TeldaLor
             }
             else // Identify as local call
             {
-                // Expects a single extension length here; a comma list such as "4,5" makes
-                // Convert.ToInt32 throw.
-                if (phoneNo.Length == Convert.ToInt32(internalExtsnLen)) // Identify as inline PBX extension
+                // Any of the comma-separated extension lengths, e.g. "4,5", marks an extension.
+                if (internalExtsnLen.Split(',').Any(len => phoneNo.Length == Convert.ToInt32(len))) // Identify as inline PBX extension
                 {
                     return phoneNo;
                 }

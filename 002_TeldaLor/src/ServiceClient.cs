@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using DesktopIntegration.Adapter;
+using InterfaceClassLibrary;
 using TeldaLor.Session;
 using TeldaLor.Properties;
 using System.Windows.Automation;
@@ -34,7 +35,7 @@ namespace TeldaLor
         /// </summary>
         public static List<string> CallList = new List<string>();
         public static List<string> ConferenceCallList = new List<string>();
-        public OnexPAdapter adapter;
+        public DesktopIntegration.Adapter.OnexPAdapter adapter;
         private List<directoryContact> _contacts = new List<directoryContact>();
 
         public List<directoryContact> Contacts
@@ -55,7 +56,7 @@ namespace TeldaLor
 
                 if (!Application.Current.Dispatcher.CheckAccess())
                 {
-                    Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, new Action(() => ShowNotificationToast(sData)));
+                    Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => ShowNotificationToast(sData)));
                 }
                 else
                 {
@@ -78,7 +79,7 @@ namespace TeldaLor
                 Application.Current.Dispatcher.BeginInvoke(new Action(() => ThreadPool.QueueUserWorkItem(new WaitCallback(ACAUtility.PromptHigh), new MessageTTS(sTitle, sData))));
                 if (!Application.Current.Dispatcher.CheckAccess())
                 {
-                    Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, new Action(() => ShowNotificationToast(sTitle)));
+                    Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => ShowNotificationToast(sTitle)));
                 }
                 else
                 {
@@ -258,7 +259,7 @@ namespace TeldaLor
 
             if (!Application.Current.Dispatcher.CheckAccess())
             {
-                Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, action);
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, action);
             }
             else
             {
@@ -450,7 +451,7 @@ namespace TeldaLor
 
             if (!Application.Current.Dispatcher.CheckAccess())
             {
-                Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, action);
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, action);
             }
             else
             {
@@ -551,7 +552,7 @@ namespace TeldaLor
 
             if (!Application.Current.Dispatcher.CheckAccess())
             {
-                Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, action);
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, action);
             }
             else
             {
@@ -632,7 +633,7 @@ namespace TeldaLor
 
             if (!Application.Current.Dispatcher.CheckAccess())
             {
-                Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, action);
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, action);
             }
             else
             {
@@ -689,7 +690,7 @@ namespace TeldaLor
 
                 if (!Application.Current.Dispatcher.CheckAccess())
                 {
-                    Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, action);
+                    Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, action);
                 }
                 else
                 {
@@ -743,7 +744,7 @@ namespace TeldaLor
 
             if (!Application.Current.Dispatcher.CheckAccess())
             {
-                Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, action);
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, action);
             }
             else
             {
@@ -787,7 +788,7 @@ namespace TeldaLor
 
             if (!Application.Current.Dispatcher.CheckAccess())
             {
-                Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, action);
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, action);
             }
             else
             {
@@ -832,7 +833,7 @@ namespace TeldaLor
 
             if (!Application.Current.Dispatcher.CheckAccess())
             {
-                Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, action);
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, action);
             }
             else
             {
@@ -1113,7 +1114,7 @@ namespace TeldaLor
         {
             if (!Application.Current.Dispatcher.CheckAccess())
             {
-                Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                 {
                     WindowCallToast windowCallToast = WindowCallToast.Instance;
                     windowCallToast.AddNotification(sData, retryNotification);
@@ -1257,7 +1258,7 @@ namespace TeldaLor
 
             if (!Application.Current.Dispatcher.CheckAccess())
             {
-                Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, action);
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, action);
             }
             else
             {
@@ -1347,7 +1348,7 @@ namespace TeldaLor
 
             if (!Application.Current.Dispatcher.CheckAccess())
             {
-                Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, action);
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, action);
             }
             else
             {

@@ -3,7 +3,6 @@ using System.Windows;
 using InterfaceClassLibrary;
 using TeldaLor.Controls;
 using TeldaLor.Session;
-using TeldaLor.ResourceUtilities;
 using System.Windows.Threading;
 
 namespace TeldaLor

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Threading;
-using TeldaLor.ResourceUtilities;
 
 namespace TeldaLor
 {
@@ -197,7 +196,7 @@ namespace TeldaLor
             }
             // Dialling uses the Tag of the sender, which holds the bound Number, and runs even if
             // selecting the row failed.
-            MainWindow.Instance.Adapter.MakeCall(((System.Windows.Controls.Button)(sender)).Tag.ToString(), "", "");
+            MainWindow.Instance.Adapter.MakeCall(DialingRules.ApplyDialingRules(((System.Windows.Controls.Button)(sender)).Tag.ToString()), "", "");
         }
 
 
@@ -338,7 +337,7 @@ namespace TeldaLor
                 // Add key handler to dial present contact
                 if (selectedContact != null && (e.Key == Key.Enter))
                 {
-                    MainWindow.Instance.Adapter.MakeCall(selectedContact.Number, "", "");
+                    MainWindow.Instance.Adapter.MakeCall(DialingRules.ApplyDialingRules(selectedContact.Number), "", "");
                 }
             }
             else if (this.ListViewCallLogs.Items.Count > 0)

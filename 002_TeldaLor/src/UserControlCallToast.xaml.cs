@@ -22,7 +22,7 @@ namespace TeldaLor
         /// update into this instance rather than replacing it.
         /// </summary>
         public TeldaLor.Session.CallSessionData sessionData;
-        OnexPAdapter adapter;
+        DesktopIntegration.Adapter.OnexPAdapter adapter;
         /// <summary>
         /// Set on mouse press so the GotFocus handlers that follow a click stay silent; each
         /// handler clears it when it consumes it.
@@ -33,9 +33,10 @@ namespace TeldaLor
 
         public UserControlCallToast(TeldaLor.Session.CallSessionData sessionData)
         {
-            adapter = MainWindow.adapter;
+            adapter = MainWindow.Instance.Adapter;
 
             this.InitializeComponent();
+            this.Focusable = true;
             this.TextBlockName.Text = "";
             this.TextBlockAddress.Text = "";
             this.GotFocus +=

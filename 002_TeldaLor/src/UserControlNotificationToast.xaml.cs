@@ -24,8 +24,7 @@ namespace TeldaLor
 
         DoubleAnimation animate;
         /// <summary>
-        /// The timer is never started here; a caller must start it for the automatic fade-out to
-        /// happen.
+        /// Started when the notice is loaded; when it elapses the notice fades out and closes.
         /// </summary>
         public System.Timers.Timer fadeOutTimer;
         bool fadingOut = false;
@@ -59,6 +58,7 @@ namespace TeldaLor
         private void UserControlNotificationToast_Loaded(object sender, RoutedEventArgs e)
         {
             BeginFade(this.Opacity, normalOpacity, startFadeTime);
+            fadeOutTimer.Start();
         }
 
         private delegate void CloseControlHandler();
@@ -100,9 +100,9 @@ namespace TeldaLor
 
         private void BeginFade(double from, double to, double time)
         {
-            // Only a falling opacity counts as fading out, so fading in never clears the flag;
-            // StopFade does.
-            if (from > to)
+            // Only a fall below the normal opacity counts as fading out (the fade from 1.0 to
+            // normal on load does not), and fading in never clears the flag; StopFade does.
+            if (to < normalOpacity)
                 fadingOut = true;
 
             animate.From = from;

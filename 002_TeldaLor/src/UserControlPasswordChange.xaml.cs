@@ -1,4 +1,5 @@
 using DrasaVex;
+using DesktopIntegration.Adapter;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -235,8 +236,8 @@ namespace TeldaLor
                                     strErrMsg = ACAUtility.ResourceStrings["String_MessagePasswordChanged"].ToString();
                                     break;
                                 case (int)Connection.PASSWORDCODES.INCORRECT_CURRENT_PWD:
-                                    strErrMsg = ACAUtility.ResourceStrings["String_MessagePasswordComplexityMismatch"].ToString();
-                                    TextBoxNewPassword.Focus();
+                                    strErrMsg = ACAUtility.ResourceStrings["String_MessageIncorrectCurrentPassword"].ToString();
+                                    TextBoxCurrentPassword.Focus();
                                     break;
                                 case (int)Connection.PASSWORDCODES.SAME_AS_OLD_PWD:
                                     strErrMsg = ACAUtility.ResourceStrings["String_MessageOldNewPasswordSame"].ToString();

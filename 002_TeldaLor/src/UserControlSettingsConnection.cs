@@ -151,6 +151,9 @@ namespace TeldaLor {
 
         private void UserControlPasswordChange_OnPasswordChange()
         {
+            // The changed credentials are what OK saves and logs in with.
+            this.tbUsername.Text = this.PasswordChangeCtrl.TextBoxUserName.Text;
+            this.pbPassword.Password = this.PasswordChangeCtrl.TextBoxNewPassword.Password;
             if (OnPasswordChange != null)
             {
                 this.OnPasswordChange();

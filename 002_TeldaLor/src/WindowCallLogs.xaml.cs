@@ -13,6 +13,8 @@ using Galdevia.ACA.Model;
 using Galdevia.ACA.Control;
 using Galdevia.OnexPAdapter;
 using DrasaVex;
+using DesktopIntegration.Adapter;
+using InterfaceClassLibrary;
 
 namespace TeldaLor
 {
@@ -85,7 +87,7 @@ namespace TeldaLor
         #region Dynamically via CallLogEvents
 
         /// <summary>
-        /// This method is called via ACAUtility.CallLogEvents.
+        /// This method is called via MainWindow.UpdateCallLogs.
         /// This fires when there is a call log change event
         /// </summary>
         internal void UpdateCallLogDetail(CallLogEvent eventEntry)
@@ -232,7 +234,7 @@ namespace TeldaLor
         /// </summary>
         private void GetCallLogUpdate(callLogEntry callEntry)
         {
-            CallDetails details = new Galdevia.ACA.Model.CallDetails();
+            CallDetails details = new CallDetails();
 
             //set the call type in the details object
             details.CallType = callEntry.call_type;

@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using TeldaLor.Session;
+using DesktopIntegration.Adapter;
 
 namespace TeldaLor
 {

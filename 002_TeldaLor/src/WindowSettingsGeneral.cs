@@ -162,8 +162,7 @@ namespace TeldaLor
 
         /// <summary>
         /// Each page's Update runs first, and the config below is read from Settings.Default
-        /// afterwards. Username and password are stored encrypted and are decrypted here; the port
-        /// goes across as text.
+        /// afterwards.
         /// </summary>
         private void ButtonOk_Click(object sender, RoutedEventArgs e)
         {
@@ -175,18 +174,7 @@ namespace TeldaLor
             SettingsTTS.Update();
             VocalizationSelection.Update();
 
-            var config = new ClientConfig()
-            {
-                RobustLoggingEnabled = Settings.Default.RobustLogging,
-                password = ACAUtility.DecryptText(Settings.Default.Password),
-                uName = ACAUtility.DecryptText(Settings.Default.Username),
-                server = Settings.Default.ApplicationServerAddress,
-                port = Settings.Default.ApplicationServerPort.ToString(),
-                applicationID = "TeldaLor",
-                UseSecureModeforCommunication = Settings.Default.UseSecureMode,
-                localPort = Settings.Default.LocalPort,
-                appVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()
-            };
+            var config = MainWindow.Instance.CreateConfig();
             // Pushes the new connection setup through MainWindow.Instance, not through
             // ownerWindow.
             MainWindow.Instance.UpdateConfig(config);

@@ -35,6 +35,8 @@ namespace CalriRo
             m_Application = null;
             m_LastSelection = null;
 
+            OutProcCommandServer.Stop();
+
             // Perform application Logout on application shutdown
             try
             {
@@ -395,6 +397,8 @@ namespace CalriRo
         {
             base.Initialize();
             this.Application = this.GetHostItem<Microsoft.Office.Interop.Outlook.Application>(typeof(Microsoft.Office.Interop.Outlook.Application), "Application");
+            // The ribbon (CreateRibbonExtensibilityObject, GetCustomUI) reads it before Startup runs.
+            m_Application = this.Application;
             Globals.ThisAddIn = this;
             try
             {

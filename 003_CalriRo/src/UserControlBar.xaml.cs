@@ -9,7 +9,6 @@ using System.Windows.Controls.Primitives;
 using System.Security;
 using System.Security.Permissions;
 
-using CalriRo.Model;
 
 namespace CalriRo
 {
@@ -78,8 +77,8 @@ namespace CalriRo
             w.Show();
 
             // A minimized settings window is restored so the click visibly brings it up.
-            if (w.WindowState == WindowState.Minimized)
-                w.WindowState = WindowState.Normal;
+            if (w.WindowState == System.Windows.WindowState.Minimized)
+                w.WindowState = System.Windows.WindowState.Normal;
         }
 
         private void LogOut_Click(object sender, RoutedEventArgs e)

@@ -52,7 +52,7 @@ namespace CalriRo
              _callAppearance.TextBlockName.Text = callData.name;
             _callAppearance.TextBlockAddress.Text = callData.address;
 
-            if (callData.direction == TelephonyCallDirection.Incoming)
+            if (callData.direction == CallDirection.INCOMING)
             {
                 // Incoming calls get the answer-style buttons and a flashing type indicator until
                 // the call is shown as active.

@@ -1,5 +1,3 @@
-using CalriRo.Properties;
-using CalriRo.Utility;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -38,7 +36,7 @@ namespace CalriRo
                 UpdateImage(CallType.CONFERENCE);
             else if (data.video)
                 UpdateImage(CallType.VIDEO);
-            else if (data.direction == CallData.DIRECTION.incoming)
+            else if (data.direction == CallDirection.INCOMING)
                 UpdateImage(CallType.INCOMING);
             else
                 UpdateImage(CallType.OUTGOING);

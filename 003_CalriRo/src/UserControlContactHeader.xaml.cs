@@ -26,7 +26,7 @@ namespace CalriRo
         /// The registered type is Contact while the CLR property ContactRef holds a
         /// directoryContact and never reads or writes this dependency property.
         /// </summary>
-        public static readonly DependencyProperty ContactProperty = DependencyProperty.Register(dpName: "ContactRef",
+        public static readonly DependencyProperty ContactProperty = DependencyProperty.Register(name: "ContactRef",
                                                                         propertyType: typeof(Contact),
                                                                         ownerType: typeof(UserControlContactHeader),
                                                                         typeMetadata: new FrameworkPropertyMetadata(null));

@@ -26,7 +26,7 @@ namespace CalriRo
         private bool showLoginError = false;
         private bool showLoginProgress = false;
 
-        private DropDownSlidingState lastSlidingRequest = DropDownSlidingState.Idle;
+        private DropDownSlidingState lastSlidingRequest = DropDownSlidingState.Initial;
 
         // Indicates if the UserControl should display a login option
         // or if there is already a successful login done

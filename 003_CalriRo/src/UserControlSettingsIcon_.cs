@@ -29,9 +29,9 @@ namespace CalriRo {
                 form.Show();
                 return;
             }
-            if (form.WindowState == WindowState.Minimized)
+            if (form.WindowState == System.Windows.WindowState.Minimized)
             {
-                form.WindowState = WindowState.Normal;
+                form.WindowState = System.Windows.WindowState.Normal;
                 return;
             }
             // Reached only when the window exists and is not minimized.

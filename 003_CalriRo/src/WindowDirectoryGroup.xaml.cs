@@ -96,7 +96,7 @@ namespace CalriRo
 
                     // Create wraps a brand-new directoryContactGroup. Update reuses the caller's
                     // object, which already holds the new name before the adapter is called.
-                    if (_actionMode == ActionType.Create)
+                    if (_actionMode == ActionType.Add)
                     {
                         // create group section
                         personalDirectoryGroup group = new personalDirectoryGroup();

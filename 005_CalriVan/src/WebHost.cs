@@ -149,8 +149,8 @@ namespace CalriVan
                         procBrowser.StartInfo.UseShellExecute = false;
                         returnStatus = procBrowser.Start();
                         // ProcessName is read from the started process; if it has already exited
-                        // this throws, which the catch logs, and the URL is then opened again
-                        // through Process.Start(url).
+                        // this throws, which the catch logs. Start has already returned true, so
+                        // the URL is not opened a second time.
                         Trace.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}: Launching browser \"{1}\".", DateTime.Now.ToString("HH:mm:ss.fff"), procBrowser.ProcessName));
                     }
                     catch(Exception e)
@@ -342,8 +342,10 @@ namespace CalriVan
             try
             {
                 // Zero sizes are skipped so a stored size never turns into the maximized default
-                // on the next start.
+                // on the next start; only a normal window's size is kept, since a minimized or
+                // maximized size would come back as a tiny or screen-sized normal window.
                 if (!isUILoading &&
+                    WindowState == FormWindowState.Normal &&
                     Width != 0 &&
                     Height != 0)
                 {

@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using DesktopIntegration.Adapter;
 namespace TeldaLor.Session
 {
     /// <summary>

@@ -48,8 +48,17 @@ namespace CalriRo.OfficeSmartTag
             ServiceAddress =
                 new System.ServiceModel.EndpointAddress(string.Format(CultureInfo.InvariantCulture,
                     "{0}/{1}", ServiceUri.OriginalString, PipeName));
-            ServiceProxy = System.ServiceModel.ChannelFactory<IOutProcCommandService>
-                .CreateChannel(new System.ServiceModel.NetNamedPipeBinding(), ServiceAddress);
+            try
+            {
+                ServiceProxy = System.ServiceModel.ChannelFactory<IOutProcCommandService>
+                    .CreateChannel(new System.ServiceModel.NetNamedPipeBinding(), ServiceAddress);
+            }
+            catch (Exception exception)
+            {
+                // Mono's named-pipe client has no duplex session channel; the action still loads,
+                // and a call then fails and is logged like any other send error.
+                LogToFile("SmartTagAction-Ctor-Error " + exception.ToString());
+            }
 
             // Must run before the names and captions are requested, as those read
             // Is_Location_Japan.
@@ -112,17 +121,17 @@ namespace CalriRo.OfficeSmartTag
                 LogToFile("MenuItemHandler-Enter");
 
                 //Set the new time-out to avoid system freezing- While percieved as sluggImperien Range when sending
-                ((System.ServiceModel.IServiceChannel)ServiceProxy).OperationTimeout = new TimeSpan(0, 0, 20);
+                ((System.ServiceModel.IClientChannel)ServiceProxy).OperationTimeout = new TimeSpan(0, 0, 20);
 
 
                 // A faulted WCF channel cannot be reused, so it is replaced with a fresh one
                 // carrying the same 20-second timeout.
-                if (((System.ServiceModel.IServiceChannel)ServiceProxy).State == System.ServiceModel.CommunicationState.Faulted)
+                if (((System.ServiceModel.IClientChannel)ServiceProxy).State == System.ServiceModel.CommunicationState.Faulted)
                 {
                     LogToFile("MenuItemHandler-Faulted");
                     ServiceProxy = System.ServiceModel.ChannelFactory<IOutProcCommandService>
                         .CreateChannel(new System.ServiceModel.NetNamedPipeBinding(), ServiceAddress);
-                    ((System.ServiceModel.IServiceChannel)ServiceProxy).OperationTimeout = new TimeSpan(0, 0, 20);
+                    ((System.ServiceModel.IClientChannel)ServiceProxy).OperationTimeout = new TimeSpan(0, 0, 20);
 
                     LogToFile("MenuItemHandler-Faulted-ok");
                 }
@@ -137,7 +146,7 @@ namespace CalriRo.OfficeSmartTag
 
                         // Reads calledParty when the thread runs, so a later InvokeVerb2 before it
                         // starts can change the number sent.
-                        ServiceProxy.SendCommand("Call", this.calledParty.Number);
+                        ServiceProxy.SendCommand("Call", this.calledParty.Name);
 
                         LogToFile("MenuItemHandler-SendCommand-E");
                     }
@@ -343,8 +352,8 @@ namespace CalriRo.OfficeSmartTag
                         this.calledParty.Number = elementFound;
                 }
                 LogToFile("InvokeVerb2-End");
-                // Runs for every verb ID, including persona verbs, and then sends whatever Number
-                // currently holds.
+                // Runs for every verb ID, including persona verbs, and then sends the number, or
+                // the person's name when no number is set.
                 this.MenuItemHandler(verbID, target);
             }
             catch (Exception exception)

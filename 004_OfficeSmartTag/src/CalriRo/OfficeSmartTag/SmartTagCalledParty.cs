@@ -68,12 +68,11 @@ namespace CalriRo.OfficeSmartTag
                 return this.name;
             }
 
-            // The assigned value is discarded; setting Name only clears both the number and the
-            // name.
+            // Setting a name clears the number, so the name is what Name reports and what is called.
             set
             {
                 this.Number = string.Empty;
-                this.name = string.Empty;
+                this.name = value;
             }
         }
 

@@ -115,21 +115,24 @@ namespace CalriRo.OfficeSmartTag
                     foreach (Match m in matches)
                     {
                         match = "";
-                        // Matches shorter than three characters are not tagged.
                         if (m.Value.Length >= 3)
                         {
                             // Strips trailing letters and punctuation, though ")" is kept at the
                             // head so "(555) 123" keeps its area code parenthesis.
                             removeTail =
-                               @"ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz!@#$%^&*(){}[]',<.>_-/|?=+`~:";
+                               @"ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz!@#$%^&*(){}[]',<.>_-/|?=+`~:" + " \t\r\n\v;\"";
                             match = m.Value.TrimEnd(removeTail.ToCharArray());
                             var oldLength = match.Length;
                             removeHead =
-                               @"ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz!@#$%^&*){}[]',<.>_-/|?=`~:";
+                               @"ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz!@#$%^&*){}[]',<.>_-/|?=`~:" + " \t\r\n\v;\"";
                             match = match.TrimStart(removeHead.ToCharArray());
                             // Counts characters removed from the front so the committed start
                             // offset still points at the first kept character.
                             var difference = oldLength - match.Length;
+
+                            // Matches shorter than three characters are not tagged.
+                            if (match.Length < 3)
+                                continue;
 
                             // create our bag and tag it
                             var bag = site.GetNewPropertyBag();

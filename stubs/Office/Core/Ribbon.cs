@@ -1,0 +1,107 @@
+// Stand-in for the Office ribbon (Microsoft.Office.Core IRibbonExtensibility, IRibbonUI, IRibbonControl): the
+// interfaces an add-in implements and receives, and plain objects for the ribbon UI and its controls.
+namespace Microsoft.Office.Core
+{
+    using System.Collections.Generic;
+    using System.Reflection;
+    using System.Xml.Linq;
+
+    /// <summary>
+    /// Implemented by an add-in to hand its ribbon XML to the host.
+    /// </summary>
+    public interface IRibbonExtensibility
+    {
+        string GetCustomUI(string RibbonID);
+    }
+
+    /// <summary>
+    /// The loaded ribbon, handed to the add-in's onLoad callback.
+    /// </summary>
+    public interface IRibbonUI
+    {
+        void InvalidateControl(string ControlID);
+    }
+
+    /// <summary>
+    /// The control a ribbon callback is called for.
+    /// </summary>
+    public interface IRibbonControl
+    {
+        string Tag { get; }
+
+        object Context { get; }
+    }
+
+    /// <summary>
+    /// A loaded ribbon: remembers which controls were invalidated (the host then asks their callbacks again).
+    /// </summary>
+    public class RibbonUI : IRibbonUI
+    {
+        /// <summary>
+        /// Gets the ribbon XML the add-in gave.
+        /// </summary>
+        public string CustomUI { get; private set; }
+
+        /// <summary>
+        /// Gets the ids of the controls invalidated so far.
+        /// </summary>
+        public List<string> InvalidatedControls { get; } = new List<string>();
+
+        public void InvalidateControl(string ControlID)
+        {
+            this.InvalidatedControls.Add(ControlID);
+        }
+
+        /// <summary>
+        /// Asks the add-in for the XML of a ribbon and calls the onLoad callback the XML names.
+        /// </summary>
+        public static RibbonUI Load(IRibbonExtensibility extensibility, string ribbonID)
+        {
+            RibbonUI ribbon = new RibbonUI();
+            ribbon.CustomUI = extensibility.GetCustomUI(ribbonID);
+            if (!string.IsNullOrEmpty(ribbon.CustomUI))
+            {
+                string onLoad = (string)XDocument.Parse(ribbon.CustomUI).Root.Attribute("onLoad");
+                if (onLoad != null)
+                {
+                    extensibility.GetType().InvokeMember(onLoad, BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance,
+                        null, extensibility, new object[] { ribbon });
+                }
+            }
+            return ribbon;
+        }
+    }
+
+    /// <summary>
+    /// A ribbon control as passed to callbacks.
+    /// </summary>
+    public class RibbonControl : IRibbonControl
+    {
+        public RibbonControl(string tag, object context)
+        {
+            this.Tag = tag;
+            this.Context = context;
+        }
+
+        public string Tag { get; private set; }
+
+        public object Context { get; private set; }
+    }
+
+    /// <summary>
+    /// The contact card a context menu was opened on.
+    /// </summary>
+    public interface IMsoContactCard
+    {
+        MsoContactCardAddressType AddressType { get; }
+
+        string Address { get; }
+    }
+
+    public enum MsoContactCardAddressType
+    {
+        msoContactCardAddressTypeUnknown,
+        msoContactCardAddressTypeOutlook,
+        msoContactCardAddressTypeSMTP
+    }
+}

@@ -1,0 +1,61 @@
+// Stand-in for Outlook's folders (Microsoft.Office.Interop.Outlook MAPIFolder, Folders, Items): in-memory
+// folders holding items and subfolders.
+namespace Microsoft.Office.Interop.Outlook
+{
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// A folder with its items and subfolders.
+    /// </summary>
+    public class MAPIFolder
+    {
+        internal MAPIFolder(string name, OlItemType defaultItemType)
+        {
+            this.Name = name;
+            this.DefaultItemType = defaultItemType;
+            this.Items = new Items();
+            this.Folders = new Folders(this);
+        }
+
+        public string Name { get; private set; }
+
+        public OlItemType DefaultItemType { get; private set; }
+
+        public Items Items { get; private set; }
+
+        public Folders Folders { get; private set; }
+    }
+
+    /// <summary>
+    /// The subfolders of a folder.
+    /// </summary>
+    public class Folders : List<MAPIFolder>
+    {
+        private readonly MAPIFolder parent;
+
+        internal Folders(MAPIFolder parent)
+        {
+            this.parent = parent;
+        }
+
+        /// <summary>
+        /// Creates a subfolder for the same kind of items as its parent.
+        /// </summary>
+        public MAPIFolder Add(string name)
+        {
+            MAPIFolder folder = new MAPIFolder(name, this.parent.DefaultItemType);
+            this.Add(folder);
+            return folder;
+        }
+    }
+
+    /// <summary>
+    /// The items of a folder.
+    /// </summary>
+    public class Items : List<object>
+    {
+        internal Items()
+        {
+        }
+    }
+}
