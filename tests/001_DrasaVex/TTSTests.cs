@@ -31,6 +31,7 @@ namespace Clients.Tests.DrasaVex
         public void Dispose()
         {
             this.tts.IsEnabled = false;
+            Directory.Delete(this.folder, true);
         }
 
         #region Jobs
