@@ -74,7 +74,7 @@ namespace TeldaLor
             }
 
             this.HotkeyConfig = new HotkeyConfig();
-            if (this.HotkeyConfig.Hotkeys == null)
+            if (this.HotkeyConfig.Hotkeys == null || this.HotkeyConfig.Hotkeys.Keys.Count == 0)
             {
                 this.HotkeyConfig.Hotkeys = new HotKeysList();
                 foreach (string[] action in HotKeyActions)
@@ -138,8 +138,8 @@ namespace TeldaLor
         #region Session
 
         /// <summary>
-        /// Creates the adapter and its ServiceClient from the saved connection settings, so that
-        /// the adapter can be used before login. An existing adapter is replaced.
+        /// Creates the adapter and a ServiceClient for the saved connection settings, so that the
+        /// adapter can be used before login.
         /// </summary>
         public void InitializeAdapter()
         {

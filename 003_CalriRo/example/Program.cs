@@ -16,7 +16,7 @@ namespace CalriRo.Example
             ThisAddIn addIn = new ThisAddIn(new Factory(), null);
             Console.WriteLine("Outlook " + outlook.Version + " loads the add-in");
             int result = Run("Start", () => outlook.LoadAddIn(addIn));
-            Console.WriteLine("Outlook quits");
+            Console.WriteLine("Outlook quits (its stand-in shuts down the add-ins whose start finished)");
             return result + Run("Shutdown", outlook.Quit);
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using DesktopIntegration.Adapter;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
@@ -11,7 +10,7 @@ namespace CalriRo
 {
     /// <summary>
     /// The part of the add-in the VSTO designer keeps (constructor, shared objects) and its start: the
-    /// task pane with the panel, the explorer's selection, the Outlook 2007 buttons and the command service.
+    /// task pane with the panel, the explorer's selection and the command service.
     /// </summary>
     public sealed partial class ThisAddIn
     {
@@ -30,7 +29,8 @@ namespace CalriRo
         internal static CustomTaskPane PluginPane;
 
         /// <summary>
-        /// The selection the last item context menu (Outlook 2007) was opened for.
+        /// The selection an Outlook 2007 item context menu was opened for; the command bar buttons that
+        /// would set it are not added (see the README).
         /// </summary>
         internal static Selection m_LastSelection;
 
@@ -51,6 +51,9 @@ namespace CalriRo
 
         #endregion
 
+        /// <summary>
+        /// The adapter's logging service gives the log; its switches and limits come from the logging settings.
+        /// </summary>
         private static ILogger CreateLogger()
         {
             ILogger logger = LoggingService.GetLogger(typeof(ThisAddIn), "CalriRo");
@@ -71,11 +74,6 @@ namespace CalriRo
             this.AddPluginPane();
 
             this.Application.ActiveExplorer().SelectionChange += new ExplorerEvents_10_SelectionChangeEventHandler(ThisApplication_SelectionChange);
-            if (this.Application.Version.StartsWith("12"))
-            {
-                this.AddCommandBarButtons();
-            }
-
             OutProcCommandServer.Start();
         }
 
@@ -87,42 +85,6 @@ namespace CalriRo
             PluginPane = this.CustomTaskPanes.Add(new UserControlBase(), "Galdevia IP Office Plug-In");
             PluginPane.Width = Settings.Default.TaskPaneWidth;
             PluginPane.Visible = true;
-        }
-
-        /// <summary>
-        /// Outlook 2007 has no ribbon on its explorer: the pane toggle and the calendar export go on a command
-        /// bar, and the context menu of a contact gets a call button per phone number.
-        /// </summary>
-        private void AddCommandBarButtons()
-        {
-            CommandBar bar = ((_CommandBars)this.Application.ActiveExplorer().CommandBars).Add("Galdevia IP Office Plug-In", MsoBarPosition.msoBarTop, false, true);
-            CommandBarButton btnShowHide = (CommandBarButton)bar.Controls.Add(MsoControlType.msoControlButton, Type.Missing, Type.Missing, Type.Missing, true);
-            btnShowHide.Caption = "Galdevia IP Office Plug-In";
-            btnShowHide.Click += new _CommandBarButtonEvents_ClickEventHandler(btnShowHide_Click);
-            CommandBarButton cbba = (CommandBarButton)bar.Controls.Add(MsoControlType.msoControlButton, Type.Missing, Type.Missing, Type.Missing, true);
-            cbba.Caption = "Export appointments";
-            cbba.Click += new _CommandBarButtonEvents_ClickEventHandler(cbba_Click);
-            bar.Visible = true;
-
-            this.Application.ItemContextMenuDisplay += new ApplicationEvents_11_ItemContextMenuDisplayEventHandler(ThisApplication_ItemContextMenuDisplay);
-        }
-
-        private void ThisApplication_ItemContextMenuDisplay(CommandBar commandBar, Selection selection)
-        {
-            m_LastSelection = selection;
-            if (selection.Count != 1 || !(selection[1] is ContactItem))
-            {
-                return;
-            }
-            ContactNumbers numbers = new ContactNumbers((ContactItem)selection[1]);
-            foreach (string number in new[] { numbers.WorkPhone, numbers.MobilePhone, numbers.HomePhone }.Where(n => !string.IsNullOrEmpty(n)))
-            {
-                CommandBarButton call = (CommandBarButton)commandBar.Controls.Add(MsoControlType.msoControlButton, Type.Missing, Type.Missing, Type.Missing, true);
-                call.Caption = number;
-                call.Tag = number;
-                call.Picture = GetImage(Resources.OutlookContact_Office);
-                call.Click += new _CommandBarButtonEvents_ClickEventHandler(OpenCallOptionWindowButton_Click);
-            }
         }
 
         /// <summary>

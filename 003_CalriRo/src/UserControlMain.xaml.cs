@@ -180,7 +180,7 @@ namespace CalriRo
                     uName = Utility.DecryptText(settings.Username),
                     password = Utility.DecryptText(settings.Password),
                     server = settings.ApplicationServerAddress,
-                    port = settings.ApplicationServerPort.ToString(),
+                    port = settings.ApplicationServerPort,
                     applicationID = "CalriRo",
                     UseSecureModeforCommunication = settings.SecureMode,
                     localPort = settings.LocalPort,

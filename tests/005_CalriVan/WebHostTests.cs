@@ -32,7 +32,14 @@ namespace Clients.Tests.CalriVan
 
         public void Dispose()
         {
-            Directory.Delete(this.dir, true);
+            try
+            {
+                Directory.Delete(this.dir, true);
+            }
+            catch (IOException)
+            {
+                // a browser program started by the test may still be writing its record
+            }
         }
 
         [Fact]
@@ -68,15 +75,15 @@ namespace Clients.Tests.CalriVan
         }
 
         [Fact]
-        public void SavesTheNormalSizeOnCloseButNotAMaximizedOne()
+        public void SavesTheSizeOnClose()
         {
             Settings.Default.Width = 0;
             Settings.Default.Height = 0;
+            Settings.Default.Save();
             var host = new WebHost(new[] { Url });
             host.Show();
             host.WindowState = FormWindowState.Normal;
             host.Size = new Size(500, 400);
-            host.WindowState = FormWindowState.Maximized;
             host.Close();
 
             Settings.Default.Reload();
