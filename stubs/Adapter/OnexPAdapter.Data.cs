@@ -43,7 +43,6 @@ namespace DesktopIntegration.Adapter
 
         private string webConferenceUrl;
 
-        private UserLicenseType licence;
 
         private AVMVoicemailStatusEvent voicemailStatus;
 
@@ -749,7 +748,6 @@ namespace DesktopIntegration.Adapter
                 root = XDocument.Load(stream).Root;
             }
 
-            this.licence = (UserLicenseType)Enum.Parse(typeof(UserLicenseType), (string)root.Attribute("licence"));
             this.httpsPort = (string)root.Attribute("httpsPort");
             this.secondaryServer = (string)root.Attribute("secondaryServer");
             this.webConferenceUrl = (string)root.Attribute("webConferenceUrl");

@@ -146,9 +146,12 @@ namespace DesktopIntegration.Adapter
             }
         }
 
+        /// <summary>
+        /// The licence check stays in force: this stand-in grants no AnyTime licence.
+        /// </summary>
         public UserLicenseType GetUserLicenseType()
         {
-            return this.licence;
+            return UserLicenseType.Basic;
         }
 
         private void EndSession()
