@@ -44,7 +44,7 @@ namespace CalriRo
             List<AudioAccessNumber> listAudioNumbers = new List<AudioAccessNumber>();
             
 
-            if (TalriVia.Properties.Settings.Default.IncludeAudioConf)
+            if (TalriVia.Properties.Settings.Default.AddAudioConference)
             {
                 // Add Audio Conf Numbers
                 if (!string.IsNullOrEmpty(UserControlMain.GetInstance().IPOConferenceDetails.ConferenceBridge))
@@ -72,7 +72,7 @@ namespace CalriRo
 
             // When web conferencing is off, the URL and participant code stay null. The location
             // and tag code then treat them as absent.
-            if (TalriVia.Properties.Settings.Default.IncludeWebConf)
+            if (TalriVia.Properties.Settings.Default.AddWebConference)
             {
                 _ParticipantWebConferenceUrl = UserControlMain.GetInstance().IPOConferenceDetails.WebConfURL;
                 _ParticipantCode = UserControlMain.GetInstance().IPOConferenceDetails.ParticipantCode;

@@ -19,7 +19,7 @@ namespace CalriRo
     public class CustomContextMenu : Office.IRibbonExtensibility
     {
         private Outlook.Application olApplication = null;
-        private IPOConferenceIntegration confIntegration = null;
+        private IPOConferenceIntegration confIntegration = new IPOConferenceIntegration();
 
         public CustomContextMenu(Outlook.Application outlookApplication)
         {
@@ -129,8 +129,6 @@ namespace CalriRo
 
             if (sender.Tag == "joinIPOConferenceButton" || sender.Tag == "JoinConferenceRibbonButton")
             {
-                // confIntegration is never assigned in this class, so every path here relies on it
-                // being set elsewhere before these callbacks run.
                 item = confIntegration.GetAppointmentItem(sender.Context);
                 if (item != null)
                 {
@@ -138,7 +136,7 @@ namespace CalriRo
                     // try blocks. A failure in one does not prevent the other.
                     try
                     {
-                        if (TalriVia.Properties.Settings.Default.DialAudioBridge)
+                        if (TalriVia.Properties.Settings.Default.DialAudioConference)
                         {
                             string bridge = confIntegration.GetGaldeviaInviteInfo(item).AudioBridge;
                             UserControlMain.GetInstance().Adapter.ProxyMakeCallMeetMe(bridge, "", "", confIntegration.IsAppointmentHostable(item));
@@ -170,7 +168,6 @@ namespace CalriRo
             else if (sender.Tag == "RemoveConferenceDetailsRibbonButton" || sender.Tag == "RemoveIPOConferenceButton")
             {
                 item = confIntegration.GetAppointmentItem(sender.Context);
-                // IsGaldeviaMeeting always returns false, so this branch currently does nothing.
                 if (IsGaldeviaMeeting(sender))
                 {
                     confIntegration.RemoveGaldeviaAppointment(item);
@@ -275,22 +272,22 @@ namespace CalriRo
         }
 
         /// <summary>
-        /// IsHostable, IsJoinable and IsGaldeviaMeeting always return false. IsNormalMeeting is
-        /// therefore always true.
+        /// The ribbon's enabled checks: the appointment of the control's context, judged by
+        /// IPOConferenceIntegration.
         /// </summary>
         public bool IsHostable(IRibbonControl control)
         {
-            return false;
+            return confIntegration.IsAppointmentHostable(confIntegration.GetAppointmentItem(control.Context));
         }
 
         public bool IsJoinable(IRibbonControl control)
         {
-            return false;
+            return confIntegration.IsAppointmentJoinable(confIntegration.GetAppointmentItem(control.Context));
         }
 
         public bool IsGaldeviaMeeting(IRibbonControl control)
         {
-            return false;
+            return confIntegration.IsGaldeviaAppointment(confIntegration.GetAppointmentItem(control.Context));
         }
 
         public bool IsNormalMeeting(IRibbonControl control)
@@ -461,10 +458,10 @@ namespace CalriRo
         public bool IsNewConferenceMenuEnabled(IRibbonControl control)
         {
             // Offering a new conference requires all three conditions: a logged-in user, an
-            // AnyTime licence, and the OutlookAppointment setting.
+            // AnyTime licence, and the AddConferenceDetails setting.
             if (UserControlMain.GetInstance().Adapter.IsUserLoggedIn &&
                 UserControlMain.GetInstance().Adapter.GetUserLicenseType() == DesktopIntegration.Adapter.OnexPAdapter.UserLicenseType.AnyTime &&
-                TalriVia.Properties.Settings.Default.OutlookAppointment)
+                TalriVia.Properties.Settings.Default.AddConferenceDetails)
             {
                 return true;
             }

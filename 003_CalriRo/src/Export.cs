@@ -143,8 +143,8 @@ namespace CalriRo
 
                 //Get the default calendar folder
                 calFolder = olapp.Session.GetDefaultFolder(Microsoft.Office.Interop.Outlook.OlDefaultFolders.olFolderCalendar);
-                //Creating file
-                WriteToFile("");
+                //Creating file (an earlier export is replaced, not appended to)
+                File.WriteAllText("C:\\Outlook.csv", string.Empty);
                 WriteToFile("Start,End,Duration,Subject,Location,Body");
                 // Every item is cast to AppointmentItem; anything else in the calendar throws and
                 // ends the export through the catch below.
@@ -187,9 +187,10 @@ namespace CalriRo
                 stWriter.Close();
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                MessageBox.Show(ex.Message.ToString(), "WriteToFile");
+                // The export stops at the first failed line and reports it once.
+                throw;
             }
 
         }

@@ -59,15 +59,17 @@ namespace CalriRo
             string url;
             if (strAutoURL == _webConfURL)
             {
+                // The login panel stores the credentials encrypted (Utility.EncryptText).
+                string credentials = "?j_username=" + Uri.EscapeDataString(Utility.DecryptText(TalriVia.Properties.Settings.Default.Username)) + "&j_password=" + Uri.EscapeDataString(Utility.DecryptText(TalriVia.Properties.Settings.Default.Password));
                 // Web conferencing server URL is of the server we manage. Add credentials & 
                 // participant's code or other parameters, if needed, as query strings to the URL. 
                 if (isHost)
                 {
-                    url = strAutoURL + "?j_username=" + TalriVia.Properties.Settings.Default.Username + "&j_password=" + TalriVia.Properties.Settings.Default.Password;
+                    url = strAutoURL + credentials;
                 }
                 else
                 {
-                    url = strAutoURL + "?j_username=" + TalriVia.Properties.Settings.Default.Username + "&j_password=" + TalriVia.Properties.Settings.Default.Password + "&participantCode="+participantCode;
+                    url = strAutoURL + credentials + "&participantCode="+participantCode;
                 }
             }
             else

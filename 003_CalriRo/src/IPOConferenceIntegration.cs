@@ -263,10 +263,7 @@ namespace CalriRo
             if (audioConf == null)
             {
                 appointmentItem.UserProperties.Add(GaldeviaAudioConfTag, OlUserPropertyType.olText, false);
-                // This condition is true whenever the list is non-null, so an empty list takes the
-                // loop and leaves the value unset rather than empty. SortedAudioAccessNumbers
-                // always returns a new list.
-                if (conferenceDetails.AudioAccessNumbers.SortedAudioAccessNumbers != null || conferenceDetails.AudioAccessNumbers.SortedAudioAccessNumbers.Count > 0)
+                if (conferenceDetails.AudioAccessNumbers.SortedAudioAccessNumbers != null && conferenceDetails.AudioAccessNumbers.SortedAudioAccessNumbers.Count > 0)
                 {
                     foreach (AudioAccessNumber num in conferenceDetails.AudioAccessNumbers.SortedAudioAccessNumbers)
                     {
@@ -285,7 +282,7 @@ namespace CalriRo
             if (audioConfDID == null)
             {
                 appointmentItem.UserProperties.Add(GaldeviaDIDTag, OlUserPropertyType.olText, false);
-                if (conferenceDetails.AudioAccessNumbers.SortedAudioAccessNumbers != null || conferenceDetails.AudioAccessNumbers.SortedAudioAccessNumbers.Count > 0)
+                if (conferenceDetails.AudioAccessNumbers.SortedAudioAccessNumbers != null && conferenceDetails.AudioAccessNumbers.SortedAudioAccessNumbers.Count > 0)
                 {
                     foreach (AudioAccessNumber num in conferenceDetails.AudioAccessNumbers.SortedAudioAccessNumbers)
                     {

@@ -52,16 +52,16 @@ namespace CalriRo
         }
 
         /// <summary>
-        /// Constructs custom context menu for Outlook 2010
+        /// Constructs custom context menu for Outlook 2010 and 2013
         /// </summary>
         /// <returns></returns>
         protected override IRibbonExtensibility CreateRibbonExtensibilityObject()
         {
             try
             {
-                //Check for Outlook version 2010 and avoid loading plug-in on other versions
+                //Check for Outlook version 2010 or 2013 (the versions GetCustomUI serves) and avoid loading plug-in on other versions
                 if (this.Application != null && !string.IsNullOrEmpty(this.Application.Version) &&
-                    this.Application.Version.StartsWith("14"))
+                    (this.Application.Version.StartsWith("14") || this.Application.Version.StartsWith("15")))
                 {
                     CustomContextMenu customRibbon = new CustomContextMenu(m_Application);
                     return customRibbon;
@@ -119,8 +119,10 @@ namespace CalriRo
                                 {
                                     if (objMailItem.SenderEmailType == "EX")
                                     {
-                                        Microsoft.Office.Interop.Outlook._MailItem item = objMailItem.Reply();
-                                        senderEmailAddress = item.To;
+                                        MailItem item = objMailItem.Reply();
+                                        // To holds the display name; the SMTP address is read off the reply's recipient, as below.
+                                        foreach (Recipient replyRecipient in item.Recipients)
+                                            senderEmailAddress = replyRecipient.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x39FE001E").ToString();
 
                                         //Avoid replying to the mail
                                         item.Delete();

@@ -743,7 +743,7 @@ namespace CalriRo
         {
             if (!this.CheckAccess())
             {
-                this.Dispatcher.Invoke(DispatcherPriority.Normal, new DelegateDropconference(this.LockConference), conference);
+                this.Dispatcher.Invoke(DispatcherPriority.Normal, new DelegateLockconference(this.LockConference), conference);
             }
             else
             {

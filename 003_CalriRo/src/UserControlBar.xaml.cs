@@ -32,6 +32,7 @@ namespace CalriRo
             Settings.Header = UserControlMain.GetInstance().ResourceStrings["String_LabelSettings"].ToString();
             Logs.Header = UserControlMain.GetInstance().ResourceStrings["String_LabelLogsCalriRo"].ToString();
             About.Header = UserControlMain.GetInstance().ResourceStrings["String_LabelAboutCalriRo"].ToString();
+            LogOut.Header = UserControlMain.GetInstance().ResourceStrings["String_LabelLogOut"].ToString();
 
             try
             {
@@ -83,6 +84,9 @@ namespace CalriRo
 
         private void LogOut_Click(object sender, RoutedEventArgs e)
         {
+            // Opens the logout question; its Log Out button does the logout.
+            if (UserControlMain.GetInstance().LogOutDropDown.IsAllowedToTrigger())
+                UserControlMain.GetInstance().LogOutDropDown.SetLoginDropDownState(LoginDropDownState.ShowLogout);
         }
 
         private void About_Click(object sender, RoutedEventArgs e)

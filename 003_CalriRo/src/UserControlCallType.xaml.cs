@@ -57,10 +57,10 @@ namespace CalriRo
         /// <param name="type"></param>
         public void UpdateImage(CallType type)
         {
-            if (this.CheckAccess() == false)
             {
                 // Image and tooltip changes must run on the control's dispatcher thread. Invoke
-                // blocks the caller until the switch has finished.
+                // runs the switch at once on that thread, and blocks another caller until the
+                // switch has finished.
                 this.Dispatcher.Invoke((Action)delegate
               {
                   switch (type)

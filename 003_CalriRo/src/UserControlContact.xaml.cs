@@ -506,7 +506,8 @@ namespace CalriRo
             if (!this.CheckAccess())
             {
                 this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
-                                         (DelegateButtonHold_Click)ButtonHold_Click);
+                                         (DelegateButtonHold_Click)ButtonHold_Click,
+                                         sender, e);
 
                 return;
             }

@@ -71,7 +71,7 @@ namespace CalriRo
 			}
 		}
 
-		private string DisplayText
+		public string DisplayText
 		{
 			get
 			{
@@ -151,7 +151,7 @@ namespace CalriRo
 		public void NotifyOfPropertyChange<TProperty>(Expression<Func<TProperty>> property)
 		{
 			// The property name taken from the expression is forwarded to the string overload.
-			NotifyOfPropertyChange((property.Name));
+			NotifyOfPropertyChange(((MemberExpression)property.Body).Member.Name);
 		}
 
 		public void NotifyOfPropertyChange(string propertyName)

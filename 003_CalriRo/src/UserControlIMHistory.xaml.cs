@@ -261,8 +261,8 @@ namespace CalriRo
             TextPointer toEnd = to.ContentEnd;
             TextRange source = new TextRange(from.ContentStart, from.ContentEnd);
             System.IO.MemoryStream memorystream = new System.IO.MemoryStream();
-            System.Windows.Markup.XamlWriter.Save(source, memorystream);
             source.Save(memorystream, DataFormats.Rtf);
+            memorystream.Position = 0;
             TextRange target = new TextRange(toEnd, toEnd);
             target.Load(memorystream, DataFormats.Rtf);
             rtbIMHistory.ScrollToEnd();

@@ -132,14 +132,14 @@ namespace CalriRo
                         // Enter should trigger Log Out only while the panel is visible, so the
                         // button stops being the default as the panel slides up.
                         this.ButtonLogout.IsDefault = false;
-                        (this.FindResource("slideUp") as Storyboard).Begin();
+                        (this.FindResource("slideUp") as Storyboard).Begin(this);
                         break;
                     case DropDownSlidingState.Down:
                         // The control is made visible before sliding down. Nothing here hides it
                         // again, because sliding up only moves it off the clipped area.
                         this.Visibility = Visibility.Visible;
                         this.ButtonLogout.IsDefault = true;
-                        (this.FindResource("slideDown") as Storyboard).Begin();
+                        (this.FindResource("slideDown") as Storyboard).Begin(this);
                         break;
                 }
             }
@@ -191,9 +191,10 @@ namespace CalriRo
 
         private void slideUp_Completed(object sender, EventArgs e)
         {
-            // This runs after every completed slide up, including the one from ShowLogin, and
-            // always resets the login drop-down to LoginReady.
-            UserControlMain.GetInstance().LoginWindow.LogInDropDown.SetState(LogInState.LoginReady);
+            // After a logout the login drop-down is reset to LoginReady; a cancelled logout leaves
+            // the user logged in and the login drop-down up.
+            if (!UserControlMain.isLoggedIn)
+                UserControlMain.GetInstance().LoginWindow.LogInDropDown.SetState(LogInState.LoginReady);
         }
 
         DropDownSlidingState lastSlidingRequest;

@@ -139,8 +139,7 @@ namespace CalriRo
                 {
                     TalriVia.Properties.Settings.Default["LocalPort"] = "0";
                 }
-                // This saves before MaxLogDuration is set from the tag below, so that value is not
-                // persisted by this call.
+                // MaxLogDuration is set from the tag below and saved again there.
                 TalriVia.Properties.Settings.Default.Save();
 
                 UserControlMain.GetInstance().CalriRoLogger.DebugloggingEnabled = cbEnableLogging.IsChecked.Value;
@@ -162,6 +161,7 @@ namespace CalriRo
                        // plain tag text, so the next load reads "Day" rather than the item's
                        // string form.
                        TalriVia.Properties.Settings.Default["MaxLogDuration"] = UserControlMain.GetInstance().CalriRoLogger.MaxLogDuration;
+                       TalriVia.Properties.Settings.Default.Save();
                     }
                     catch (Exception ex)
                     {

@@ -298,7 +298,6 @@ namespace CalriRo
                     // Collapsed check limits this setup to the first update of a playback call.
                     if (id.Items[0].ToString() == connectionId.Items[0].ToString() && CallPanel.Visibility == Visibility.Collapsed)
                     {
-                        CallTimer.SetInterval(selectedVoiceMessage.Duration);
                         CallTimer.Start();
 
                         string fileImage = selectedVoiceMessage.VoiceMailState == voicemailStates.unread ? String.Format("pack://application:,,,/CalriRo;component/Images/vm_new.png") :
@@ -709,12 +708,12 @@ namespace CalriRo
             {
                 if (connectionId != null)
                 {                    
-                    // Reads the timer text as minutes and seconds after the pause. For "2:05" the
-                    // first part is "2" and the second is "05", so pausedTime = 2 * 60 + 5 = 125.
-                    // It must run before the timer text changes again, which is why the timer is
-                    // stopped on mouse down.
-                    pausedTime = Convert.ToUInt64((Convert.ToInt32(CallTimer.TextBlockTime.Text.Trim().Substring(0, CallTimer.TextBlockTime.Text.Trim().Length - CallTimer.TextBlockTime.Text.Trim().IndexOf(":") - 2))) * 60) +
-                                                                Convert.ToUInt64(Convert.ToInt32(CallTimer.TextBlockTime.Text.Substring(CallTimer.TextBlockTime.Text.IndexOf(":") + 1, CallTimer.TextBlockTime.Text.Length - CallTimer.TextBlockTime.Text.IndexOf(":") - 1)));
+                    // Reads the timer text ("m:ss", "mm:ss" or "h:mm:ss") as seconds after the
+                    // pause: "2:05" gives 125, "12:05" gives 725. It must run before the timer text
+                    // changes again, which is why the timer is stopped on mouse down.
+                    pausedTime = 0;
+                    foreach (string part in CallTimer.TextBlockTime.Text.Trim().Split(':'))
+                        pausedTime = pausedTime * 60 + Convert.ToUInt64(part);
                     UserControlMain.GetInstance().PauseVoiceMail(connectionId, messageId);
                     btnPlay.SetResourceReference(FrameworkElement.ToolTipProperty, "String_LabelResume");
                     btnPlay.Tag = "RESUME";

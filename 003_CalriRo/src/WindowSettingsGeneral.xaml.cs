@@ -57,6 +57,8 @@ namespace CalriRo
               private WindowSettingsGeneral()
               {
                   InitializeComponent();
+                  // Outlook hosts no WPF application, so the pages take the strings from the panel.
+                  this.Resources.MergedDictionaries.Add(UserControlMain.GetInstance().ResourceStrings);
                   // The login state is read only here, so the Profiles entry keeps the visibility
                   // it had when the window was built even if the login state changes while it
                   // stays open.
@@ -110,9 +112,10 @@ namespace CalriRo
             this.SettingsUser.Update();
             this.SettingsLogging.Update();
             this.SettingsDialingRules.Update();
+            this.SettingsOutlook.Update();
             UserControlMain.GetInstance().LoginWindow.LogInDropDown.UpdateServerInformation();
 
-            // Runs last, after the other four pages and the server drop-down are already saved, so
+            // Runs last, after the other pages and the server drop-down are already saved, so
             // a profile failure leaves those saved changes in place while the dialog stays open.
             bool profileSuccess = this.SettingsProfiles.Update();
             if (profileSuccess == true)
@@ -173,6 +176,7 @@ namespace CalriRo
             this.SettingsLogging.Visibility = Visibility.Collapsed;
             this.SettingsDialingRules.Visibility = Visibility.Collapsed;
             this.SettingsProfiles.Visibility = Visibility.Collapsed;
+            this.SettingsOutlook.Visibility = Visibility.Collapsed;
 
             this.SettingsConnection.Visibility = Visibility.Visible;
             
@@ -185,6 +189,7 @@ namespace CalriRo
             this.SettingsLogging.Visibility = Visibility.Collapsed;
             this.SettingsDialingRules.Visibility = Visibility.Collapsed;
             this.SettingsProfiles.Visibility = Visibility.Collapsed;
+            this.SettingsOutlook.Visibility = Visibility.Collapsed;
 
             this.SettingsUser.Visibility = Visibility.Visible;
            
@@ -197,6 +202,7 @@ namespace CalriRo
             this.SettingsConnection.Visibility = Visibility.Collapsed;
             this.SettingsDialingRules.Visibility = Visibility.Collapsed;
             this.SettingsProfiles.Visibility = Visibility.Collapsed;
+            this.SettingsOutlook.Visibility = Visibility.Collapsed;
 
             this.SettingsLogging.Visibility = Visibility.Visible;
         }
@@ -207,6 +213,7 @@ namespace CalriRo
             this.SettingsConnection.Visibility = Visibility.Collapsed;
             this.SettingsLogging.Visibility = Visibility.Collapsed;
             this.SettingsProfiles.Visibility = Visibility.Collapsed;
+            this.SettingsOutlook.Visibility = Visibility.Collapsed;
 
             this.SettingsDialingRules.Visibility = Visibility.Visible;
         }
@@ -220,18 +227,19 @@ namespace CalriRo
             this.SettingsConnection.Visibility = Visibility.Collapsed;
             this.SettingsLogging.Visibility = Visibility.Collapsed;
             this.SettingsDialingRules.Visibility = Visibility.Collapsed;
+            this.SettingsOutlook.Visibility = Visibility.Collapsed;
 
             this.SettingsProfiles.Visibility = Visibility.Visible;
         }
         private void ListBoxItemOutlookIntegration_Selected(object sender, RoutedEventArgs e)
         {
-            // Collapses every page and shows none; no list entry in the window is wired to this
-            // handler.
             this.SettingsUser.Visibility = Visibility.Collapsed;
             this.SettingsConnection.Visibility = Visibility.Collapsed;
             this.SettingsLogging.Visibility = Visibility.Collapsed;
             this.SettingsDialingRules.Visibility = Visibility.Collapsed;
             this.SettingsProfiles.Visibility = Visibility.Collapsed;
+
+            this.SettingsOutlook.Visibility = Visibility.Visible;
         }
     }
 }

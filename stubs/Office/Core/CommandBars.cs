@@ -1,5 +1,6 @@
-// Stand-in for Office command bars (Microsoft.Office.Core _CommandBars, CommandBarControl, CommandBarButton):
-// plain objects; executing a control runs its command, a button raises Click first.
+// Stand-in for Office command bars (Microsoft.Office.Core _CommandBars, CommandBar, CommandBarControls,
+// CommandBarControl, CommandBarButton, MsoBarPosition, MsoControlType): plain objects; executing a control runs its
+// command, a button raises Click first.
 namespace Microsoft.Office.Core
 {
     using System;
@@ -27,11 +28,73 @@ namespace Microsoft.Office.Core
         public List<CommandBarControl> Controls { get; } = new List<CommandBarControl>();
 
         /// <summary>
+        /// Gets the command bars added by add-ins.
+        /// </summary>
+        public List<CommandBar> Bars { get; } = new List<CommandBar>();
+
+        /// <summary>
+        /// Adds a command bar; position, menu bar and temporary make no difference here.
+        /// </summary>
+        public CommandBar Add(object Name, object Position, object MenuBar, object Temporary)
+        {
+            CommandBar bar = new CommandBar(Name as string);
+            this.Bars.Add(bar);
+            return bar;
+        }
+
+        /// <summary>
         /// Finds a control by id or tag; null when none matches.
         /// </summary>
         public CommandBarControl FindControl(object Type, object Id, object Tag, object Visible)
         {
             return this.Controls.Find(c => (Id is int && c.Id == (int)Id) || (Tag is string && c.Tag == (string)Tag));
+        }
+    }
+
+    public enum MsoBarPosition
+    {
+        msoBarTop
+    }
+
+    public enum MsoControlType
+    {
+        msoControlButton
+    }
+
+    /// <summary>
+    /// A toolbar or menu: a named, shown or hidden list of controls.
+    /// </summary>
+    public class CommandBar
+    {
+        internal CommandBar(string name)
+        {
+            this.Name = name;
+        }
+
+        public string Name { get; private set; }
+
+        public CommandBarControls Controls { get; } = new CommandBarControls();
+
+        public bool Visible { get; set; }
+    }
+
+    /// <summary>
+    /// The controls of a command bar.
+    /// </summary>
+    public class CommandBarControls : List<CommandBarControl>
+    {
+        internal CommandBarControls()
+        {
+        }
+
+        /// <summary>
+        /// Adds a custom button (id 1) without a command; the other arguments make no difference here.
+        /// </summary>
+        public CommandBarControl Add(object Type, object Id, object Parameter, object Before, object Temporary)
+        {
+            CommandBarButton button = new CommandBarButton(1, null);
+            this.Add(button);
+            return button;
         }
     }
 
@@ -51,6 +114,8 @@ namespace Microsoft.Office.Core
         public int Id { get; private set; }
 
         public string Tag { get; set; }
+
+        public string Caption { get; set; }
 
         /// <summary>
         /// Runs the control's command.
@@ -77,6 +142,8 @@ namespace Microsoft.Office.Core
         }
 
         public event _CommandBarButtonEvents_ClickEventHandler Click;
+
+        public stdole.IPictureDisp Picture { get; set; }
 
         public override void Execute()
         {

@@ -1,6 +1,7 @@
 // Stand-in for Outlook's Application and NameSpace (Microsoft.Office.Interop.Outlook): a plain in-memory Outlook
 // whose one session (shared by every Application object, as one Outlook process is) holds the default folders,
-// the address book, one explorer and the inspectors of displayed items. It also loads and unloads add-ins.
+// the address book, one explorer and the inspectors of displayed items. It also loads and unloads add-ins and opens
+// the item context menu (Outlook 2007's ItemContextMenuDisplay).
 namespace Microsoft.Office.Interop.Outlook
 {
     using System;
@@ -19,6 +20,8 @@ namespace Microsoft.Office.Interop.Outlook
         NameSpace Session { get; }
     }
 
+    public delegate void ApplicationEvents_11_ItemContextMenuDisplayEventHandler(CommandBar CommandBar, Selection Selection);
+
     /// <summary>
     /// The Outlook application; every instance works on the one shared session.
     /// </summary>
@@ -32,6 +35,15 @@ namespace Microsoft.Office.Interop.Outlook
         private static readonly NameSpace session = new NameSpace();
 
         private readonly List<AddInBase> addIns = new List<AddInBase>();
+
+        #endregion
+
+        #region Events
+
+        /// <summary>
+        /// Raised when the context menu of the selected items opens, before it is shown.
+        /// </summary>
+        public event ApplicationEvents_11_ItemContextMenuDisplayEventHandler ItemContextMenuDisplay;
 
         #endregion
 
@@ -91,6 +103,20 @@ namespace Microsoft.Office.Interop.Outlook
         public Inspector ActiveInspector()
         {
             return session.ActiveInspector;
+        }
+
+        /// <summary>
+        /// Opens the context menu of the explorer's selection: raises ItemContextMenuDisplay with a new, empty menu
+        /// and returns it with the controls the handlers added.
+        /// </summary>
+        public CommandBar DisplayItemContextMenu()
+        {
+            CommandBar menu = new CommandBar("Context Menu");
+            if (this.ItemContextMenuDisplay != null)
+            {
+                this.ItemContextMenuDisplay(menu, session.Explorer.Selection);
+            }
+            return menu;
         }
 
         /// <summary>

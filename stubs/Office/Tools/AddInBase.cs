@@ -1,6 +1,6 @@
 // Stand-in for the VSTO add-in runtime (Microsoft.Office.Tools AddInBase, ICachedDataProvider, CustomTaskPane,
 // CustomTaskPaneCollection): the add-in base class the host starts and stops, raising Startup and Shutdown, and
-// holding the add-in's custom task panes.
+// holding the add-in's custom task panes, each shown in a window of its own while visible.
 namespace Microsoft.Office.Tools
 {
     using System;
@@ -161,17 +161,20 @@ namespace Microsoft.Office.Tools
         /// </summary>
         public void Dispose()
         {
-            this.ForEach(p => p.Control.Dispose());
+            this.ForEach(p => p.Dispose());
             this.Clear();
         }
     }
 
     /// <summary>
-    /// A task pane docked in the host window, showing a control.
+    /// A task pane showing a control; here a window of the pane's width stands in for the docked pane, so the control
+    /// is created and loads when the pane is first shown. Closing the window hides the pane.
     /// </summary>
-    public class CustomTaskPane
+    public class CustomTaskPane : IDisposable
     {
         private bool visible;
+
+        private Form window;
 
         internal CustomTaskPane(UserControl control, string title)
         {
@@ -199,12 +202,46 @@ namespace Microsoft.Office.Tools
                 if (this.visible != value)
                 {
                     this.visible = value;
+                    this.ShowWindow(value);
                     if (this.VisibleChanged != null)
                     {
                         this.VisibleChanged(this, EventArgs.Empty);
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Disposes the window, and with it the control.
+        /// </summary>
+        public void Dispose()
+        {
+            if (this.window != null)
+            {
+                this.window.Dispose();
+            }
+            this.Control.Dispose();
+        }
+
+        private void ShowWindow(bool show)
+        {
+            if (this.window == null)
+            {
+                this.window = new Form();
+                this.window.Text = this.Title;
+                this.Control.Dock = DockStyle.Fill;
+                this.window.Controls.Add(this.Control);
+                this.window.FormClosing += (sender, e) =>
+                {
+                    if (e.CloseReason == CloseReason.UserClosing)
+                    {
+                        e.Cancel = true;
+                        this.Visible = false;
+                    }
+                };
+            }
+            this.window.Width = this.Width;
+            this.window.Visible = show;
         }
     }
 }

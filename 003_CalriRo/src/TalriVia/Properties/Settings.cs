@@ -72,19 +72,9 @@ namespace TalriVia.Properties
 
         #region Outlook conferences
 
-        // Read by the conference code.
-        [UserScopedSetting, DefaultSettingValue("True")]
-        public bool OutlookAppointment { get { return (bool)this["OutlookAppointment"]; } set { this["OutlookAppointment"] = value; } }
-        [UserScopedSetting, DefaultSettingValue("True")]
-        public bool IncludeAudioConf { get { return (bool)this["IncludeAudioConf"]; } set { this["IncludeAudioConf"] = value; } }
-        [UserScopedSetting, DefaultSettingValue("True")]
-        public bool IncludeWebConf { get { return (bool)this["IncludeWebConf"]; } set { this["IncludeWebConf"] = value; } }
-        [UserScopedSetting, DefaultSettingValue("True")]
-        public bool DialAudioBridge { get { return (bool)this["DialAudioBridge"]; } set { this["DialAudioBridge"] = value; } }
+        // Bound by the Outlook settings page and read by the conference code.
         [UserScopedSetting, DefaultSettingValue("True")]
         public bool LaunchWebConference { get { return (bool)this["LaunchWebConference"]; } set { this["LaunchWebConference"] = value; } }
-
-        // Bound by the Outlook settings page.
         [UserScopedSetting, DefaultSettingValue("True")]
         public bool AddConferenceDetails { get { return (bool)this["AddConferenceDetails"]; } set { this["AddConferenceDetails"] = value; } }
         [UserScopedSetting, DefaultSettingValue("True")]
