@@ -30,7 +30,8 @@ namespace CalriRo
             base.OnKeyDown(e);
             if (e.Key == Key.Escape)
             {
-                this.Text = this.textBeforeEdit;
+                // Set as the current value, so a binding of Text stays in place.
+                this.SetCurrentValue(TextProperty, this.textBeforeEdit);
             }
             if (e.Key == Key.Enter || e.Key == Key.Escape)
             {

@@ -133,8 +133,9 @@ namespace CalriRo
                 if (_callAppearance.TextBlockName.Text == "" && _callAppearance.TextBlockAddress.Text == "")
                 {
                     // Runs after SetCallData, so the control gets the data before the Unknown
-                    // placeholder is put in the name line.
-                    _callAppearance.TextBlockName.Text = _callAppearance.FindResource("String_TelephonyUnknown").ToString();
+                    // placeholder is put in the name line. A new appearance is not yet in the panel,
+                    // whose resources hold the strings, so the text comes from the string table.
+                    _callAppearance.TextBlockName.Text = UserControlMain.GetInstance().ResourceStrings["String_TelephonyUnknown"].ToString();
                 }
 
                 if (data.lineAppearanceOwner != "")

@@ -53,6 +53,18 @@ namespace CalriRo
         {
             UserControlMain.GetInstance().DirectoryService.SetLoggedInUserPresence(XMPPPresenceState.OFFLINE);
         }
+
+        /// <summary>
+        /// An edited status message is sent with the user's current chat presence.
+        /// </summary>
+        private void editStatusMSg_LostFocus(object sender, RoutedEventArgs e)
+        {
+            Contact me = DataContext as Contact;
+            if (me != null && editStatusMSg.Text != me.XMPPStatusMsg)
+            {
+                UserControlMain.GetInstance().DirectoryService.SetLoggedInUserStatusMsg(me.XMPPPresence, editStatusMSg.Text);
+            }
+        }
         
         private void control_MouseEnter(object sender, MouseEventArgs e)
         {

@@ -3,7 +3,8 @@ using System.Windows.Controls;
 namespace CalriRo
 {
     /// <summary>
-    /// A link drawn as a flat button showing its text, which opens its address in the browser.
+    /// A link drawn as a button showing its text, in a grid. The IM history builds one per link and
+    /// takes the button out again; the history's own Hyperlink opens the address.
     /// </summary>
     public class hyperlinkButtonUserControl : UserControl
     {
@@ -13,12 +14,6 @@ namespace CalriRo
         public hyperlinkButtonUserControl(string text, string address)
         {
             this.hyperlinkButton.Content = text;
-            this.hyperlinkButton.ToolTip = address;
-            this.hyperlinkButton.Cursor = System.Windows.Input.Cursors.Hand;
-            this.hyperlinkButton.Click += delegate
-            {
-                System.Diagnostics.Process.Start(address.StartsWith("www.") ? "http://" + address : address);
-            };
             this.hyperlinkgrid.Children.Add(this.hyperlinkButton);
             this.Content = this.hyperlinkgrid;
         }

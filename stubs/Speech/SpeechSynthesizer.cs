@@ -16,8 +16,7 @@ namespace System.Speech.Synthesis
     {
         NotSet,
         Male,
-        Female,
-        Neutral
+        Female
     }
 
     /// <summary>

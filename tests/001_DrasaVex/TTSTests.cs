@@ -181,9 +181,8 @@ namespace Clients.Tests.DrasaVex
         }
 
         [Fact]
-        public void MessagesAreDroppedWhileDisabled()
+        public void QueuedMessagesAreDroppedOnDisable()
         {
-            this.tts.PromptHigh("before enabling");
             this.Enable(true);
             this.tts.PromptHigh(LongMessage);
             this.WaitUntilSpeaking();

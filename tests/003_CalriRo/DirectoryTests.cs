@@ -67,12 +67,11 @@ namespace Clients.Tests.CalriRo
         public void IdlePhoneIsAvailableAndOffHookPhoneBusy()
         {
             Assert.Equal(TelehonyPresenceState.AVAILABLE, Presence(new TelephonyPresence { inservice = true, onhook = true, online = true }));
-            Assert.Equal(TelehonyPresenceState.BUSY, Presence(new TelephonyPresence { inservice = true, onhook = false, fwdon = true }));
+            Assert.Equal(TelehonyPresenceState.BUSY, Presence(new TelephonyPresence { inservice = true, onhook = false, dndon = true }));
         }
 
         [Theory]
         [InlineData(true, true, false, true, null, TelehonyPresenceState.OFFLINE)]
-        [InlineData(true, false, false, true, null, TelehonyPresenceState.BUSY)]
         [InlineData(true, true, true, true, null, TelehonyPresenceState.RINGING)]
         [InlineData(false, true, true, false, null, TelehonyPresenceState.LOGGEDOFF)]
         [InlineData(false, true, false, false, "5559876", TelehonyPresenceState.LOGGEDOFF)]

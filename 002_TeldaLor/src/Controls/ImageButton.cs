@@ -93,14 +93,7 @@ namespace TeldaLor.Controls
             {
                 path = this.imageNormal;
             }
-            try
-            {
-                this.image.Source = string.IsNullOrEmpty(path) ? null : new BitmapImage(new Uri("pack://application:,,,/TeldaLor;component/" + path.Replace('\\', '/')));
-            }
-            catch (Exception)
-            {
-                this.image.Source = null;
-            }
+            this.image.Source = string.IsNullOrEmpty(path) ? null : new BitmapImage(new Uri("pack://application:,,,/TeldaLor;component/" + path.Replace('\\', '/')));
         }
 
         #endregion

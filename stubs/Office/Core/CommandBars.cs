@@ -15,7 +15,7 @@ namespace Microsoft.Office.Core
         /// <summary>
         /// The id of the built-in command that opens a new appointment.
         /// </summary>
-        public const int NewAppointmentId = 1106;
+        private const int NewAppointmentId = 1106;
 
         internal _CommandBars(NameSpace session)
         {

@@ -100,8 +100,6 @@ namespace Microsoft.Office.Core
 
     public enum MsoContactCardAddressType
     {
-        msoContactCardAddressTypeUnknown,
-        msoContactCardAddressTypeOutlook,
-        msoContactCardAddressTypeSMTP
+        msoContactCardAddressTypeOutlook = 1
     }
 }

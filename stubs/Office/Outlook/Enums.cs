@@ -18,16 +18,12 @@ namespace Microsoft.Office.Interop.Outlook
 
     public enum OlMeetingStatus
     {
-        olNonMeeting,
-        olMeeting
+        olMeeting = 1
     }
 
     public enum OlBodyFormat
     {
-        olFormatUnspecified,
-        olFormatPlain,
-        olFormatHTML,
-        olFormatRichText
+        olFormatRichText = 3
     }
 
     public enum OlUserPropertyType

@@ -14,7 +14,7 @@ namespace Microsoft.Office.Interop.Outlook
             this.Name = name;
             this.DefaultItemType = defaultItemType;
             this.Items = new Items();
-            this.Folders = new Folders(this);
+            this.Folders = new Folders();
         }
 
         public string Name { get; private set; }
@@ -31,21 +31,8 @@ namespace Microsoft.Office.Interop.Outlook
     /// </summary>
     public class Folders : List<MAPIFolder>
     {
-        private readonly MAPIFolder parent;
-
-        internal Folders(MAPIFolder parent)
+        internal Folders()
         {
-            this.parent = parent;
-        }
-
-        /// <summary>
-        /// Creates a subfolder for the same kind of items as its parent.
-        /// </summary>
-        public MAPIFolder Add(string name)
-        {
-            MAPIFolder folder = new MAPIFolder(name, this.parent.DefaultItemType);
-            this.Add(folder);
-            return folder;
         }
     }
 

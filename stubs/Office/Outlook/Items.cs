@@ -1,4 +1,4 @@
-// Stand-in for Outlook's items (Microsoft.Office.Interop.Outlook ContactItem, MailItem, _MailItem,
+// Stand-in for Outlook's items (Microsoft.Office.Interop.Outlook ContactItem, MailItem,
 // AppointmentItem, MeetingItem, UserProperties, UserProperty): in-memory items that are saved into their
 // default folder, deleted from it and displayed in an inspector.
 namespace Microsoft.Office.Interop.Outlook
@@ -103,19 +103,9 @@ namespace Microsoft.Office.Interop.Outlook
     }
 
     /// <summary>
-    /// The members of a mail item the code reaches through _MailItem.
-    /// </summary>
-    public interface _MailItem
-    {
-        string To { get; }
-
-        void Delete();
-    }
-
-    /// <summary>
     /// A mail message.
     /// </summary>
-    public class MailItem : OutlookItem, _MailItem
+    public class MailItem : OutlookItem
     {
         private readonly NameSpace session;
 

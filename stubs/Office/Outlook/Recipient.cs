@@ -38,7 +38,7 @@ namespace Microsoft.Office.Interop.Outlook
         /// <summary>
         /// The MAPI property tag of a recipient's SMTP address.
         /// </summary>
-        public const string SmtpAddressTag = "http://schemas.microsoft.com/mapi/proptag/0x39FE001E";
+        private const string SmtpAddressTag = "http://schemas.microsoft.com/mapi/proptag/0x39FE001E";
 
         internal Recipient(string name)
         {

@@ -183,8 +183,6 @@ namespace Microsoft.Office.Tools
             this.Width = control.Width;
         }
 
-        public event EventHandler VisibleChanged;
-
         public UserControl Control { get; private set; }
 
         public string Title { get; private set; }
@@ -203,10 +201,6 @@ namespace Microsoft.Office.Tools
                 {
                     this.visible = value;
                     this.ShowWindow(value);
-                    if (this.VisibleChanged != null)
-                    {
-                        this.VisibleChanged(this, EventArgs.Empty);
-                    }
                 }
             }
         }

@@ -38,11 +38,6 @@ namespace Microsoft.Office.Interop.Word
             set { this.item.Body = value; }
         }
 
-        public void InsertBefore(string text)
-        {
-            this.Text = text + this.Text;
-        }
-
         public void InsertAfter(string text)
         {
             this.Text = this.Text + text;
