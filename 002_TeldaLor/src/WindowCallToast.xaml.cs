@@ -179,11 +179,8 @@ namespace TeldaLor
 
         public void AddCallAppearance(CallSessionData sessionData)
         {
-            if (!CheckAccess())
-            {
-                // Only the off-thread path derives a CallStatus text and focuses the new card.
-                // Toasts added on the UI thread keep whatever status the constructor set.
-                Dispatcher.Invoke(DispatcherPriority.Loaded, (Action)(() =>
+            // Either thread derives the CallStatus text and focuses the new card.
+            Action add = () =>
                 {
                     try
                     {
@@ -226,24 +223,11 @@ namespace TeldaLor
                     catch
                     {
                     }
-                }));
-            }
+                };
+            if (!CheckAccess())
+                Dispatcher.Invoke(DispatcherPriority.Loaded, add);
             else
-            {
-                try
-                {
-                    UserControlCallToast toast = new UserControlCallToast(sessionData);
-                    if (GetCallToast(sessionData.callId) == null)
-                    {
-                        StackPanelCallToast.Children.Add(toast);
-                        UpdateCallSession(sessionData);
-                    }
-                    MakeVisible();
-                }
-                catch
-                {
-                }
-            }
+                add();
         }
 
         public void CloseWindow()
@@ -291,11 +275,9 @@ namespace TeldaLor
         public Boolean RemoveCallAppearance(ConnectionID connectionId)
         {
             Boolean callAppraranceFound = false;
-            // The flag is written inside the dispatched lambda. Because Invoke is synchronous, the
+            // The flag is written inside the lambda. Because Invoke is synchronous, the
             // returned value reflects the outcome.
-            if (!CheckAccess())
-            {
-                Dispatcher.Invoke(DispatcherPriority.Loaded, (Action)(() =>
+            Action remove = () =>
                 {
                     try
                     {
@@ -321,28 +303,11 @@ namespace TeldaLor
                     catch
                     {
                     }
-                }));
-            }
+                };
+            if (!CheckAccess())
+                Dispatcher.Invoke(DispatcherPriority.Loaded, remove);
             else
-            {
-                try
-                {
-                    UserControlCallToast toast = GetCallToast(connectionId);
-                    if (toast != null)
-                    {
-                        instance.StackPanelCallToast.Children.Remove(toast);
-                        callAppraranceFound = true;
-                    }
-
-                    // Unlike the dispatched path, removal on the UI thread does not move focus to
-                    // another card.
-                    if (StackPanelCallToast.Children.Count == 0)
-                        CloseWindow();
-                }
-                catch
-                {
-                }
-            }
+                remove();
 
             return callAppraranceFound;
         }
