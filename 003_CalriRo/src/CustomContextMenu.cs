@@ -171,14 +171,10 @@ namespace CalriRo
                 if (IsGaldeviaMeeting(sender))
                 {
                     confIntegration.RemoveGaldeviaAppointment(item);
-                    // The location is cleared after the invite is removed. The item is saved only
-                    // for the RemoveIPOConferenceButton tag; the other remove button leaves the
-                    // open item unsaved.
+                    // The location is cleared after the invite is removed. Both remove buttons save:
+                    // the ribbon's acts on the selected appointment, which is not open.
                     item.Location = "";
-                    if (sender.Tag == "RemoveIPOConferenceButton")
-                    {
-                        item.Save();
-                    }
+                    item.Save();
                 }
             }
             else if (sender.Tag == "UpdateConferenceDetailsRibbonButton"
@@ -195,12 +191,7 @@ namespace CalriRo
                     ConferenceDetails details = new ConferenceDetails();
                     confIntegration.SetConferenceLocation(item, details);
                     confIntegration.UpdateGaldeviaAppointment(item, details);
-                    // Only the updateIPOConferenceButton tag saves. The ribbon update button
-                    // leaves the item unsaved.
-                    if (sender.Tag == "updateIPOConferenceButton")
-                    {
-                        item.Save();
-                    }
+                    item.Save();
                 }
             }
             else if (sender.Tag == "AddConferenceDetailsRibbonButton")
@@ -211,6 +202,7 @@ namespace CalriRo
                     ConferenceDetails details = new ConferenceDetails();
                     confIntegration.SetConferenceLocation(item, details);
                     confIntegration.UpdateGaldeviaAppointment(item, details);
+                    item.Save();
                 }
             }
             else if (sender.Tag == "newConferenceButton")
