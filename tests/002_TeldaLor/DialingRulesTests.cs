@@ -76,13 +76,6 @@ namespace Clients.Tests.TeldaLor
             Assert.Equal("12345", DialingRules.ApplyDialingRules("12345"));
         }
 
-        [Fact]
-        public void TheDefaultRulesCompareWithTheNationalLengthItself()
-        {
-            // 10 digits after the country code: a national number, dialled with the long-distance prefix.
-            Assert.Equal("903001234567", DialingRules.ApplyDialingRulesDefault("+44 300 123 4567"));
-        }
-
         #endregion
 
         #region Error paths

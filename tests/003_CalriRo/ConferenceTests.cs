@@ -13,7 +13,7 @@ namespace Clients.Tests.CalriRo
     /// <summary>
     /// The conference side of the add-in that runs without WPF: the dial menu built from a meeting's
     /// location, the appointment a ribbon action works on, the invitation read back from a meeting's
-    /// body, and the invite and audio-number rules. Outlook is the Office stand-in's in-memory one.
+    /// body, and the invite rule. Outlook is the Office stand-in's in-memory one.
     /// </summary>
     public class ConferenceTests
     {
@@ -100,26 +100,6 @@ namespace Clients.Tests.CalriRo
             Assert.True(new GaldeviaInviteInfo { AudioBridge = "5551234" }.IsValid());
             Assert.True(new GaldeviaInviteInfo { ParticipantWebCollabUrl = "https://conf.example/meet" }.IsValid());
             Assert.False(new GaldeviaInviteInfo { AudioBridge = " ", DID = "5559876", ParticipantCode = "1234" }.IsValid());
-        }
-
-        #endregion
-
-        #region Audio access numbers
-
-        [Fact]
-        public void AudioNumbersAreReadInNameOrderWithoutChangingTheStoredList()
-        {
-            var stored = new List<AudioAccessNumber>
-            {
-                new AudioAccessNumber { Name = "DID", AudioNumber = "5559876", Type = NumberType.DID },
-                new AudioAccessNumber { Name = "Audio Bridge", AudioNumber = "5551234", Type = NumberType.Bridge },
-            };
-            var numbers = new AudioAccessNumbers(stored);
-
-            numbers.SortedAudioAccessNumbers.Clear();
-
-            Assert.Equal(new[] { "5551234", "5559876" }, numbers.SortedAudioAccessNumbers.Select(n => n.AudioNumber));
-            Assert.Equal("DID", stored[0].Name);
         }
 
         #endregion

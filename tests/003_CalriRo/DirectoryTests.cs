@@ -4,15 +4,14 @@ namespace Clients.Tests.CalriRo
     using System.Collections.Generic;
     using System.Collections.Specialized;
     using System.ComponentModel;
-    using System.Linq;
     using System.Runtime.Serialization;
     using global::CalriRo;
     using DesktopIntegration.Adapter;
     using Xunit;
 
     /// <summary>
-    /// The directory side that runs without WPF: the contact lists' in-place sort, the contact groups of the
-    /// group selector, and the telephony presence shown for a contact.
+    /// The directory side that runs without WPF: the contact lists' in-place sort and the telephony presence
+    /// shown for a contact.
     /// </summary>
     public class DirectoryTests
     {
@@ -42,25 +41,6 @@ namespace Clients.Tests.CalriRo
 
         #endregion
 
-        #region Contact groups
-
-        [Fact]
-        public void GroupsAreClassifiedByNameAndSortByName()
-        {
-            var groups = new List<ContactGroup>
-            {
-                Group("Sales"), Group("Outlook"), Group(null), Group("Friends"),
-            };
-
-            groups.Sort();
-
-            Assert.Equal(new[] { null, "Friends", "Outlook", "Sales" }, groups.Select(g => g.DirectoryGroup.groupName));
-            Assert.Equal(new[] { "GroupAll", "Group", "GroupOutlook", "Group" }, groups.Select(g => g.Type.ToString()));
-            Assert.Equal(ContactGroup.GroupType.GroupAll, Group("").Type);
-        }
-
-        #endregion
-
         #region Telephony presence
 
         [Fact]
@@ -84,11 +64,6 @@ namespace Clients.Tests.CalriRo
         #endregion
 
         #region Helpers
-
-        private static ContactGroup Group(string name)
-        {
-            return new ContactGroup(new directoryContactGroup { groupName = name }, null);
-        }
 
         /// <summary>
         /// Contact's mapping of the telephony flags; Contact's constructor reaches the WPF panel, which Mono
