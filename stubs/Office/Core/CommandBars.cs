@@ -17,29 +17,22 @@ namespace Microsoft.Office.Core
         /// </summary>
         private const int NewAppointmentId = 1106;
 
+        /// <summary>
+        /// The built-in controls.
+        /// </summary>
+        private readonly List<CommandBarControl> controls = new List<CommandBarControl>();
+
         internal _CommandBars(NameSpace session)
         {
-            this.Controls.Add(new CommandBarControl(NewAppointmentId, () => new AppointmentItem(session).Display()));
+            this.controls.Add(new CommandBarControl(NewAppointmentId, () => new AppointmentItem(session).Display()));
         }
-
-        /// <summary>
-        /// Gets the controls, built-in and added.
-        /// </summary>
-        public List<CommandBarControl> Controls { get; } = new List<CommandBarControl>();
-
-        /// <summary>
-        /// Gets the command bars added by add-ins.
-        /// </summary>
-        public List<CommandBar> Bars { get; } = new List<CommandBar>();
 
         /// <summary>
         /// Adds a command bar; position, menu bar and temporary make no difference here.
         /// </summary>
         public CommandBar Add(object Name, object Position, object MenuBar, object Temporary)
         {
-            CommandBar bar = new CommandBar(Name as string);
-            this.Bars.Add(bar);
-            return bar;
+            return new CommandBar();
         }
 
         /// <summary>
@@ -47,7 +40,7 @@ namespace Microsoft.Office.Core
         /// </summary>
         public CommandBarControl FindControl(object Type, object Id, object Tag, object Visible)
         {
-            return this.Controls.Find(c => (Id is int && c.Id == (int)Id) || (Tag is string && c.Tag == (string)Tag));
+            return this.controls.Find(c => (Id is int && c.Id == (int)Id) || (Tag is string && c.Tag == (string)Tag));
         }
     }
 
@@ -62,16 +55,13 @@ namespace Microsoft.Office.Core
     }
 
     /// <summary>
-    /// A toolbar or menu: a named, shown or hidden list of controls.
+    /// A toolbar or menu: a shown or hidden list of controls.
     /// </summary>
     public class CommandBar
     {
-        internal CommandBar(string name)
+        internal CommandBar()
         {
-            this.Name = name;
         }
-
-        public string Name { get; private set; }
 
         public CommandBarControls Controls { get; } = new CommandBarControls();
 
@@ -111,7 +101,7 @@ namespace Microsoft.Office.Core
             this.command = command;
         }
 
-        public int Id { get; private set; }
+        internal int Id { get; private set; }
 
         public string Tag { get; set; }
 

@@ -2,7 +2,6 @@
 // interfaces an add-in implements and receives, and plain objects for the ribbon UI and its controls.
 namespace Microsoft.Office.Core
 {
-    using System.Collections.Generic;
     using System.Reflection;
     using System.Xml.Linq;
 
@@ -33,42 +32,29 @@ namespace Microsoft.Office.Core
     }
 
     /// <summary>
-    /// A loaded ribbon: remembers which controls were invalidated (the host then asks their callbacks again).
+    /// A loaded ribbon. Nothing is drawn here, so an invalidated control has nothing to draw again.
     /// </summary>
     public class RibbonUI : IRibbonUI
     {
-        /// <summary>
-        /// Gets the ribbon XML the add-in gave.
-        /// </summary>
-        public string CustomUI { get; private set; }
-
-        /// <summary>
-        /// Gets the ids of the controls invalidated so far.
-        /// </summary>
-        public List<string> InvalidatedControls { get; } = new List<string>();
-
         public void InvalidateControl(string ControlID)
         {
-            this.InvalidatedControls.Add(ControlID);
         }
 
         /// <summary>
         /// Asks the add-in for the XML of a ribbon and calls the onLoad callback the XML names.
         /// </summary>
-        public static RibbonUI Load(IRibbonExtensibility extensibility, string ribbonID)
+        public static void Load(IRibbonExtensibility extensibility, string ribbonID)
         {
-            RibbonUI ribbon = new RibbonUI();
-            ribbon.CustomUI = extensibility.GetCustomUI(ribbonID);
-            if (!string.IsNullOrEmpty(ribbon.CustomUI))
+            string customUI = extensibility.GetCustomUI(ribbonID);
+            if (!string.IsNullOrEmpty(customUI))
             {
-                string onLoad = (string)XDocument.Parse(ribbon.CustomUI).Root.Attribute("onLoad");
+                string onLoad = (string)XDocument.Parse(customUI).Root.Attribute("onLoad");
                 if (onLoad != null)
                 {
                     extensibility.GetType().InvokeMember(onLoad, BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance,
-                        null, extensibility, new object[] { ribbon });
+                        null, extensibility, new object[] { new RibbonUI() });
                 }
             }
-            return ribbon;
         }
     }
 

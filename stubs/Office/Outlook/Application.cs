@@ -62,11 +62,6 @@ namespace Microsoft.Office.Interop.Outlook
         /// </summary>
         public string Version { get; set; } = "14.0.0.0";
 
-        /// <summary>
-        /// Gets the ribbon extensibility objects the loaded add-ins handed over, with the ribbon UI given to each.
-        /// </summary>
-        public Dictionary<IRibbonExtensibility, RibbonUI> Ribbons { get; } = new Dictionary<IRibbonExtensibility, RibbonUI>();
-
         #endregion
 
         #region Methods
@@ -111,7 +106,7 @@ namespace Microsoft.Office.Interop.Outlook
         /// </summary>
         public CommandBar DisplayItemContextMenu()
         {
-            CommandBar menu = new CommandBar("Context Menu");
+            CommandBar menu = new CommandBar();
             if (this.ItemContextMenuDisplay != null)
             {
                 this.ItemContextMenuDisplay(menu, session.Explorer.Selection);
@@ -141,7 +136,7 @@ namespace Microsoft.Office.Interop.Outlook
             IRibbonExtensibility ribbon = addIn.CreateRibbonExtensibilityObject();
             if (ribbon != null)
             {
-                this.Ribbons[ribbon] = RibbonUI.Load(ribbon, "Microsoft.Outlook.Explorer");
+                RibbonUI.Load(ribbon, "Microsoft.Outlook.Explorer");
             }
             addIn.InitializeDataBindings();
             addIn.FinishInitialization();
@@ -158,7 +153,6 @@ namespace Microsoft.Office.Interop.Outlook
                 addIn.OnShutdown();
             }
             this.addIns.Clear();
-            this.Ribbons.Clear();
             session.ActiveInspector = null;
         }
 
@@ -182,9 +176,9 @@ namespace Microsoft.Office.Interop.Outlook
 
         internal NameSpace()
         {
-            this.defaultFolders[OlDefaultFolders.olFolderContacts] = new MAPIFolder("Contacts", OlItemType.olContactItem);
-            this.defaultFolders[OlDefaultFolders.olFolderCalendar] = new MAPIFolder("Calendar", OlItemType.olAppointmentItem);
-            this.defaultFolders[OlDefaultFolders.olFolderDrafts] = new MAPIFolder("Drafts", OlItemType.olMailItem);
+            this.defaultFolders[OlDefaultFolders.olFolderContacts] = new MAPIFolder(OlItemType.olContactItem);
+            this.defaultFolders[OlDefaultFolders.olFolderCalendar] = new MAPIFolder(OlItemType.olAppointmentItem);
+            this.defaultFolders[OlDefaultFolders.olFolderDrafts] = new MAPIFolder(OlItemType.olMailItem);
             this.CurrentUser = this.CreateRecipient(Environment.UserName);
             this.Explorer = new Explorer(this);
         }
@@ -235,7 +229,7 @@ namespace Microsoft.Office.Interop.Outlook
         /// <summary>
         /// Creates a recipient for a name or address and enters its address entry in the address book.
         /// </summary>
-        public Recipient CreateRecipient(string recipientName)
+        private Recipient CreateRecipient(string recipientName)
         {
             Recipient recipient = new Recipient(recipientName);
             this.addressBook[recipient.AddressEntry.ID] = recipient.AddressEntry;

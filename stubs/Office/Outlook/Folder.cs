@@ -9,15 +9,12 @@ namespace Microsoft.Office.Interop.Outlook
     /// </summary>
     public class MAPIFolder
     {
-        internal MAPIFolder(string name, OlItemType defaultItemType)
+        internal MAPIFolder(OlItemType defaultItemType)
         {
-            this.Name = name;
             this.DefaultItemType = defaultItemType;
             this.Items = new Items();
             this.Folders = new Folders();
         }
-
-        public string Name { get; private set; }
 
         public OlItemType DefaultItemType { get; private set; }
 

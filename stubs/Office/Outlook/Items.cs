@@ -15,6 +15,11 @@ namespace Microsoft.Office.Interop.Outlook
 
         private readonly OlDefaultFolders defaultFolder;
 
+        /// <summary>
+        /// The folder the item is saved in, or null while unsaved.
+        /// </summary>
+        private MAPIFolder folder;
+
         private Inspector inspector;
 
         internal OutlookItem(NameSpace session, OlDefaultFolders defaultFolder)
@@ -26,11 +31,6 @@ namespace Microsoft.Office.Interop.Outlook
         public string Subject { get; set; }
 
         public string Body { get; set; }
-
-        /// <summary>
-        /// Gets the folder the item is saved in, or null while unsaved.
-        /// </summary>
-        public MAPIFolder Parent { get; private set; }
 
         /// <summary>
         /// Gets the item's inspector, creating it on first use.
@@ -45,10 +45,10 @@ namespace Microsoft.Office.Interop.Outlook
         /// </summary>
         public void Save()
         {
-            if (this.Parent == null)
+            if (this.folder == null)
             {
-                this.Parent = this.session.GetDefaultFolder(this.defaultFolder);
-                this.Parent.Items.Add(this);
+                this.folder = this.session.GetDefaultFolder(this.defaultFolder);
+                this.folder.Items.Add(this);
             }
         }
 
@@ -57,10 +57,10 @@ namespace Microsoft.Office.Interop.Outlook
         /// </summary>
         public void Delete()
         {
-            if (this.Parent != null)
+            if (this.folder != null)
             {
-                this.Parent.Items.Remove(this);
-                this.Parent = null;
+                this.folder.Items.Remove(this);
+                this.folder = null;
             }
         }
 
@@ -117,8 +117,6 @@ namespace Microsoft.Office.Interop.Outlook
             this.SenderEmailType = "SMTP";
         }
 
-        public string To { get; set; }
-
         public string SenderEmailType { get; set; }
 
         public string SenderEmailAddress { get; set; }
@@ -133,7 +131,6 @@ namespace Microsoft.Office.Interop.Outlook
         public MailItem Reply()
         {
             MailItem reply = new MailItem(this.session);
-            reply.To = this.SenderEmailAddress;
             reply.Recipients.Add(this.SenderEmailAddress);
             reply.Subject = "RE: " + this.Subject;
             return reply;
@@ -231,7 +228,7 @@ namespace Microsoft.Office.Interop.Outlook
             UserProperty property = this[name];
             if (property == null)
             {
-                property = new UserProperty(this.properties, name, type);
+                property = new UserProperty(this.properties, name);
                 this.properties.Add(property);
             }
             return property;
@@ -245,16 +242,13 @@ namespace Microsoft.Office.Interop.Outlook
     {
         private readonly List<UserProperty> owner;
 
-        internal UserProperty(List<UserProperty> owner, string name, OlUserPropertyType type)
+        internal UserProperty(List<UserProperty> owner, string name)
         {
             this.owner = owner;
             this.Name = name;
-            this.Type = type;
         }
 
-        public string Name { get; private set; }
-
-        public OlUserPropertyType Type { get; private set; }
+        internal string Name { get; private set; }
 
         public object Value { get; set; }
 

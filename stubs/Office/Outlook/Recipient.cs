@@ -42,7 +42,7 @@ namespace Microsoft.Office.Interop.Outlook
 
         internal Recipient(string name)
         {
-            this.AddressEntry = new AddressEntry(name);
+            this.AddressEntry = new AddressEntry();
             this.PropertyAccessor = new PropertyAccessor();
             this.PropertyAccessor.SetProperty(SmtpAddressTag, name);
         }
@@ -69,7 +69,7 @@ namespace Microsoft.Office.Interop.Outlook
             return value;
         }
 
-        public void SetProperty(string schemaName, object value)
+        internal void SetProperty(string schemaName, object value)
         {
             this.properties[schemaName] = value;
         }
@@ -82,16 +82,13 @@ namespace Microsoft.Office.Interop.Outlook
     {
         private readonly ExchangeUser exchangeUser = new ExchangeUser();
 
-        internal AddressEntry(string address)
+        internal AddressEntry()
         {
             this.ID = Guid.NewGuid().ToString("N");
-            this.Address = address;
             this.AddressEntryUserType = OlAddressEntryUserType.olSmtpAddressEntry;
         }
 
-        public string ID { get; private set; }
-
-        public string Address { get; set; }
+        internal string ID { get; private set; }
 
         public OlAddressEntryUserType AddressEntryUserType { get; set; }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Office smart tag interop (Microsoft.Office.Interop.SmartTag): the recognizer interfaces Office
-// calls, the site and property bag it hands a recognizer, the token list and the text type.
+// calls, the interfaces of the site and property bag it hands a recognizer (Office's own are in Host.cs), the token
+// list and the text type.
 namespace Microsoft.Office.Interop.SmartTag
 {
     /// <summary>

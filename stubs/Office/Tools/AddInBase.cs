@@ -172,20 +172,20 @@ namespace Microsoft.Office.Tools
     /// </summary>
     public class CustomTaskPane : IDisposable
     {
+        private readonly UserControl control;
+
+        private readonly string title;
+
         private bool visible;
 
         private Form window;
 
         internal CustomTaskPane(UserControl control, string title)
         {
-            this.Control = control;
-            this.Title = title;
+            this.control = control;
+            this.title = title;
             this.Width = control.Width;
         }
-
-        public UserControl Control { get; private set; }
-
-        public string Title { get; private set; }
 
         public int Width { get; set; }
 
@@ -214,7 +214,7 @@ namespace Microsoft.Office.Tools
             {
                 this.window.Dispose();
             }
-            this.Control.Dispose();
+            this.control.Dispose();
         }
 
         private void ShowWindow(bool show)
@@ -222,9 +222,9 @@ namespace Microsoft.Office.Tools
             if (this.window == null)
             {
                 this.window = new Form();
-                this.window.Text = this.Title;
-                this.Control.Dock = DockStyle.Fill;
-                this.window.Controls.Add(this.Control);
+                this.window.Text = this.title;
+                this.control.Dock = DockStyle.Fill;
+                this.window.Controls.Add(this.control);
                 this.window.FormClosing += (sender, e) =>
                 {
                     if (e.CloseReason == CloseReason.UserClosing)

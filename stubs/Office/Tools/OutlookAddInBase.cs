@@ -76,9 +76,6 @@ namespace Microsoft.VisualStudio.Tools.Applications.Runtime
     {
         public StartupObjectAttribute(int order)
         {
-            this.Order = order;
         }
-
-        public int Order { get; private set; }
     }
 }

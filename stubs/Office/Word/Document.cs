@@ -32,15 +32,9 @@ namespace Microsoft.Office.Interop.Word
             this.item = item;
         }
 
-        public string Text
-        {
-            get { return this.item.Body ?? string.Empty; }
-            set { this.item.Body = value; }
-        }
-
         public void InsertAfter(string text)
         {
-            this.Text = this.Text + text;
+            this.item.Body = this.item.Body + text;
         }
     }
 }
