@@ -51,7 +51,6 @@ namespace DesktopIntegration.Adapter
     /// </summary>
     public class MediaClassComponents
     {
-        public bool voice { get; set; } = true;
     }
 
     /// <summary>
@@ -66,7 +65,6 @@ namespace DesktopIntegration.Adapter
     /// </summary>
     public class DeviceID
     {
-        public string Value { get; set; }
     }
 
     /// <summary>
@@ -74,9 +72,6 @@ namespace DesktopIntegration.Adapter
     /// </summary>
     public class SnapshotDeviceResponseInfo
     {
-        public ConnectionID connection { get; set; }
-
-        public string state { get; set; }
     }
 
     /// <summary>

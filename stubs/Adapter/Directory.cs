@@ -125,9 +125,6 @@ namespace DesktopIntegration.Adapter
     /// </summary>
     public class directoryEvent
     {
-        public directoryContact[] contacts { get; set; }
-
-        public ChangeType changeType { get; set; }
     }
 
     /// <summary>
@@ -268,7 +265,7 @@ namespace DesktopIntegration.Adapter
 
         public string senderName { get; set; }
 
-        /// <summary>Seconds since 1970-01-01 UTC.</summary>
+        /// <summary>Local time packed one byte each: year - 2000 (bits 32-39), month, day, hour, minute (bits 0-7).</summary>
         public long dateTime { get; set; }
 
         /// <summary>Length in seconds.</summary>
@@ -443,7 +440,6 @@ namespace DesktopIntegration.Adapter
     /// </summary>
     public class UserConfigDataChangedEvent
     {
-        public UserConfigSettings settings { get; set; }
     }
 
     /// <summary>

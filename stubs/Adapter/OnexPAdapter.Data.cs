@@ -119,7 +119,7 @@ namespace DesktopIntegration.Adapter
                     added.contactType = ContactType.PERSONAL_CONTACT;
                     added.groups = added.groups ?? new directoryContactGroup[0];
                     this.user.Contacts.Add(added);
-                    this.RaiseDirectory(ChangeType.Add, added);
+                    this.RaiseDirectory();
                 }
             }
         }
@@ -137,7 +137,7 @@ namespace DesktopIntegration.Adapter
                 }
 
                 this.user.Contacts[index] = Copy(contact.contact);
-                this.RaiseDirectory(ChangeType.Change, this.user.Contacts[index]);
+                this.RaiseDirectory();
             }
         }
 
@@ -150,7 +150,7 @@ namespace DesktopIntegration.Adapter
                 if (known != null)
                 {
                     this.user.Contacts.Remove(known);
-                    this.RaiseDirectory(ChangeType.Delete, known);
+                    this.RaiseDirectory();
                 }
             }
         }
@@ -171,11 +171,11 @@ namespace DesktopIntegration.Adapter
                     if (group == null || string.IsNullOrEmpty(group.groupName) || known.groups.Length == 0)
                     {
                         this.user.Contacts.Remove(known);
-                        this.RaiseDirectory(ChangeType.Delete, known);
+                        this.RaiseDirectory();
                     }
                     else
                     {
-                        this.RaiseDirectory(ChangeType.Change, known);
+                        this.RaiseDirectory();
                     }
                 }
             }
@@ -235,10 +235,9 @@ namespace DesktopIntegration.Adapter
             return true;
         }
 
-        private void RaiseDirectory(ChangeType change, directoryContact contact)
+        private void RaiseDirectory()
         {
-            directoryEvent update = new directoryEvent() { changeType = change, contacts = new[] { Copy(contact) } };
-            this.Raise(n => n.DirectoryUpdated(update));
+            this.Raise(n => n.DirectoryUpdated(new directoryEvent()));
         }
 
         private void RaiseGroup(ChangeType change, directoryContactGroup group)
