@@ -43,6 +43,8 @@ namespace DesktopIntegration.Adapter
 
         private string webConferenceUrl;
 
+        /// <summary>Seconds a user or contact of the data lets a call ring before answering it.</summary>
+        private double answerAfter;
 
         private AVMVoicemailStatusEvent voicemailStatus;
 
@@ -355,7 +357,7 @@ namespace DesktopIntegration.Adapter
         /// <summary>
         /// Another user sends the logged-in user an instant message.
         /// </summary>
-        public void ReceiveIM(string fromUserName, string message)
+        private void ReceiveIM(string fromUserName, string message)
         {
             lock (this.sync)
             {
@@ -471,15 +473,15 @@ namespace DesktopIntegration.Adapter
         }
 
         /// <summary>
-        /// A caller leaves a voice message for the logged-in user. Returns its id.
+        /// A caller leaves a voice message for the logged-in user.
         /// </summary>
-        public long LeaveVoiceMessage(string number, string name, int seconds)
+        private void LeaveVoiceMessage(string number, int seconds)
         {
             lock (this.sync)
             {
                 if (this.user == null)
                 {
-                    return 0;
+                    return;
                 }
 
                 AVMsnapshotData message = new AVMsnapshotData()
@@ -487,13 +489,12 @@ namespace DesktopIntegration.Adapter
                     messageId = this.user.Messages.Select(m => m.messageId).DefaultIfEmpty(0).Max() + 1,
                     newState = voicemailStates.UNREAD,
                     senderDevice = new SenderDevice() { Value = number },
-                    senderName = string.IsNullOrEmpty(name) ? this.NameOf(number) : name,
+                    senderName = this.NameOf(number),
                     dateTime = PackTime(DateTime.Now),
                     length = seconds
                 };
                 this.user.Messages.Add(message);
                 this.RaiseVoiceMessages();
-                return message.messageId;
             }
         }
 
@@ -689,7 +690,7 @@ namespace DesktopIntegration.Adapter
         /// <summary>
         /// Another user changes their instant-messaging presence.
         /// </summary>
-        public void ContactPresenceChanged(string userName, PresenceMode mode, PresenceType type, string status)
+        private void ContactPresenceChanged(string userName, PresenceMode mode, PresenceType type, string status)
         {
             lock (this.sync)
             {
@@ -698,6 +699,54 @@ namespace DesktopIntegration.Adapter
                 {
                     this.SetPresence(owner, mode, type, status);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Plans what other parties do in this session: each entry of the user's afterLogin list in AdapterData.xml,
+        /// after its delay in seconds.
+        /// </summary>
+        private void PlanOtherParties()
+        {
+            foreach (XElement planned in this.user.AfterLogin)
+            {
+                this.After((double)planned.Attribute("after"), () => this.OtherPartyActs(planned));
+            }
+        }
+
+        /// <summary>
+        /// One entry of an afterLogin list: its party (a number for a call or a voice message, a user name for an
+        /// instant message or a presence change) acts, or the server ends the session.
+        /// </summary>
+        private void OtherPartyActs(XElement planned)
+        {
+            string party = (string)planned.Attribute("party");
+            switch (planned.Name.LocalName)
+            {
+                case "incomingCall":
+                    // The caller gives up when the call is not answered within ringFor seconds.
+                    string callId = this.IncomingCallFrom(party);
+                    this.After((double)planned.Attribute("ringFor"), () =>
+                    {
+                        if (this.InState(callId, CallState.Ringing))
+                        {
+                            this.FarEndClears(callId);
+                        }
+                    });
+                    break;
+                case "voiceMessage":
+                    this.LeaveVoiceMessage(party, (int)planned.Attribute("seconds"));
+                    break;
+                case "im":
+                    this.ReceiveIM(party, (string)planned.Attribute("text"));
+                    break;
+                case "presence":
+                    PresenceState state = Fill(new PresenceState(), planned);
+                    this.ContactPresenceChanged(party, state.mode, state.type, state.status);
+                    break;
+                case "logout":
+                    this.ForceLogout((logoutEventReasonCode)Enum.Parse(typeof(logoutEventReasonCode), (string)planned.Attribute("reason")));
+                    break;
             }
         }
 
@@ -750,6 +799,7 @@ namespace DesktopIntegration.Adapter
             this.httpsPort = (string)root.Attribute("httpsPort");
             this.secondaryServer = (string)root.Attribute("secondaryServer");
             this.webConferenceUrl = (string)root.Attribute("webConferenceUrl");
+            this.answerAfter = (double)root.Attribute("answerAfter");
             this.voicemailStatus = Fill(new AVMVoicemailStatusEvent(), root.Element("voicemail"));
             this.security = Fill(new IpoUserSecurity(), root.Element("security"));
             foreach (XElement element in root.Elements("user"))
@@ -762,7 +812,8 @@ namespace DesktopIntegration.Adapter
                     Telecommuter = (bool?)element.Attribute("telecommuter") ?? false,
                     VoicemailEmailMode = (VoicemailEmailModeType)Enum.Parse(typeof(VoicemailEmailModeType), (string)element.Attribute("voicemailEmailMode") ?? "NONE"),
                     Contact = Fill(new directoryContact() { contactType = ContactType.SYSTEM_CONTACT, groups = new directoryContactGroup[0] }, element.Element("contact")),
-                    Presence = Fill(new PresenceState(), element.Element("presence"))
+                    Presence = Fill(new PresenceState(), element.Element("presence")),
+                    AfterLogin = element.Elements("afterLogin").Elements().ToList()
                 };
                 known.Contact.data = known.Name;
                 known.Contact.primaryPhone = known.Contact.workPhone;
@@ -849,6 +900,9 @@ namespace DesktopIntegration.Adapter
             public directoryContact Contact { get; set; }
 
             public PresenceState Presence { get; set; }
+
+            /// <summary>What other parties do after this user logs in.</summary>
+            public List<XElement> AfterLogin { get; set; }
 
             public List<directoryContact> Contacts { get; private set; }
 

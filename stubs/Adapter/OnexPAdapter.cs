@@ -12,9 +12,9 @@
 // Write the type name in full: the project also imports a namespace OnexPAdapter, which hides the class.
 // Login checks uName/password against the users of AdapterData.xml, fills ClientConfig.extn, HTTPSPort
 // and haConfig, sets INotification.SessionId and then sends the first snapshots (voicemail, call log, ...).
-// What only another party starts goes through the public methods of the regions "Other parties":
-// IncomingCallFrom, FarEndAnswers, FarEndClears, ForceLogout (here), LeaveVoiceMessage, ReceiveIM and
-// ContactPresenceChanged (OnexPAdapter.Data.cs).
+// What only another party starts goes through the methods of the regions "Other parties": a user or contact
+// of AdapterData.xml answers a call after answerAfter seconds, and after login the user's afterLogin list of
+// AdapterData.xml is played, each entry after its delay (OnexPAdapter.Data.cs).
 namespace DesktopIntegration.Adapter
 {
     using System;
@@ -22,6 +22,7 @@ namespace DesktopIntegration.Adapter
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading;
+    using System.Threading.Tasks;
     using InterfaceClassLibrary;
 
     /// <summary>
@@ -129,6 +130,7 @@ namespace DesktopIntegration.Adapter
                 this.IsUserLoggedIn = true;
                 notification.SessionId = this.ClientApplication.SessionId;
                 this.RaiseSnapshots();
+                this.PlanOtherParties();
             }
 
             return true;
@@ -420,6 +422,18 @@ namespace DesktopIntegration.Adapter
             this.calls.Add(call.Id, call);
             this.OffHook();
             this.Raise(n => n.AlertingCall(number, number, call.ConnectionID, new MediaClassComponents(), call.Name, Services(CallState.Alerting), EventCause.NEW_CALL));
+            if (call.Name.Length > 0)
+            {
+                // A user or contact of the data answers after a short ring; any other number rings until it is ended.
+                this.After(this.answerAfter, () =>
+                {
+                    if (this.InState(call.Id, CallState.Alerting))
+                    {
+                        this.FarEndAnswers(call.Id);
+                    }
+                });
+            }
+
             return call;
         }
 
@@ -770,7 +784,7 @@ namespace DesktopIntegration.Adapter
         /// <summary>
         /// A call from outside rings at the user's phone. Returns its call id.
         /// </summary>
-        public string IncomingCallFrom(string number, string name)
+        private string IncomingCallFrom(string number)
         {
             lock (this.sync)
             {
@@ -779,7 +793,7 @@ namespace DesktopIntegration.Adapter
                     return null;
                 }
 
-                Call call = new Call(this.NewId(), number, string.IsNullOrEmpty(name) ? this.NameOf(number) : name, true) { State = CallState.Ringing };
+                Call call = new Call(this.NewId(), number, this.NameOf(number), true) { State = CallState.Ringing };
                 this.calls.Add(call.Id, call);
                 this.Raise(n => n.IncomingCall(number, call.ConnectionID, new MediaClassComponents(), call.Name, Services(CallState.Ringing), EventCause.NEW_CALL));
                 this.RaiseTelephonyPresence();
@@ -790,7 +804,7 @@ namespace DesktopIntegration.Adapter
         /// <summary>
         /// The called party answers an outgoing call.
         /// </summary>
-        public void FarEndAnswers(string callId)
+        private void FarEndAnswers(string callId)
         {
             lock (this.sync)
             {
@@ -805,7 +819,7 @@ namespace DesktopIntegration.Adapter
         /// <summary>
         /// The far party hangs up. An incoming call that was still ringing is logged as unanswered.
         /// </summary>
-        public void FarEndClears(string callId)
+        private void FarEndClears(string callId)
         {
             lock (this.sync)
             {
@@ -820,7 +834,7 @@ namespace DesktopIntegration.Adapter
         /// <summary>
         /// Ends the session from the server's side (another login, the administrator, a failure).
         /// </summary>
-        public void ForceLogout(logoutEventReasonCode reason)
+        private void ForceLogout(logoutEventReasonCode reason)
         {
             lock (this.sync)
             {
@@ -830,6 +844,40 @@ namespace DesktopIntegration.Adapter
                     this.EndSession();
                 }
             }
+        }
+
+        /// <summary>
+        /// Runs what another party does after the delay, if the session it was planned in still goes on.
+        /// </summary>
+        private void After(double seconds, Action action)
+        {
+            string session = this.ClientApplication.SessionId;
+            Task.Delay(TimeSpan.FromSeconds(seconds)).ContinueWith(delay =>
+            {
+                lock (this.sync)
+                {
+                    try
+                    {
+                        if (this.IsUserLoggedIn && this.ClientApplication.SessionId == session)
+                        {
+                            action();
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.LogError("After", "Another party's action failed.", ex.ToString());
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// Whether the call is still there in that state: a party acts only on a call that still waits for it.
+        /// </summary>
+        private bool InState(string callId, CallState state)
+        {
+            Call call;
+            return callId != null && this.calls.TryGetValue(callId, out call) && call.State == state;
         }
 
         #endregion
