@@ -89,6 +89,7 @@ namespace CalriRo
             // separately for each, so the history refresh can run more than once as the pointer
             // moves inward.
             ContactHeader.ActionsVisibility = System.Windows.Visibility.Visible;
+            StatusVisibility = System.Windows.Visibility.Visible;
 
             PresencePop.UpdateCommunicationHistory();
         }
@@ -98,6 +99,7 @@ namespace CalriRo
             // Hidden, unlike Collapsed, keeps the actions' layout space, so the header does not
             // reflow on hover.
             ContactHeader.ActionsVisibility = System.Windows.Visibility.Hidden;
+            StatusVisibility = System.Windows.Visibility.Collapsed;
         }
 
         /// <summary>
