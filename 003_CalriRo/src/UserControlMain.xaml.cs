@@ -723,10 +723,15 @@ namespace CalriRo
         }
 
         /// <summary>
-        /// Shows a call placed from here (or a failed one, whose name is the failure message).
+        /// Shows a call placed from here (or a failed one, whose name is the failure message). A
+        /// number starting with "#" is a voicemail playback, which the voicemail page follows.
         /// </summary>
         public void OutgoingCall(string number, ConnectionID id, MediaType mt, string calledPartyName, CallControlServices servicesPermitted, EventCause eventCause)
         {
+            if (number != null && number.StartsWith("#"))
+            {
+                return;
+            }
             this.OnUIThread("OutgoingCall", () =>
             {
                 UserControlCallAppearance ca = this.GetCallAppearance(id);
@@ -766,6 +771,8 @@ namespace CalriRo
                 CallSessionData data = ca.GetCallData();
                 data.isAnswered = true;
                 data.servicesPermitted = servicesPermitted;
+                // Calls are recorded on the voicemail server, so recording is offered while it reports itself online.
+                data.canRecordCall = this.voicemailStatus != null && this.voicemailStatus.voicemailStatus == DesktopIntegration.Adapter.voicemailStatus.ONLINE;
                 if (string.IsNullOrEmpty(data.name))
                 {
                     data.name = (data.direction == CallDirection.INCOMING ? callingPartyName : connectedPartyName) ?? string.Empty;

@@ -29,7 +29,7 @@ namespace DesktopIntegration.Adapter
         }
 
         /// <summary>The number of the voicemail server, which plays messages as calls.</summary>
-        private const string VoicemailNumber = "*17";
+        private const string VoicemailNumber = "#17";
 
         private readonly List<User> users = new List<User>();
 
