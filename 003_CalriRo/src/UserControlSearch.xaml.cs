@@ -61,6 +61,12 @@ namespace CalriRo
                 this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Timers.ElapsedEventHandler(m_searchTimer_Elapsed), sender,new object[]{e});
                 return;
             }
+            // Once typing pauses, the box's text is searched as the Search button does; the prompt
+            // and blank text are not searched.
+            if (TextBoxSearch.Text.Trim() != "" && TextBoxSearch.Text != UserControlMain.GetInstance().ResourceStrings["String_TextBoxSearchPrompt"].ToString())
+            {
+                Search(TextBoxSearch.Text);
+            }
         }
 
         public static UserControlSearch GetInstance()
