@@ -516,9 +516,9 @@ namespace CalriRo
                     this.IsLoginAllowed = true;
                     this.IsAutoLoginAllowed = true;
                     this.IsLoginCancelAllowed = true;
-                    // On error, the login fields are hidden in favour of the error message, while
-                    // login stays allowed for a retry.
-                    this.ShowLogIn = false;
+                    // On error, the login fields stay shown beside the error message, so the user
+                    // can correct them and retry.
+                    this.ShowLogIn = true;
                     this.ShowLoginProgress = false;
                     this.ShowLoginError = true;
                     break;
