@@ -6,7 +6,7 @@ namespace CalriRo
     {
         public UserControlBackground()
         {
-            // Loads the XAML, whose only content is the empty LayoutRoot grid.
+            // Loads the XAML, whose only content is the LayoutRoot grid with its plain fill.
             InitializeComponent();
         }
     }
