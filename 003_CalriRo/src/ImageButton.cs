@@ -25,6 +25,8 @@ namespace CalriRo
         public ImageButton()
         {
             this.Content = this.image;
+            // An image with no art still takes an icon's size, so the button can be seen and clicked.
+            this.image.MinWidth = this.image.MinHeight = 16;
             this.IsEnabledChanged += delegate { this.ShowState(); };
             this.MouseEnter += delegate { this.ShowState(); };
             this.MouseLeave += delegate { this.isDown = false; this.ShowState(); };

@@ -26,6 +26,8 @@ namespace TeldaLor.Controls
         public ImageButton()
         {
             this.Content = this.image;
+            // An image with no art still takes an icon's size, so the button can be seen and clicked.
+            this.image.MinWidth = this.image.MinHeight = 16;
             this.IsEnabledChanged += (s, e) => this.UpdateImage();
             this.MouseEnter += (s, e) => this.UpdateImage();
             this.MouseLeave += (s, e) => this.UpdateImage();
