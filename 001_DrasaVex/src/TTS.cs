@@ -389,6 +389,13 @@ namespace DrasaVex
                     // gate is checked last, as medium work may arrive while high is speaking.
                     this.highToLowMessageReceivedEvent.Wait();
                     this.medToLowMessageReceivedEvent.Wait();
+                    // Disabling sets every event to wake a stopped worker: it looks again before it
+                    // takes a message, so it never speaks beside the next workers.
+                    if (((BackgroundWorker)sender).CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
 
                     message = null;
                     lock (lockLowObject)
@@ -438,10 +445,22 @@ namespace DrasaVex
 
                     // Wait untill a message comes to queue
                     this.medMessageReceivedEvent.Wait();
+                    // A stopped worker returns here, before it closes the low gate of the next
+                    // workers, and again after the high gate, before it takes a message.
+                    if (((BackgroundWorker)sender).CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
                     // Closes the low gate as soon as medium work is signalled, before the high
                     // gate is waited on.
                     this.medToLowMessageReceivedEvent.Reset();
                     this.highToMedMessageReceivedEvent.Wait();
+                    if (((BackgroundWorker)sender).CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
 
                     message = null;
                     lock (lockMedObject)
@@ -488,6 +507,12 @@ namespace DrasaVex
 
                     // Wait untill a message comes to queue
                     this.highMessageReceivedEvent.Wait();
+                    // A stopped worker returns before it closes the gates or takes a message.
+                    if (((BackgroundWorker)sender).CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
 
                     // Both lower gates close before dequeuing, so lower tiers stay held for as
                     // long as high messages remain.
