@@ -34,8 +34,8 @@ namespace DrasaVex
         // Object for knowing TTS is enabled or not
         private bool isEnbled;
 
-        // Queue for low priority messages
-        private Queue<string> lowMessagesStack;
+        // Stack for low priority messages: the newest is played and the older ones are dropped
+        private Stack<string> lowMessagesStack;
 
         // Queue for medium priority messsages
         private Queue<string> mediumMessagesQueue;
@@ -357,7 +357,7 @@ namespace DrasaVex
         {
             lock (lockLowObject)
             {
-                this.lowMessagesStack.Enqueue(mesg as string);
+                this.lowMessagesStack.Push(mesg as string);
             }
 
             // Signal the main thread that a message has added
@@ -402,9 +402,8 @@ namespace DrasaVex
                     {
                         if (this.lowMessagesStack.Count > 0)
                         {
-                            message = this.lowMessagesStack.Dequeue();
-                            // Only the oldest queued low message is played and every later one is
-                            // thrown away with it.
+                            message = this.lowMessagesStack.Pop();
+                            // Only the newest low message is played; the older ones are stale.
                             this.lowMessagesStack.Clear();
                         }
                     }
@@ -556,7 +555,7 @@ namespace DrasaVex
         public TTS()
         {
             this.GaldeviaTTSLogger.LogDebug("TTS Constructor", "Started");
-            this.lowMessagesStack = new Queue<string>();
+            this.lowMessagesStack = new Stack<string>();
             this.mediumMessagesQueue = new Queue<string>();
             this.highMessagesQueue = new Queue<string>();
 

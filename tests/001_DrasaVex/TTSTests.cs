@@ -167,17 +167,16 @@ namespace Clients.Tests.DrasaVex
         }
 
         [Fact]
-        public void LowTierKeepsOnlyTheOldestMessage()
+        public void LowTierKeepsOnlyTheNewestMessage()
         {
             this.Enable(true);
             this.tts.PromptHigh(LongMessage);
-            this.WaitUntilSpeaking();
-            this.tts.PromptLow("first");
-            Thread.Sleep(100);
-            this.tts.PromptLow("second");
-            Thread.Sleep(100);
-            this.tts.PromptLow("third");
-            Assert.Equal(new[] { LongMessage, "first" }, this.Spoken(2).Select(s => s.Text));
+            this.tts.PromptHigh(LongMessage);
+            this.WaitUntilSpeaking(1);
+            this.tts.PromptLow("older");
+            this.WaitUntilSpeaking(2);
+            this.tts.PromptLow("newer");
+            Assert.Equal(new[] { LongMessage, LongMessage, "newer" }, this.Spoken(3).Select(s => s.Text));
         }
 
         [Fact]
@@ -185,7 +184,7 @@ namespace Clients.Tests.DrasaVex
         {
             this.Enable(true);
             this.tts.PromptHigh(LongMessage);
-            this.WaitUntilSpeaking();
+            this.WaitUntilSpeaking(1);
             this.tts.PromptMedium("queued");
             Thread.Sleep(100);
             this.Enable(false);
@@ -199,7 +198,7 @@ namespace Clients.Tests.DrasaVex
         {
             this.Enable(true);
             this.tts.PromptHigh(LongMessage);
-            this.WaitUntilSpeaking();
+            this.WaitUntilSpeaking(1);
             this.tts.PromptMedium("medium");
             this.tts.PromptLow("low");
             List<Utterance> spoken = this.Spoken(3);
@@ -218,7 +217,7 @@ namespace Clients.Tests.DrasaVex
             this.Enable(true);
             this.tts.PromptHigh("high one");
             this.tts.PromptHigh("high two");
-            this.WaitUntilSpeaking();
+            this.WaitUntilSpeaking(1);
             this.tts.PromptMedium("medium one");
             this.tts.PromptMedium("medium two");
             List<Utterance> spoken = this.Spoken(4).OrderBy(s => s.Start).ToList();
@@ -264,10 +263,10 @@ namespace Clients.Tests.DrasaVex
             return this.Read();
         }
 
-        // Waits until the first utterance has begun (its WAV file is written at the start).
-        private void WaitUntilSpeaking()
+        // Waits until count utterances have begun (a WAV file is written at the start of each).
+        private void WaitUntilSpeaking(int count)
         {
-            for (int waited = 0; waited < 5000 && Directory.GetFiles(this.folder, "*.wav").Length == 0; waited += 10)
+            for (int waited = 0; waited < 20000 && Directory.GetFiles(this.folder, "*.wav").Length < count; waited += 10)
             {
                 Thread.Sleep(10);
             }
