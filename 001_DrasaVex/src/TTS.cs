@@ -309,7 +309,8 @@ namespace DrasaVex
             try
             {
                 this.GaldeviaTTSLogger.LogDebug("DoTTS", "Started");
-                // Each message gets its own PromptBuilder, as tiers may speak at the same time.
+                // Each message gets its own PromptBuilder, as tiers may prompt at the same time; the
+                // one synthesizer speaks their prompts one after another.
                 PromptBuilder promptBuilder = new PromptBuilder();
                 promptBuilder.AppendText(message as string);
                 // Speak blocks until the message has been spoken, which keeps each worker on one

@@ -1,7 +1,7 @@
 // Stand-in for System.Speech.Synthesis (the Windows speech API, absent from Mono): speaks through
 // espeak-ng. When the environment variable SPEECH_WAV_DIR names a folder, each utterance is written
-// there as a WAV file instead of being played, and a line "file, start, end, voice, text" is added
-// to spoken.txt in that folder.
+// there as a WAV file instead of being played, and a line "file, called, end, voice, text" is added
+// to spoken.txt in that folder (called: when Speak was called).
 namespace System.Speech.Synthesis
 {
     using System.Collections.Generic;
@@ -9,6 +9,7 @@ namespace System.Speech.Synthesis
     using System.Diagnostics;
     using System.Globalization;
     using System.IO;
+    using System.Runtime.CompilerServices;
     using System.Text;
     using System.Threading;
 
@@ -70,7 +71,8 @@ namespace System.Speech.Synthesis
     }
 
     /// <summary>
-    /// Runs espeak-ng once per utterance; Speak returns when it has been spoken.
+    /// Runs espeak-ng once per utterance; Speak returns when it has been spoken. One synthesizer speaks one
+    /// prompt at a time: calls on one instance wait for each other, as a sound device plays them.
     /// </summary>
     public class SpeechSynthesizer : IDisposable
     {
@@ -176,6 +178,13 @@ namespace System.Speech.Synthesis
 
         public void Speak(string textToSpeak)
         {
+            this.SpeakInTurn(textToSpeak, DateTime.Now);
+        }
+
+        // Locks this instance, so a call waits here until the prompt before it has been spoken.
+        [MethodImpl(MethodImplOptions.Synchronized)]
+        private void SpeakInTurn(string textToSpeak, DateTime called)
+        {
             DateTime begun = DateTime.Now;
             string wav = null;
             string arguments = string.Format(CultureInfo.InvariantCulture, "--stdin -b 1 -s {0} -a {1}", (int)(175 * Math.Pow(3, this.rate / 10.0)), this.volume);
@@ -216,7 +225,7 @@ namespace System.Speech.Synthesis
 
                 lock (recordLock)
                 {
-                    File.AppendAllText(Path.Combine(this.wavFolder, "spoken.txt"), string.Format("{0}\t{1:o}\t{2:o}\t{3}\t{4}\n", Path.GetFileName(wav), begun, DateTime.Now, this.voice == null ? string.Empty : this.voice.Name, (textToSpeak ?? string.Empty).Replace('\n', ' ')));
+                    File.AppendAllText(Path.Combine(this.wavFolder, "spoken.txt"), string.Format("{0}\t{1:o}\t{2:o}\t{3}\t{4}\n", Path.GetFileName(wav), called, DateTime.Now, this.voice == null ? string.Empty : this.voice.Name, (textToSpeak ?? string.Empty).Replace('\n', ' ')));
                 }
             }
         }

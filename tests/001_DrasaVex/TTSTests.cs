@@ -184,13 +184,14 @@ namespace Clients.Tests.DrasaVex
         {
             this.Enable(true);
             this.tts.PromptHigh(LongMessage);
+            this.tts.PromptHigh(LongMessage);
             this.WaitUntilSpeaking(1);
             this.tts.PromptMedium("queued");
-            Thread.Sleep(100);
+            this.WaitUntilSpeaking(2);
             this.Enable(false);
             this.Enable(true);
             this.tts.PromptLow("again");
-            Assert.Equal(new[] { "again", LongMessage }, this.Spoken(2).Select(s => s.Text).OrderBy(t => t));
+            Assert.Equal(new[] { LongMessage, LongMessage, "again" }, this.Spoken(3).Select(s => s.Text));
         }
 
         [Fact]
@@ -200,11 +201,12 @@ namespace Clients.Tests.DrasaVex
             this.tts.PromptHigh(LongMessage);
             this.WaitUntilSpeaking(1);
             this.tts.PromptMedium("medium");
+            this.WaitUntilSpeaking(2);
             this.tts.PromptLow("low");
             List<Utterance> spoken = this.Spoken(3);
             Assert.Equal(new[] { LongMessage, "medium", "low" }, spoken.Select(s => s.Text));
-            Assert.True(spoken[1].Start >= spoken[0].End);
-            Assert.True(spoken[2].Start >= spoken[1].End);
+            Assert.True(spoken[1].Called >= spoken[0].End);
+            Assert.True(spoken[2].Called >= spoken[1].End);
         }
 
         [Fact]
@@ -215,15 +217,14 @@ namespace Clients.Tests.DrasaVex
             this.Enable(false);
             this.Enable(true);
             this.Enable(true);
-            this.tts.PromptHigh("high one");
-            this.tts.PromptHigh("high two");
+            this.tts.PromptHigh(LongMessage);
             this.WaitUntilSpeaking(1);
             this.tts.PromptMedium("medium one");
             this.tts.PromptMedium("medium two");
-            List<Utterance> spoken = this.Spoken(4).OrderBy(s => s.Start).ToList();
+            List<Utterance> spoken = this.Spoken(3);
             for (int i = 1; i < spoken.Count; i++)
             {
-                Assert.True(spoken[i].Start >= spoken[i - 1].End, spoken[i].Text + " overlaps " + spoken[i - 1].Text);
+                Assert.True(spoken[i].Called >= spoken[i - 1].End, spoken[i].Text + " was handed over while " + spoken[i - 1].Text + " was spoken");
             }
         }
 
@@ -292,10 +293,10 @@ namespace Clients.Tests.DrasaVex
         /// </summary>
         private class Utterance
         {
-            public Utterance(string wav, DateTime start, DateTime end, string voice, string text)
+            public Utterance(string wav, DateTime called, DateTime end, string voice, string text)
             {
                 this.Wav = wav;
-                this.Start = start;
+                this.Called = called;
                 this.End = end;
                 this.Voice = voice;
                 this.Text = text;
@@ -310,7 +311,7 @@ namespace Clients.Tests.DrasaVex
 
             public string Wav { get; }
 
-            public DateTime Start { get; }
+            public DateTime Called { get; }
 
             public DateTime End { get; }
 
