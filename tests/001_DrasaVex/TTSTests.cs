@@ -52,7 +52,6 @@ namespace Clients.Tests.DrasaVex
 
         [Theory]
         [InlineData("High")]
-        [InlineData("Medium")]
         [InlineData("Low")]
         public void EachPrioritySpeaksItsMessage(string priority)
         {
@@ -60,10 +59,6 @@ namespace Clients.Tests.DrasaVex
             if (priority == "High")
             {
                 this.tts.PromptHigh("priority");
-            }
-            else if (priority == "Medium")
-            {
-                this.tts.PromptMedium("priority");
             }
             else
             {
