@@ -34,8 +34,8 @@ namespace DrasaVex
         // Object for knowing TTS is enabled or not
         private bool isEnbled;
 
-        // Queue for low priority messages
-        private Queue<string> lowMessagesStack;
+        // Stack for low priority messages: the newest is played and the older ones are dropped
+        private Stack<string> lowMessagesStack;
 
         // Queue for medium priority messsages
         private Queue<string> mediumMessagesQueue;
@@ -309,7 +309,8 @@ namespace DrasaVex
             try
             {
                 this.GaldeviaTTSLogger.LogDebug("DoTTS", "Started");
-                // Each message gets its own PromptBuilder, as tiers may speak at the same time.
+                // Each message gets its own PromptBuilder, as tiers may prompt at the same time; the
+                // one synthesizer speaks their prompts one after another.
                 PromptBuilder promptBuilder = new PromptBuilder();
                 promptBuilder.AppendText(message as string);
                 // Speak blocks until the message has been spoken, which keeps each worker on one
@@ -357,7 +358,7 @@ namespace DrasaVex
         {
             lock (lockLowObject)
             {
-                this.lowMessagesStack.Enqueue(mesg as string);
+                this.lowMessagesStack.Push(mesg as string);
             }
 
             // Signal the main thread that a message has added
@@ -389,15 +390,21 @@ namespace DrasaVex
                     // gate is checked last, as medium work may arrive while high is speaking.
                     this.highToLowMessageReceivedEvent.Wait();
                     this.medToLowMessageReceivedEvent.Wait();
+                    // Disabling sets every event to wake a stopped worker: it looks again before it
+                    // takes a message, so it never speaks beside the next workers.
+                    if (((BackgroundWorker)sender).CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
 
                     message = null;
                     lock (lockLowObject)
                     {
                         if (this.lowMessagesStack.Count > 0)
                         {
-                            message = this.lowMessagesStack.Dequeue();
-                            // Only the oldest queued low message is played and every later one is
-                            // thrown away with it.
+                            message = this.lowMessagesStack.Pop();
+                            // Only the newest low message is played; the older ones are stale.
                             this.lowMessagesStack.Clear();
                         }
                     }
@@ -438,10 +445,22 @@ namespace DrasaVex
 
                     // Wait untill a message comes to queue
                     this.medMessageReceivedEvent.Wait();
+                    // A stopped worker returns here, before it closes the low gate of the next
+                    // workers, and again after the high gate, before it takes a message.
+                    if (((BackgroundWorker)sender).CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
                     // Closes the low gate as soon as medium work is signalled, before the high
                     // gate is waited on.
                     this.medToLowMessageReceivedEvent.Reset();
                     this.highToMedMessageReceivedEvent.Wait();
+                    if (((BackgroundWorker)sender).CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
 
                     message = null;
                     lock (lockMedObject)
@@ -488,6 +507,12 @@ namespace DrasaVex
 
                     // Wait untill a message comes to queue
                     this.highMessageReceivedEvent.Wait();
+                    // A stopped worker returns before it closes the gates or takes a message.
+                    if (((BackgroundWorker)sender).CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
 
                     // Both lower gates close before dequeuing, so lower tiers stay held for as
                     // long as high messages remain.
@@ -531,7 +556,7 @@ namespace DrasaVex
         public TTS()
         {
             this.GaldeviaTTSLogger.LogDebug("TTS Constructor", "Started");
-            this.lowMessagesStack = new Queue<string>();
+            this.lowMessagesStack = new Stack<string>();
             this.mediumMessagesQueue = new Queue<string>();
             this.highMessagesQueue = new Queue<string>();
 

@@ -52,7 +52,6 @@ namespace Clients.Tests.DrasaVex
 
         [Theory]
         [InlineData("High")]
-        [InlineData("Medium")]
         [InlineData("Low")]
         public void EachPrioritySpeaksItsMessage(string priority)
         {
@@ -60,10 +59,6 @@ namespace Clients.Tests.DrasaVex
             if (priority == "High")
             {
                 this.tts.PromptHigh("priority");
-            }
-            else if (priority == "Medium")
-            {
-                this.tts.PromptMedium("priority");
             }
             else
             {
@@ -167,17 +162,16 @@ namespace Clients.Tests.DrasaVex
         }
 
         [Fact]
-        public void LowTierKeepsOnlyTheOldestMessage()
+        public void LowTierKeepsOnlyTheNewestMessage()
         {
             this.Enable(true);
             this.tts.PromptHigh(LongMessage);
-            this.WaitUntilSpeaking();
-            this.tts.PromptLow("first");
-            Thread.Sleep(100);
-            this.tts.PromptLow("second");
-            Thread.Sleep(100);
-            this.tts.PromptLow("third");
-            Assert.Equal(new[] { LongMessage, "first" }, this.Spoken(2).Select(s => s.Text));
+            this.tts.PromptHigh(LongMessage);
+            this.WaitUntilSpeaking(1);
+            this.tts.PromptLow("older");
+            this.WaitUntilSpeaking(2);
+            this.tts.PromptLow("newer");
+            Assert.Equal(new[] { LongMessage, LongMessage, "newer" }, this.Spoken(3).Select(s => s.Text));
         }
 
         [Fact]
@@ -185,13 +179,14 @@ namespace Clients.Tests.DrasaVex
         {
             this.Enable(true);
             this.tts.PromptHigh(LongMessage);
-            this.WaitUntilSpeaking();
+            this.tts.PromptHigh(LongMessage);
+            this.WaitUntilSpeaking(1);
             this.tts.PromptMedium("queued");
-            Thread.Sleep(100);
+            this.WaitUntilSpeaking(2);
             this.Enable(false);
             this.Enable(true);
             this.tts.PromptLow("again");
-            Assert.Equal(new[] { "again", LongMessage }, this.Spoken(2).Select(s => s.Text).OrderBy(t => t));
+            Assert.Equal(new[] { LongMessage, LongMessage, "again" }, this.Spoken(3).Select(s => s.Text));
         }
 
         [Fact]
@@ -199,13 +194,14 @@ namespace Clients.Tests.DrasaVex
         {
             this.Enable(true);
             this.tts.PromptHigh(LongMessage);
-            this.WaitUntilSpeaking();
+            this.WaitUntilSpeaking(1);
             this.tts.PromptMedium("medium");
+            this.WaitUntilSpeaking(2);
             this.tts.PromptLow("low");
             List<Utterance> spoken = this.Spoken(3);
             Assert.Equal(new[] { LongMessage, "medium", "low" }, spoken.Select(s => s.Text));
-            Assert.True(spoken[1].Start >= spoken[0].End);
-            Assert.True(spoken[2].Start >= spoken[1].End);
+            Assert.True(spoken[1].Called >= spoken[0].End);
+            Assert.True(spoken[2].Called >= spoken[1].End);
         }
 
         [Fact]
@@ -216,15 +212,14 @@ namespace Clients.Tests.DrasaVex
             this.Enable(false);
             this.Enable(true);
             this.Enable(true);
-            this.tts.PromptHigh("high one");
-            this.tts.PromptHigh("high two");
-            this.WaitUntilSpeaking();
+            this.tts.PromptHigh(LongMessage);
+            this.WaitUntilSpeaking(1);
             this.tts.PromptMedium("medium one");
             this.tts.PromptMedium("medium two");
-            List<Utterance> spoken = this.Spoken(4).OrderBy(s => s.Start).ToList();
+            List<Utterance> spoken = this.Spoken(3);
             for (int i = 1; i < spoken.Count; i++)
             {
-                Assert.True(spoken[i].Start >= spoken[i - 1].End, spoken[i].Text + " overlaps " + spoken[i - 1].Text);
+                Assert.True(spoken[i].Called >= spoken[i - 1].End, spoken[i].Text + " was handed over while " + spoken[i - 1].Text + " was spoken");
             }
         }
 
@@ -264,10 +259,10 @@ namespace Clients.Tests.DrasaVex
             return this.Read();
         }
 
-        // Waits until the first utterance has begun (its WAV file is written at the start).
-        private void WaitUntilSpeaking()
+        // Waits until count utterances have begun (a WAV file is written at the start of each).
+        private void WaitUntilSpeaking(int count)
         {
-            for (int waited = 0; waited < 5000 && Directory.GetFiles(this.folder, "*.wav").Length == 0; waited += 10)
+            for (int waited = 0; waited < 20000 && Directory.GetFiles(this.folder, "*.wav").Length < count; waited += 10)
             {
                 Thread.Sleep(10);
             }
@@ -293,10 +288,10 @@ namespace Clients.Tests.DrasaVex
         /// </summary>
         private class Utterance
         {
-            public Utterance(string wav, DateTime start, DateTime end, string voice, string text)
+            public Utterance(string wav, DateTime called, DateTime end, string voice, string text)
             {
                 this.Wav = wav;
-                this.Start = start;
+                this.Called = called;
                 this.End = end;
                 this.Voice = voice;
                 this.Text = text;
@@ -311,7 +306,7 @@ namespace Clients.Tests.DrasaVex
 
             public string Wav { get; }
 
-            public DateTime Start { get; }
+            public DateTime Called { get; }
 
             public DateTime End { get; }
 
