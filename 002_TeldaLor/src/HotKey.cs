@@ -246,7 +246,7 @@ namespace TeldaLor
 
         /// <summary>
         /// A key combination used by another name is taken from that entry (the "none" key may be
-        /// shared); a name that already exists keeps its old binding and is not updated.
+        /// shared); a name that already exists has its binding replaced with the new one.
         /// </summary>
         public void AddKey(string name, string key, bool control, bool shift)
         {
@@ -267,7 +267,12 @@ namespace TeldaLor
             foreach (var hotKeys in keys)
             {
                 if(hotKeys.Name == name)
+                {
+                    hotKeys.Key = key;
+                    hotKeys.Control = control;
+                    hotKeys.Shift = shift;
                     return;
+                }
             }
             keys.Add(new HotKeys(name, key, control, shift));
         }
