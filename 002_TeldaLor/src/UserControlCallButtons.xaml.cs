@@ -159,8 +159,9 @@ namespace TeldaLor
                         
                         ConvertIgnoreToEnd();
 
-                        // Mute visibility is left as it was and the video buttons are not hidden,
+                        // The mute button is shown and the video buttons are not hidden,
                         // so any video state shown during the call survives this transition.
+                        ButtonMute.Visibility = System.Windows.Visibility.Visible;
                         ButtonHold.Visibility = System.Windows.Visibility.Visible;
                         ButtonEnd.Visibility = System.Windows.Visibility.Visible;
                         ButtonTransfer.Visibility = System.Windows.Visibility.Visible;
