@@ -234,8 +234,8 @@ namespace TeldaLor
             }
         }
         /// <summary>
-        /// Pushes every row to MainWindow by its list position, then clears the dirty flag whether
-        /// or not anything was pushed.
+        /// Pushes every row to MainWindow by its position in Config.Hotkeys.Keys, then clears the
+        /// dirty flag whether or not anything was pushed.
         /// </summary>
         public void Update()
         {
@@ -243,7 +243,7 @@ namespace TeldaLor
             {
                 for (int i = 0; i < lvHotKeys.Items.Count; i++)
                 {
-                    MainWindow.Instance.ConfigureHotKey(i, (HotKeys)lvHotKeys.Items[i]);
+                    MainWindow.Instance.ConfigureHotKey(Config.Hotkeys.Keys.IndexOf((HotKeys)lvHotKeys.Items[i]), (HotKeys)lvHotKeys.Items[i]);
                 }
             }
             IsHotKeyDirty = false; 
@@ -281,24 +281,25 @@ namespace TeldaLor
                         }
                     }
                 }
-                // The list index is used directly as the index into Config.Hotkeys.Keys, so both
-                // must hold the actions in the same order.
+                // The selected row is located in Config.Hotkeys.Keys by reference, because the
+                // loader skips some entries and list positions can differ from config positions.
                 int _index = lvHotKeys.SelectedIndex;
-                Config.Hotkeys.Keys[_index].Key = (string)cmbHotKeyChar.SelectedItem.ToString();
-                Config.Hotkeys.Keys[_index].Control = cbCtrl.IsChecked ?? false;
-                Config.Hotkeys.Keys[_index].Shift = cbShft.IsChecked ?? false;
+                int _keyIndex = Config.Hotkeys.Keys.IndexOf((HotKeys)lvHotKeys.SelectedItem);
+                Config.Hotkeys.Keys[_keyIndex].Key = (string)cmbHotKeyChar.SelectedItem.ToString();
+                Config.Hotkeys.Keys[_keyIndex].Control = cbCtrl.IsChecked ?? false;
+                Config.Hotkeys.Keys[_keyIndex].Shift = cbShft.IsChecked ?? false;
                 if (((HotKeys)lvHotKeys.SelectedItem).Name.Equals(ACAUtility.ResourceStrings["String_HotKeyNone"].ToString()))
                 {
-                    Config.Hotkeys.Keys[_index].Name = ACAUtility.ResourceStrings["String_HotKeyNone"].ToString();
+                    Config.Hotkeys.Keys[_keyIndex].Name = ACAUtility.ResourceStrings["String_HotKeyNone"].ToString();
                 }
                 else
                 {
-                    Config.Hotkeys.Keys[_index].Name = ((HotKeys)lvHotKeys.SelectedItem).Name;
+                    Config.Hotkeys.Keys[_keyIndex].Name = ((HotKeys)lvHotKeys.SelectedItem).Name;
                 }
                 // Removing and reinserting the row at the same index makes the ListView show the
                 // updated values while keeping the row's position.
                 lvHotKeys.Items.RemoveAt(_index);
-                lvHotKeys.Items.Insert(_index, Config.Hotkeys.Keys[_index]);
+                lvHotKeys.Items.Insert(_index, Config.Hotkeys.Keys[_keyIndex]);
                 // The configuration is saved at once, but MainWindow receives the new bindings
                 // only when Update runs.
                 Config.Save();
