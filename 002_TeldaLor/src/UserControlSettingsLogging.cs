@@ -200,9 +200,8 @@ namespace TeldaLor
                 {
                    Properties.Settings.Default["LocalPort"] = "0";
                 }
-                // Settings are saved before the loggers are updated and before MaxLogDuration is
-                // assigned further below. That later value is therefore written to disk only on
-                // the next Save.
+                // Settings are saved before the loggers are updated. MaxLogDuration is assigned
+                // further below and saved again there.
                 Properties.Settings.Default.Save();
 
                 MainWindow.Instance.TeldaLorLogger.DebugloggingEnabled = cbEnableLogging.IsChecked.Value;
@@ -222,6 +221,7 @@ namespace TeldaLor
                         MainWindow.Instance.TeldaLorLogger.MaxLogDuration = ((System.Windows.Controls.ComboBoxItem)cmbMaxLogDuration.SelectedItem).Tag.ToString();
                         ACAUtility.GaldeviaTTS.GaldeviaTTSLogger.MaxLogDuration = ((System.Windows.Controls.ComboBoxItem)cmbMaxLogDuration.SelectedItem).Tag.ToString();
                         Properties.Settings.Default["MaxLogDuration"] = MainWindow.Instance.TeldaLorLogger.MaxLogDuration;
+                        Properties.Settings.Default.Save();
                     }
                     catch (Exception Err)
                     {
