@@ -91,12 +91,15 @@ namespace TeldaLor
             ACAUtility.GaldeviaTTS.VoiceSpeed = (int)sldRate.Value;
             ACAUtility.GaldeviaTTS.VoiceVolume = (int)sldVolume.Value;
 
-            // With no voice selected SelectedIndex is -1 and indexing voices throws; the same
-            // holds for the sample button.
-            ACAUtility.GaldeviaTTS.CurrentVoice = voices[cmbVoices.SelectedIndex];
+            // With no voice selected SelectedIndex is -1 and the current voice is kept as it is;
+            // the sample button does nothing in that case.
+            if (cmbVoices.SelectedIndex >= 0)
+            {
+                ACAUtility.GaldeviaTTS.CurrentVoice = voices[cmbVoices.SelectedIndex];
 
-            // store current voice
-            Properties.Settings.Default.CurrentVoice = ACAUtility.GaldeviaTTS.CurrentVoice.Id;
+                // store current voice
+                Properties.Settings.Default.CurrentVoice = ACAUtility.GaldeviaTTS.CurrentVoice.Id;
+            }
 
             Properties.Settings.Default.Save();
         }
@@ -119,6 +122,8 @@ namespace TeldaLor
 
         private void btnSample_Click(object sender, RoutedEventArgs e)
         {
+            if (cmbVoices.SelectedIndex < 0)
+                return;
             ACAUtility.GaldeviaTTS.PlaySample(ACAUtility.ResourceStrings["String_SampleText"].ToString(),voices[cmbVoices.SelectedIndex], (int)sldVolume.Value, (int)sldRate.Value);
         }
 
