@@ -92,6 +92,13 @@ namespace TeldaLor
         /// </summary>
         internal void UpdateCallLogDetail(CallLogEvent eventEntry)
         {
+            // The lists are shared with the UI thread, so the update runs there.
+            if (!this.Dispatcher.CheckAccess())
+            {
+                this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => UpdateCallLogDetail(eventEntry)));
+                return;
+            }
+
             if (eventEntry != null)
             {
                 try
