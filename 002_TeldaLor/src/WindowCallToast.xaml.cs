@@ -289,7 +289,7 @@ namespace TeldaLor
 
                             // Focus moves to the first remaining card so the focus-based hotkeys
                             // keep a target. The loop exits after one item.
-                            foreach (UserControlCallToast item in instance.StackPanelCallToast.Children)
+                            foreach (UserControlCallToast item in instance.StackPanelCallToast.Children.OfType<UserControlCallToast>())
                             {
                                 item.Focus();
                                 break;
