@@ -47,6 +47,7 @@ namespace TeldaLor
 
         private CancelUpdate updateStatus;
         private int counter;
+        private volatile bool downloadFinished;
 
         TeldaLor.Properties.Settings settings = TeldaLor.Properties.Settings.Default;
         #endregion
@@ -160,6 +161,7 @@ namespace TeldaLor
 
             // Download client.
             this.counter = 0;
+            this.downloadFinished = false;
             string url = "";
             if (settings.UseSecureMode)
             {
@@ -170,7 +172,7 @@ namespace TeldaLor
                 url = string.Format("http://{0}:{1}/inyama/installer/desktopclient", settings.ApplicationServerAddress, settings.ApplicationServerPort);
             }
             this.downloadWebClient.DownloadFileAsync(new Uri(url), Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Galdevia\\IP Office\\GaldeviaOneXDesktopClients.exe");
-            while (this.downloadWebClient.IsBusy)
+            while (this.downloadWebClient.IsBusy || !this.downloadFinished)
             {
                 Thread.Sleep(100);
             }
@@ -200,6 +202,7 @@ namespace TeldaLor
             {
                 this.updateStatus = CancelUpdate.DownloadErrorOccurred;
             }
+            this.downloadFinished = true;
         }
 
         private void ButtonLater_Click(object sender, RoutedEventArgs e)
