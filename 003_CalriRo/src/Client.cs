@@ -575,7 +575,11 @@ namespace CalriRo
                         csd.isCallBeingRecorded = false;
                         // Recording state is cleared on the active call control even when the
                         // stopped call is not the one that control is showing.
-                        instance.activeCallControl.IsCurrentCallBeingRecorded = false;
+                        var activeControl = instance.activeCallControl;
+                        if (activeControl != null)
+                        {
+                            activeControl.IsCurrentCallBeingRecorded = false;
+                        }
                     }
                 }
             }, callId);
