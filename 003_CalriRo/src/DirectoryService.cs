@@ -522,10 +522,9 @@ namespace CalriRo
                         }
                     }
 
-                    // The merge compares each state with the contact's current XMPPPresence, so
-                    // the result depends on the order of the dictionary keys and on the value left
-                    // over from earlier. Only DND always overrides. AVAILABLE, for example,
-                    // replaces AWAY but not DND.
+                    // The merge compares each state with the contact's current XMPPPresence and
+                    // keeps the higher one, as UpdateXMPPPresence does: DND, then AVAILABLE, AWAY,
+                    // OFFLINE and UNKNOWN.
                     foreach (Contact cnt in contactList)
                     {
                         //OE, less than one contact id might be present in which case
@@ -547,21 +546,21 @@ namespace CalriRo
                             }
                             else if (current == XMPPPresenceState.AWAY)
                             {
-                                if (cnt.XMPPPresence != XMPPPresenceState.AVAILABLE)
+                                if (cnt.XMPPPresence != XMPPPresenceState.AVAILABLE && cnt.XMPPPresence != XMPPPresenceState.DND)
                                 {
                                     cnt.XMPPPresence = XMPPPresenceState.AWAY;
                                 }
                             }
                             else if (current == XMPPPresenceState.OFFLINE)
                             {
-                                if (cnt.XMPPPresence != XMPPPresenceState.AWAY)
+                                if (cnt.XMPPPresence != XMPPPresenceState.AWAY && cnt.XMPPPresence != XMPPPresenceState.AVAILABLE && cnt.XMPPPresence != XMPPPresenceState.DND)
                                 {
                                     cnt.XMPPPresence = XMPPPresenceState.OFFLINE;
                                 }
                             }
                             else if (current == XMPPPresenceState.UNKNOWN)
                             {
-                                if (cnt.XMPPPresence != XMPPPresenceState.OFFLINE)
+                                if (cnt.XMPPPresence != XMPPPresenceState.OFFLINE && cnt.XMPPPresence != XMPPPresenceState.AWAY && cnt.XMPPPresence != XMPPPresenceState.AVAILABLE && cnt.XMPPPresence != XMPPPresenceState.DND)
                                 {
                                     cnt.XMPPPresence = XMPPPresenceState.UNKNOWN;
                                 }
