@@ -390,7 +390,7 @@ namespace CalriRo
                         }
                     }
                 }
-                else
+                else if (this.AssociatedConference != null)
                 {
                     Participant participant = null;
                     foreach (Participant p in this.AssociatedConference.Participants)
@@ -650,7 +650,7 @@ namespace CalriRo
             {
                 // Dispatcher.Invoke is synchronous, so a caller on another thread waits until the
                 // adapter call returns.
-                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new DelegateConferenceCall(this.ConferenceCall), new object[] { heldCall, activeCall });
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new DelegateConferenceCall(this.ConferenceCall), heldCall, activeCall);
             }
             else
             {
