@@ -73,9 +73,9 @@ namespace CalriRo
 
         public void Update(CallSessionData data, bool showActiveCall)
         {
-            // callData is replaced before the comparisons below, so the conference id check
-            // compares the object with itself and the change branch is never taken.
-            callData = data;
+            // callData keeps the previously known values, so the comparisons below see what
+            // changed in the incoming data before it is merged in.
+            if (callData == null) callData = data;
             if (data != null)
             {
                 bool updateButtonView = false;
