@@ -55,6 +55,10 @@ namespace CalriRo
 
 		private StringBuilder userInputText = new StringBuilder();
 		private string lastDialed = string.Empty;
+		private static readonly DependencyProperty isDialPadModePropertyShared = DependencyProperty.Register("IsDialPadMode", typeof(bool), typeof(UserControlDTMFKeyPad), new PropertyMetadata(false));
+
+		private static readonly DependencyProperty displayTextPropertyShared = DependencyProperty.Register("DisplayText", typeof(string), typeof(UserControlDTMFKeyPad), new PropertyMetadata(string.Empty));
+
 		public readonly DependencyProperty IsDialPadModeProperty;
 
 		public readonly DependencyProperty DisplayTextProperty;
@@ -109,7 +113,7 @@ namespace CalriRo
 					keyRedial.Visibility = Visibility.Hidden;
 					keyCall.Visibility = Visibility.Hidden;
 					keyBackspace.Visibility = Visibility.Hidden;
-					call_icon_area_green_bg.Fill = dtmf_key_area_inlay_bg.Fill;
+					call_icon_area_green_bg.Fill = dtmf_key_area_inlay_bg.Fill.Clone();
 					call_icon_area_green_bg.Fill.Opacity = 0.05;
 				}
 				else
@@ -140,10 +144,10 @@ namespace CalriRo
 			dtmf_keypad.Focusable = true;
 
 			if (this.IsDialPadModeProperty == null)
-			{ this.IsDialPadModeProperty = DependencyProperty.Register("IsDialPadMode", typeof(bool), typeof(UserControlDTMFKeyPad), new PropertyMetadata(false)); }
+			{ this.IsDialPadModeProperty = isDialPadModePropertyShared; }
 
 			if (this.DisplayTextProperty == null)
-			{ this.DisplayTextProperty = DependencyProperty.Register("DisplayText", typeof(string), typeof(UserControlDTMFKeyPad), new PropertyMetadata(string.Empty)); }
+			{ this.DisplayTextProperty = displayTextPropertyShared; }
 		}
 
 		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
