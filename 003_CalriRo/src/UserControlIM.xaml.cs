@@ -416,10 +416,9 @@ namespace CalriRo
                             // Filter index 2 is the RTF entry in the filter string; any other
                             // choice saves plain text.
                             textRange.Save(memStream, sfd.FilterIndex == 2 ? DataFormats.Rtf : DataFormats.Text);
-                            // The bytes are decoded with the system default code page and then
-                            // re-written as UTF-8, so non-ASCII text depends on that code page
-                            // matching the saved bytes.
-                            data = System.Text.Encoding.Default.GetString(memStream.ToArray());
+                            // The bytes are decoded as UTF-8, the encoding the range is saved
+                            // in, and then re-written as UTF-8.
+                            data = System.Text.Encoding.UTF8.GetString(memStream.ToArray());
                         }
                         writer.Write(data);
                         writer.Close();
@@ -504,7 +503,12 @@ namespace CalriRo
             else
             {
                 //this person is not a part of this conversation yet but sent a message!
-                FullIMUser senderFullIMUserFromContactList = new FullIMUser(getContactfromJID(fromUser));
+                Contact senderContact = getContactfromJID(fromUser);
+                if (senderContact == null)
+                {
+                    return;
+                }
+                FullIMUser senderFullIMUserFromContactList = new FullIMUser(senderContact);
                 FullIMUserList.Add(senderFullIMUserFromContactList); //for all practical purposes added receiver
                 // With no active conversation the sender becomes the active one; otherwise they
                 // are added as blinking so the current view is kept.
@@ -766,15 +770,14 @@ namespace CalriRo
         }
         public void addEmoticontoCurrentIM(string p)
         {
-            // Appends to the last paragraph, or adds a new one when the document has none;
-            // re-adding an existing last paragraph is what this relies on to keep a single block.
+            // Appends to the last paragraph, or adds a new one when the document has none.
             Paragraph paragraph = rtbIMCurrent.Document.Blocks.LastBlock as Paragraph;
             if (paragraph == null)
             {
                 paragraph = new Paragraph();
+                rtbIMCurrent.Document.Blocks.Add(paragraph);
             }
             paragraph.Inlines.Add(p);
-            rtbIMCurrent.Document.Blocks.Add(paragraph);
             rtbIMCurrent.Focus();
             rtbIMCurrent.CaretPosition = rtbIMCurrent.Document.ContentEnd;
         }
