@@ -60,6 +60,10 @@ namespace CalriRo
         /// LoadUserProfiles does nothing, so a reload cannot overwrite unsaved changes.
         /// </summary>
         public bool isDirty = false;
+        /// <summary>
+        /// Panel that last subscribed to the shared main control's profile update event.
+        /// </summary>
+        private static UserControlSettingsProfiles currentInstance = null;
         #endregion
 
         public UserControlSettingsProfiles()
@@ -72,9 +76,14 @@ namespace CalriRo
             this.cmbMobilityMode.Items.Add(UserControlMain.GetInstance().ResourceStrings["String_UseDefaultDeskphone"].ToString());
             this.cmbMobilityMode.Items.Add(UserControlMain.GetInstance().ResourceStrings["String_FwdMobTwinTelecomm"].ToString());
             this.cmbActiveGreeting.Items.Clear();
-            // The main control is a single shared instance that outlives this panel. Removing the
-            // handler before adding it keeps a re-created panel from being subscribed twice and
-            // reloading twice per update.
+            // The main control is a single shared instance that outlives this panel. The handler
+            // of the previously created panel is removed before this one is added, so a re-created
+            // panel does not leave the old one subscribed and reloading on every update.
+            if (currentInstance != null)
+            {
+                UserControlMain.GetInstance().ProfileUpdateEvent -= new UserControlMain.ProfileUpdateEventHandler(currentInstance.UserControlSettingsProfiles_ProfileUpdateEvent);
+            }
+            currentInstance = this;
             UserControlMain.GetInstance().ProfileUpdateEvent -= new UserControlMain.ProfileUpdateEventHandler(UserControlSettingsProfiles_ProfileUpdateEvent);
             UserControlMain.GetInstance().ProfileUpdateEvent += new UserControlMain.ProfileUpdateEventHandler(UserControlSettingsProfiles_ProfileUpdateEvent);
 
@@ -295,9 +304,11 @@ namespace CalriRo
                                                                                     {
                                                                                         // The first match wins and the loop stops, so
                                                                                         // settings order decides between equal profiles.
-                                                                                        // Other profiles keep whatever active flag they
-                                                                                        // already had.
-                                                                                        setting.active = true;
+                                                                                        // All other profiles are made inactive.
+                                                                                        foreach (UserProfileSettings other in settings)
+                                                                                        {
+                                                                                            other.active = other == setting;
+                                                                                        }
                                                                                         setting.activeSpecified = true;
                                                                                         detectedSetting.active = false;
                                                                                         matchFound = true;
@@ -319,11 +330,14 @@ namespace CalriRo
                             }
                         }
                     }
-                    // Detected becomes active so that it is listed and shown as the current
-                    // profile.
+                    // Detected becomes the only active profile so that it is listed and shown as
+                    // the current profile.
                     if (!matchFound)
                     {
-                        detectedSetting.active = true;
+                        foreach (UserProfileSettings other in settings)
+                        {
+                            other.active = other == detectedSetting;
+                        }
                     }
                 }
             }
