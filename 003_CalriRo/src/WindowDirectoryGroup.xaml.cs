@@ -120,7 +120,7 @@ namespace CalriRo
             catch (Exception ex)
             { 
                 UserControlMain.GetInstance().CalriRoLogger.LogError("UpdateGroup", "Exception occured while performing group operation.", new Object[] { "INNEREXCEPTION : " + ex.InnerException, "STACKTRACE : " + ex.StackTrace });
-                return true;
+                return false;
             }
         }
 
