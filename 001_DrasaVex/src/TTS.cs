@@ -32,7 +32,7 @@ namespace DrasaVex
 
 
         // Object for knowing TTS is enabled or not
-        private bool isEnbled;
+        private bool isEnabled;
 
         // Stack for low priority messages: the newest is played and the older ones are dropped
         private Stack<string> lowMessagesStack;
@@ -56,7 +56,7 @@ namespace DrasaVex
         private BackgroundWorker playMessagesHigh;
 
         // Synthesizer object
-        private SpeechSynthesizer speechSyntheiszer;
+        private SpeechSynthesizer speechSynthesizer;
 
         // Current voice object
         private IVoice currentVoice;
@@ -127,12 +127,12 @@ namespace DrasaVex
                 if (value>=-10 && value<=10)
                 {
                     this.voiceSpeed = value;
-                    this.speechSyntheiszer.Rate = value;
+                    this.speechSynthesizer.Rate = value;
                 }
                 else
                 {
                     this.voiceSpeed = value;
-                    this.speechSyntheiszer.Rate = 0;
+                    this.speechSynthesizer.Rate = 0;
                 }
             }
         }
@@ -152,12 +152,12 @@ namespace DrasaVex
                 if(value>=0 && value<=100)
                 {
                     this.voiceVolume = value;
-                    this.speechSyntheiszer.Volume = value;
+                    this.speechSynthesizer.Volume = value;
                 }
                 else
                 {
                     this.voiceVolume = value;
-                    this.speechSyntheiszer.Volume = 50;
+                    this.speechSynthesizer.Volume = 50;
                 }
             }
         }
@@ -167,7 +167,7 @@ namespace DrasaVex
         {
             get
             {
-                return this.isEnbled;
+                return this.isEnabled;
             }
 
             set
@@ -179,14 +179,14 @@ namespace DrasaVex
                     this.ClearLists();
                     this.StopThreads();
                 }
-                else if (!this.isEnbled)
+                else if (!this.isEnabled)
                 {
                     // Workers start only when speech was off, so enabling again adds none; the
                     // flag is set only after they start.
                     this.StartThreads();
                 }
 
-                this.isEnbled = value;
+                this.isEnabled = value;
             }
         }
 
@@ -203,7 +203,7 @@ namespace DrasaVex
                 this.currentVoice = value;
                 // SelectVoice matches by the voice's Name, so the voice must be installed on this
                 // machine.
-                this.speechSyntheiszer.SelectVoice(this.currentVoice.Name);
+                this.speechSynthesizer.SelectVoice(this.currentVoice.Name);
             }
         }
 
@@ -294,7 +294,7 @@ namespace DrasaVex
         {
             this.GaldeviaTTSLogger.LogDebug("InitializeVoices", "Started");
             this.voices = new List<IVoice>();
-            foreach (var voice in this.speechSyntheiszer.GetInstalledVoices())
+            foreach (var voice in this.speechSynthesizer.GetInstalledVoices())
             {
                 // The list is built once in the constructor, so voices installed later do not
                 // appear in it.
@@ -315,8 +315,8 @@ namespace DrasaVex
                 promptBuilder.AppendText(message as string);
                 // Speak blocks until the message has been spoken, which keeps each worker on one
                 // message at a time.
-                this.speechSyntheiszer.Speak(promptBuilder);
-                this.GaldeviaTTSLogger.LogDebug("DoTTS", "Completed with message" + message as string);
+                this.speechSynthesizer.Speak(promptBuilder);
+                this.GaldeviaTTSLogger.LogDebug("DoTTS", "Completed with message" + message);
             }
             catch (Exception e)
             {
@@ -561,8 +561,8 @@ namespace DrasaVex
             this.highMessagesQueue = new Queue<string>();
 
             // Synthesizer creation
-            this.speechSyntheiszer = new SpeechSynthesizer();
-            this.voiceVolume = this.speechSyntheiszer.Volume;
+            this.speechSynthesizer = new SpeechSynthesizer();
+            this.voiceVolume = this.speechSynthesizer.Volume;
 
             // Event objects initialization
             this.lowMessageReceivedEvent = new ManualResetEventSlim(false);
