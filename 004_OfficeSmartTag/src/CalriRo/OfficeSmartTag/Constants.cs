@@ -13,20 +13,20 @@ namespace CalriRo.OfficeSmartTag
         /// <summary>
         /// Number of verbs on the own call tag type; must agree with get_VerbID numbering.
         /// </summary>
-        internal const int VerbIds = 1;
+        internal const int VerbCount = 1;
 
         internal const int PersonaVerbIdBase = 10;
 
         /// <summary>
         /// Number of persona verbs.
         /// </summary>
-        internal const int PersonaVerbIds = 13;
+        internal const int PersonaVerbCount = 13;
 
         /// <summary>
         /// Persona verb IDs run from 11 to 23; InvokeVerb2 and the caption check use this range.
         /// </summary>
         internal const int MinimumPersonaVerbId = PersonaVerbIdBase + 1;
-        internal const int MaximumPersonaVerbId = PersonaVerbIdBase + PersonaVerbIds;
+        internal const int MaximumPersonaVerbId = PersonaVerbIdBase + PersonaVerbCount;
 
         internal const string PersonaSmartTagName = "urn:schemas-microsoft-com:office:smarttags#PersonName";
 

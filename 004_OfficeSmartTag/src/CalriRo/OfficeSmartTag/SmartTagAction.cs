@@ -246,13 +246,13 @@ namespace CalriRo.OfficeSmartTag
 
         public int get_VerbCount(string smartTagName)
         {
-            var verb = 0;
+            var verbCount = 0;
             if (smartTagName == Constants.CollaborationSmartTagName)
-                verb = Constants.VerbIds;
+                verbCount = Constants.VerbCount;
             else if (smartTagName == Constants.PersonaSmartTagName)
-                verb = Constants.PersonaVerbIds;
+                verbCount = Constants.PersonaVerbCount;
 
-            return verb;
+            return verbCount;
         }
 
         /// <summary>

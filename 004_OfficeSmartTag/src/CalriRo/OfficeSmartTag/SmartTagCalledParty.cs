@@ -39,17 +39,17 @@ namespace CalriRo.OfficeSmartTag
         {
             get
             {
-                var ipName = string.Empty;
+                var processName = string.Empty;
 
                 try
                 {
-                    ipName = Process.GetCurrentProcess().ProcessName;
+                    processName = Process.GetCurrentProcess().ProcessName;
                 }
                 catch
                 {
                 }
 
-                return ipName;
+                return processName;
             }
         }
 
