@@ -32,14 +32,14 @@ namespace CalriRo.OfficeSmartTag
         /// </summary>
         private const string SmartTagRoot = @"SOFTWARE\Microsoft\Office\Common\Smart Tag\";
         private static readonly string SmartTagActionKey = @"SOFTWARE\Microsoft\Office\Common\Smart Tag\Actions\{0}";
-        private static readonly string SmartTagReconizerKey = @"SOFTWARE\Microsoft\Office\Common\Smart Tag\Recognizers\{0}";
+        private static readonly string SmartTagRecognizerKey = @"SOFTWARE\Microsoft\Office\Common\Smart Tag\Recognizers\{0}";
 
-        private static readonly string RootCLSIidKey = @"CLSID";
-        private static readonly string RootCLSIidBackSlashKey = @"CLSID\"; 
+        private static readonly string RootCLSIdKey = @"CLSID";
+        private static readonly string RootCLSIdBackSlashKey = @"CLSID\"; 
         private static readonly string SoftwareCLSIdKey = @"Software\Classes\CLSID";
         private static readonly string SoftwareCLSIdBackSlashKey = @"Software\Classes\CLSID\";
 
-        private static readonly string ImplementdCategoriesKey = "\\Implemented Categories";
+        private static readonly string ImplementedCategoriesKey = "\\Implemented Categories";
         private static readonly string InprocServerKey = "\\InprocServer32";
         private static readonly string ProgIdKey = "ProgId";
         /// <summary>
@@ -100,10 +100,10 @@ namespace CalriRo.OfficeSmartTag
             var guid = objectType.GUID.ToString("B");
             // The ProgId comes from the ProgId attribute, e.g. "CalriRo.OfficeSmartTagAction".
             var progId = smartTagType == SmartTagType.Action ? Marshal.GenerateProgIdForType(typeof(SmartTagAction)) : Marshal.GenerateProgIdForType(typeof(SmartTagRecognizer));
-            var subKeyName = (smartTagType == SmartTagType.Action) ? SmartTagActionKey : SmartTagReconizerKey;
+            var subKeyFormat = (smartTagType == SmartTagType.Action) ? SmartTagActionKey : SmartTagRecognizerKey;
 
             // Create registration key for smart tag in HKLM
-            var keySmartTag = string.Format(subKeyName, guid);
+            var keySmartTag = string.Format(subKeyFormat, guid);
 
             // An empty key is enough; its presence alone registers the tag with Office.
             using (Registry.LocalMachine.CreateSubKey(keySmartTag, RegistryKeyPermissionCheck.ReadWriteSubTree))
@@ -134,30 +134,30 @@ namespace CalriRo.OfficeSmartTag
             }
 
             //Create ProgID/CLSID key
-            using (var key = Registry.ClassesRoot.CreateSubKey(progId + BackSlash + RootCLSIidKey))
+            using (var key = Registry.ClassesRoot.CreateSubKey(progId + BackSlash + RootCLSIdKey))
             {
                 key.SetValue(null, guid);
             }
 
             //Create CLSID key
-            using (var key = Registry.ClassesRoot.CreateSubKey(RootCLSIidBackSlashKey + guid))
+            using (var key = Registry.ClassesRoot.CreateSubKey(RootCLSIdBackSlashKey + guid))
             {
                 key.SetValue(null, objectType.FullName);
             }
 
             // AIPOutlookPlugin - [BUG 86777] - Caller ID missing fron Outlook meetings using OfficeSmartTag
             // Create category key
-            using (Registry.ClassesRoot.CreateSubKey(RootCLSIidBackSlashKey + guid + ImplementdCategoriesKey, RegistryKeyPermissionCheck.ReadWriteSubTree))
+            using (Registry.ClassesRoot.CreateSubKey(RootCLSIdBackSlashKey + guid + ImplementedCategoriesKey, RegistryKeyPermissionCheck.ReadWriteSubTree))
             {
             }
 
             // Create category key
-            using (Registry.ClassesRoot.CreateSubKey(RootCLSIidBackSlashKey + guid + ImplementdCategoriesKey + DotNetImplementedCategoryGuid, RegistryKeyPermissionCheck.ReadWriteSubTree))
+            using (Registry.ClassesRoot.CreateSubKey(RootCLSIdBackSlashKey + guid + ImplementedCategoriesKey + DotNetImplementedCategoryGuid, RegistryKeyPermissionCheck.ReadWriteSubTree))
             {
             }
 
             // Create InprocServer32 key
-            using (var key = Registry.ClassesRoot.CreateSubKey(RootCLSIidBackSlashKey + guid + InprocServerKey))
+            using (var key = Registry.ClassesRoot.CreateSubKey(RootCLSIdBackSlashKey + guid + InprocServerKey))
             {
                 // mscoree.dll is the in-process server, so COM loads the CLR, which then finds the
                 // type by Class, Assembly and CodeBase.
@@ -171,7 +171,7 @@ namespace CalriRo.OfficeSmartTag
 
             // A per-version copy of the same values lets the runtime resolve this assembly version
             // specifically.
-            using (var key = Registry.ClassesRoot.CreateSubKey(RootCLSIidBackSlashKey + guid + InprocServerKey + BackSlash + assembly.GetName().Version.ToString()))
+            using (var key = Registry.ClassesRoot.CreateSubKey(RootCLSIdBackSlashKey + guid + InprocServerKey + BackSlash + assembly.GetName().Version.ToString()))
             {
                 key.SetValue("Class", objectType.FullName);
                 key.SetValue("Assembly", assembly.FullName);
@@ -180,7 +180,7 @@ namespace CalriRo.OfficeSmartTag
             }
 
             // Create ProgID key
-            using (var key = Registry.ClassesRoot.CreateSubKey(RootCLSIidBackSlashKey + guid + BackSlash + ProgIdKey))
+            using (var key = Registry.ClassesRoot.CreateSubKey(RootCLSIdBackSlashKey + guid + BackSlash + ProgIdKey))
             {
                 key.SetValue(null, Marshal.GenerateProgIdForType(objectType));
             }
@@ -202,13 +202,13 @@ namespace CalriRo.OfficeSmartTag
             }
 
             // Create category key
-            using (Registry.LocalMachine.CreateSubKey(SoftwareCLSIdBackSlashKey + guid + ImplementdCategoriesKey, RegistryKeyPermissionCheck.ReadWriteSubTree))
+            using (Registry.LocalMachine.CreateSubKey(SoftwareCLSIdBackSlashKey + guid + ImplementedCategoriesKey, RegistryKeyPermissionCheck.ReadWriteSubTree))
             {
 
             }
 
             // Create category key
-            using (Registry.LocalMachine.CreateSubKey(SoftwareCLSIdBackSlashKey + guid + ImplementdCategoriesKey + DotNetImplementedCategoryGuid))
+            using (Registry.LocalMachine.CreateSubKey(SoftwareCLSIdBackSlashKey + guid + ImplementedCategoriesKey + DotNetImplementedCategoryGuid))
             {
 
             }
@@ -250,10 +250,10 @@ namespace CalriRo.OfficeSmartTag
             var guid = objectType.GUID.ToString("B");
             var progId = smartTagType == SmartTagType.Action ? Marshal.GenerateProgIdForType(typeof(SmartTagAction)) : Marshal.GenerateProgIdForType(typeof(SmartTagRecognizer));
             
-            var subKeyName = (smartTagType == SmartTagType.Action) ? SmartTagActionKey : SmartTagReconizerKey;
+            var subKeyFormat = (smartTagType == SmartTagType.Action) ? SmartTagActionKey : SmartTagRecognizerKey;
 
             // Delete key from HKLM
-            var keySmartTag = string.Format(subKeyName, guid);
+            var keySmartTag = string.Format(subKeyFormat, guid);
             // false means a missing key is not an error, so unregistering twice is allowed.
             Registry.LocalMachine.DeleteSubKey(keySmartTag, false);
 
@@ -269,7 +269,7 @@ namespace CalriRo.OfficeSmartTag
             }
 
             // Delete CLSDID from HKCR
-            using (var key = Registry.ClassesRoot.OpenSubKey(RootCLSIidKey, true))
+            using (var key = Registry.ClassesRoot.OpenSubKey(RootCLSIdKey, true))
             {
                 if (key != null)
                     if (key.OpenSubKey(guid, true) != null)
@@ -289,9 +289,9 @@ namespace CalriRo.OfficeSmartTag
 
             // Removes a {guid} key directly under each loaded user hive; hives not currently
             // loaded are not touched.
-            foreach (var subKeyName2 in subKeyNames)
+            foreach (var userKeyName in subKeyNames)
             {
-                Registry.Users.DeleteSubKey(subKeyName2 + BackSlash + guid, false);
+                Registry.Users.DeleteSubKey(userKeyName + BackSlash + guid, false);
             }
         }
     }
