@@ -10,7 +10,7 @@ using Microsoft.Win32;
 
 namespace CalriRo.OfficeSmartTag
 {
-    //[BUG 87903] replace hossle associated with Smart Tag XML Loader with a new Smart Tag processor using C#
+    // replace hossle associated with Smart Tag XML Loader with a new Smart Tag processor using C#
     [ProgId("CalriRo.OfficeSmartTagAction"), ComVisible(true), Guid("ED5DF8FD-09A8-45F7-AEBE-25196B0E69B9")]
     public class SmartTagAction : SmartTagActivation, ISmartTagAction, ISmartTagAction2
     {
@@ -304,8 +304,6 @@ namespace CalriRo.OfficeSmartTag
 
         #region ISmartTagAction2 Members
 
-        //BOF001
-        //Port update from CalriRo_GA_branch to CalriRo_MR_branch
         public void InvokeVerb2(int verbID, string applicationName, object target, ISmartTagProperties properties, string text, string xml, int localeID)
         {
             try
@@ -314,7 +312,6 @@ namespace CalriRo.OfficeSmartTag
 
                 try
                 {
-                    //[BUG 87903] Smart Tag action issing in Outlook 2003
                     LogToFile("InvokeVerb2: verbID='" + verbID.ToString() + "' app='" + applicationName + "' text='" + text + "' XML='" + xml + "'");
                 }
                 catch
@@ -367,7 +364,6 @@ namespace CalriRo.OfficeSmartTag
             try
             {
                 LogToFile("SmartTagInitialize-Start");
-                //BUG 86835
                 var culture = CultureInfo.GetCultureInfo("en-US");
 
                 switch (Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName)
@@ -409,7 +405,7 @@ namespace CalriRo.OfficeSmartTag
                         localisedCallString = "Ara";
                         break;
                     case "zh":
-                        localisedCallString = "呼叫"; //Review: Taken from BSM provided by APAC Sales - message ID 328
+                        localisedCallString = "呼叫";
 			            break;                   
                     default:
                         localisedCallString = "Call"; //Set English default
@@ -490,7 +486,6 @@ namespace CalriRo.OfficeSmartTag
             return captionText;
         }
 
-        //EOF001
 
         #endregion
     }

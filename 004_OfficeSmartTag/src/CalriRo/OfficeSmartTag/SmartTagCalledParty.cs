@@ -9,16 +9,10 @@ namespace CalriRo.OfficeSmartTag
     {
         #region Fields
 
-        //BOF001
-        //************************************************************
         private readonly string applicationName = string.Empty;
 
         private string name = string.Empty;
         private string number = string.Empty;
-
-        //************************************************************
-
-        //EOF001
 
         #endregion
 
@@ -33,8 +27,6 @@ namespace CalriRo.OfficeSmartTag
 
         #region Properties
 
-        //BOF001
-        //************************************************************
         private static string ProcessName
         {
             get
@@ -53,7 +45,6 @@ namespace CalriRo.OfficeSmartTag
             }
         }
 
-        //************************************************************
 
 
         public string Name

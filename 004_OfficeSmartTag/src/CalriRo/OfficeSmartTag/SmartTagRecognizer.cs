@@ -7,7 +7,7 @@ using Microsoft.Win32;
 
 namespace CalriRo.OfficeSmartTag
 {
-    //[BUG 87903] replace hossle associated with Smart Tag XML Loader with a new Smart Tag processor using C#
+    // replace hossle associated with Smart Tag XML Loader with a new Smart Tag processor using C#
     [ProgId("CalriRo.OfficeSmartTagRecogniser"), Guid("CB056F63-64C9-4A3B-8F2C-DC9747555289"), ComVisible(true)]
     public class SmartTagRecognizer : SmartTagActivation, ISmartTagRecognizer, ISmartTagRecognizer2
     {
@@ -105,13 +105,9 @@ namespace CalriRo.OfficeSmartTag
                     // call our extract numbers function
                     var matches = this.ExtractNumbers(text);
 
-                    //BOF001
-                    //GaldeviaIPOffice_GA_Activity_9457_Branch_Misc_Merge
-                    //Update from CalriRo_GA_branch to CalriRo_MR_branch
                     //ACE sends all phone numbers in hyperllink, copy-paster or indicator(without clicking on it) forms
                     string match, removeHead, removeTail;
 
-                    //EOF001
                     foreach (Match m in matches)
                     {
                         match = "";

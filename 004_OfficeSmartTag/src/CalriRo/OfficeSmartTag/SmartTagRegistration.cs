@@ -145,7 +145,6 @@ namespace CalriRo.OfficeSmartTag
                 key.SetValue(null, objectType.FullName);
             }
 
-            // AIPOutlookPlugin - [BUG 86777] - Caller ID missing fron Outlook meetings using OfficeSmartTag
             // Create category key
             using (Registry.ClassesRoot.CreateSubKey(RootCLSIdBackSlashKey + guid + ImplementedCategoriesKey, RegistryKeyPermissionCheck.ReadWriteSubTree))
             {
