@@ -105,11 +105,11 @@ namespace CalriVan
             // A null version means no Internet Explorer key was found under either registry view;
             // both that case and a version starting with "6" send the page to the external browser
             // and leave ieBrowser null.
-            string strIEVesrsion = ReadRegistry(@"SOFTWARE\Microsoft\Internet Explorer");
+            string strIEVersion = ReadRegistry(@"SOFTWARE\Microsoft\Internet Explorer");
             bool bIsIEOlderVersion = true;           
-            if(strIEVesrsion != null)
-                bIsIEOlderVersion = strIEVesrsion.StartsWith("6");
-            if (strIEVesrsion != null && !bIsIEOlderVersion)
+            if(strIEVersion != null)
+                bIsIEOlderVersion = strIEVersion.StartsWith("6");
+            if (strIEVersion != null && !bIsIEOlderVersion)
             {
                 ieBrowser = new WebBrowser();
                 ieBrowser.Dock = DockStyle.Fill;
@@ -125,13 +125,13 @@ namespace CalriVan
         {
             try
             {
-                UInt32 capability = 0;
-                // The first call passes a null buffer, so capability receives the required length
+                UInt32 capacity = 0;
+                // The first call passes a null buffer, so capacity receives the required length
                 // in characters including the terminator; the second call fills a buffer of that
                 // size.
-                AssocQueryString(AssocF.None, AssocStr.Executable, "http", "open", null, ref capability);
-                StringBuilder rBuilder = new StringBuilder((int)capability);
-                AssocQueryString(AssocF.None, AssocStr.Executable, "http", "open", rBuilder, ref capability);
+                AssocQueryString(AssocF.None, AssocStr.Executable, "http", "open", null, ref capacity);
+                StringBuilder rBuilder = new StringBuilder((int)capacity);
+                AssocQueryString(AssocF.None, AssocStr.Executable, "http", "open", rBuilder, ref capacity);
                 string executablePath = rBuilder.ToString();
                 if (!String.IsNullOrEmpty(executablePath))
                 {
@@ -182,10 +182,8 @@ namespace CalriVan
 
         public string ReadRegistry(string KeyName)
         {
-            // Opening the registry key
-            RegistryKey rk = Registry.LocalMachine;
             // Open a subKey as read-only
-            RegistryKey subKey = rk.OpenSubKey(KeyName);
+            RegistryKey subKey = Registry.LocalMachine.OpenSubKey(KeyName);
             // When the key is missing, this retries once under the 32-bit view; the name check
             // ends the recursion if that key is missing too. The retry always reads the Internet
             // Explorer key, whatever KeyName was passed.
@@ -194,8 +192,7 @@ namespace CalriVan
                 const string wowKeyName = @"SOFTWARE\Wow6432Node\Microsoft\Internet Explorer";
                 if (string.Equals(KeyName, wowKeyName, StringComparison.OrdinalIgnoreCase))
                     return null;
-                string strReadRegistry1 = ReadRegistry(wowKeyName);
-                return strReadRegistry1;
+                return ReadRegistry(wowKeyName);
             }
             else
             {
@@ -225,7 +222,7 @@ namespace CalriVan
             return "Authorization: Basic " + authInfo + Environment.NewLine;
         }
 
-        private void IEWebBrowser_Load(Object sender, EventArgs e)
+        private void WebHost_Load(Object sender, EventArgs e)
         {
             try
             {
@@ -292,9 +289,8 @@ namespace CalriVan
         {
             try
             {
-                IntPtr pHandle = GetCurrentProcess();
                 // Passing -1 for both sizes asks Windows to trim the process working set.
-                SetProcessWorkingSetSize(pHandle, -1, -1);
+                SetProcessWorkingSetSize(GetCurrentProcess(), -1, -1);
             }
             catch (Exception ex)
             {
@@ -309,13 +305,13 @@ namespace CalriVan
                 RegistryKey rk = Registry.LocalMachine.OpenSubKey(initPath);
                 // A missing initPath makes rk null, which throws here and is caught, so the method
                 // returns false.
-                string[] multiStringArray = rk.GetSubKeyNames();
+                string[] subKeyNames = rk.GetSubKeyNames();
                 rk.Close();
 
-                foreach (string s in multiStringArray)
+                foreach (string s in subKeyNames)
                 {
-                    string Path = initPath + "\\" + s;
-                    RegistryKey rkInner = Registry.LocalMachine.OpenSubKey(Path);
+                    string subKeyPath = initPath + "\\" + s;
+                    RegistryKey rkInner = Registry.LocalMachine.OpenSubKey(subKeyPath);
                     string[] strNames = rkInner.GetValueNames();
 
                     foreach (var item in strNames)
@@ -397,7 +393,7 @@ namespace CalriVan
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Galdevia";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.WebHost_FormClosing);
-            this.Load += new System.EventHandler(this.IEWebBrowser_Load);
+            this.Load += new System.EventHandler(this.WebHost_Load);
             this.Resize += new System.EventHandler(this.WebHost_Resize);
             this.ResumeLayout(false);
         }
