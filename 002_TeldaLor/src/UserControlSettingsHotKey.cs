@@ -29,12 +29,12 @@ namespace TeldaLor
         }
 
         /// <summary>
-        /// Key value 0 is listed as the localized "none" string instead of as a Keys value. Keys or
+        /// Key value Keys.None is listed as the localized "none" string instead of as a Keys value. Keys or
         /// strings already present are skipped, so repeated calls never add duplicates.
         /// </summary>
         public void AddKeyToCombo(System.Windows.Forms.Keys key)
         {
-            if ((int)key == 0)
+            if (key == System.Windows.Forms.Keys.None)
             {
                 if (!cmbHotKeyChar.Items.Contains(ACAUtility.ResourceStrings["String_HotKeyNone"].ToString()))
                 {
@@ -118,7 +118,7 @@ namespace TeldaLor
 
         /// <summary>
         /// Marks the combo as focused before speaking, so selection changes made with the keyboard
-        /// afterwards are announced by comboGotFocus.
+        /// afterwards are announced by SpeakSelectedHotKeyChar.
         /// </summary>
         private void cmbHotKeyChar_GotFocus(object sender, RoutedEventArgs e)
         {
@@ -145,10 +145,10 @@ namespace TeldaLor
         }
         private void cmbHotKeyChar_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            comboGotFocus(sender);
+            SpeakSelectedHotKeyChar(sender);
         }
 
-        private void comboGotFocus(object sender)
+        private void SpeakSelectedHotKeyChar(object sender)
         {
             try
             {
@@ -164,7 +164,7 @@ namespace TeldaLor
             }
             catch (Exception Err)
             {
-                MainWindow.Instance.TeldaLorLogger.LogError("comboGotFocus", Err.ToString());
+                MainWindow.Instance.TeldaLorLogger.LogError("SpeakSelectedHotKeyChar", Err.ToString());
             }
         }
 
@@ -180,10 +180,10 @@ namespace TeldaLor
                 {
                     cbCtrl.IsChecked = ((HotKeys)lvHotKeys.SelectedItem).Control;
                     cbShft.IsChecked = ((HotKeys)lvHotKeys.SelectedItem).Shift;
-                    // A key character of 0 matches no combo item, so the next step selects index
+                    // A key character of Keys.None matches no combo item, so the next step selects index
                     // 0, where the "none" entry is expected to be.
                     cmbHotKeyChar.SelectedItem = MainWindow.Instance.GetKeyChar(((HotKeys)lvHotKeys.SelectedItem).Key);
-                    if (MainWindow.Instance.GetKeyChar(((HotKeys)lvHotKeys.SelectedItem).Key) == 0)
+                    if (MainWindow.Instance.GetKeyChar(((HotKeys)lvHotKeys.SelectedItem).Key) == System.Windows.Forms.Keys.None)
                     {
                         cmbHotKeyChar.SelectedIndex = 0;
                     }
@@ -211,15 +211,15 @@ namespace TeldaLor
             string strTTS = string.Empty;
             try
             {
-                foreach (HotKeys Key in Config.Hotkeys.Keys)
+                foreach (HotKeys hotKey in Config.Hotkeys.Keys)
                 {
-                    if (Key.Name != null && Key.Name != "")
+                    if (hotKey.Name != null && hotKey.Name != "")
                     {
-                        string Control = Key.Control ? ACAUtility.ResourceStrings["String_LabelControl"].ToString() : "";
-                        string Shift = Key.Shift ? ACAUtility.ResourceStrings["String_LabelShift"].ToString() : "";
+                        string Control = hotKey.Control ? ACAUtility.ResourceStrings["String_LabelControl"].ToString() : "";
+                        string Shift = hotKey.Shift ? ACAUtility.ResourceStrings["String_LabelShift"].ToString() : "";
                         strTTS = strTTS + (string.Format(ACAUtility.ResourceStrings["String_ValueOf"].ToString(),
-                                Key.Name,
-                                Control + Shift + "    " + Key.Key.ToString() + "    "));
+                                hotKey.Name,
+                                Control + Shift + "    " + hotKey.Key.ToString() + "    "));
                     }
                 }
                 // When no speech engine exists, nothing is spoken and no error is raised.
@@ -256,7 +256,7 @@ namespace TeldaLor
             if (lvHotKeys.SelectedItem != null)
             {
                 // Genric check for HotKey conflicts in ACA
-                string ACA_Key = (string)cmbHotKeyChar.SelectedItem.ToString();
+                string ACA_Key = cmbHotKeyChar.SelectedItem.ToString();
                 bool ACA_Control = cbCtrl.IsChecked ?? false;
                 bool ACA_Shift = cbShft.IsChecked ?? false;
                 for (int i = 0; i < lvHotKeys.Items.Count; i++)
@@ -285,7 +285,7 @@ namespace TeldaLor
                 // loader skips some entries and list positions can differ from config positions.
                 int _index = lvHotKeys.SelectedIndex;
                 int _keyIndex = Config.Hotkeys.Keys.IndexOf((HotKeys)lvHotKeys.SelectedItem);
-                Config.Hotkeys.Keys[_keyIndex].Key = (string)cmbHotKeyChar.SelectedItem.ToString();
+                Config.Hotkeys.Keys[_keyIndex].Key = cmbHotKeyChar.SelectedItem.ToString();
                 Config.Hotkeys.Keys[_keyIndex].Control = cbCtrl.IsChecked ?? false;
                 Config.Hotkeys.Keys[_keyIndex].Shift = cbShft.IsChecked ?? false;
                 if (((HotKeys)lvHotKeys.SelectedItem).Name.Equals(ACAUtility.ResourceStrings["String_HotKeyNone"].ToString()))
@@ -312,15 +312,15 @@ namespace TeldaLor
             {
                 // Rows are added in configuration order. Null entries and entries without a name
                 // are skipped.
-                foreach (HotKeys Key in MainWindow.Instance.HotkeyConfig.Hotkeys.Keys)
+                foreach (HotKeys hotKey in MainWindow.Instance.HotkeyConfig.Hotkeys.Keys)
                 {
-                    if (Key != null && Key.Name != null && Key.Name != "")
+                    if (hotKey != null && hotKey.Name != null && hotKey.Name != "")
                     {
-                        if (Key.Key.Equals(ACAUtility.ResourceStrings["String_HotKeyNone"].ToString()))
+                        if (hotKey.Key.Equals(ACAUtility.ResourceStrings["String_HotKeyNone"].ToString()))
                         {
-                            Key.Key = ACAUtility.ResourceStrings["String_HotKeyNone"].ToString();
+                            hotKey.Key = ACAUtility.ResourceStrings["String_HotKeyNone"].ToString();
                         }
-                        lvHotKeys.Items.Add(Key);
+                        lvHotKeys.Items.Add(hotKey);
                     }
                 }
             }
