@@ -36,10 +36,10 @@ namespace TeldaLor {
         /// </summary>
         private void AttachHandlers() {
             
-            tbApplicationServerAddress.GotFocus+= new RoutedEventHandler(ButtonGotFocus);
-            tbApplicationServerPort.GotFocus+= new RoutedEventHandler(ButtonGotFocus);
-            tbUsername.GotFocus += new RoutedEventHandler(ButtonGotFocus);
-            pbPassword.GotFocus+= new RoutedEventHandler(ButtonGotFocus);
+            tbApplicationServerAddress.GotFocus+= new RoutedEventHandler(FieldGotFocus);
+            tbApplicationServerPort.GotFocus+= new RoutedEventHandler(FieldGotFocus);
+            tbUsername.GotFocus += new RoutedEventHandler(FieldGotFocus);
+            pbPassword.GotFocus+= new RoutedEventHandler(FieldGotFocus);
             cbSecureMode.GotFocus+= new RoutedEventHandler(cbGotFocus);
         }
         
@@ -62,7 +62,7 @@ namespace TeldaLor {
         /// silent. Cases match x:Name values in the XAML, and a renamed control loses its
         /// announcement without any error.
         /// </summary>
-        private void ButtonGotFocus(object sender, RoutedEventArgs e)
+        private void FieldGotFocus(object sender, RoutedEventArgs e)
         {
             
             if (sender.GetType() == typeof(TextBox))

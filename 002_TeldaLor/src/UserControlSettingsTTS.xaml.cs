@@ -110,13 +110,13 @@ namespace TeldaLor
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            chkEnableTTS.GotFocus += new RoutedEventHandler(cbGotFocus);
+            chkEnableTTS.GotFocus += new RoutedEventHandler(ControlGotFocus);
             chkEnableTTS.Checked += new RoutedEventHandler(cbChecked);
             chkEnableTTS.Unchecked += new RoutedEventHandler(cbChecked);
-            cmbVoices.GotFocus += new RoutedEventHandler(cbGotFocus);
-            sldRate.GotFocus += new RoutedEventHandler(cbGotFocus);
-            sldVolume.GotFocus += new RoutedEventHandler(cbGotFocus);
-            btnSample.GotFocus += new RoutedEventHandler(cbGotFocus);
+            cmbVoices.GotFocus += new RoutedEventHandler(ControlGotFocus);
+            sldRate.GotFocus += new RoutedEventHandler(ControlGotFocus);
+            sldVolume.GotFocus += new RoutedEventHandler(ControlGotFocus);
+            btnSample.GotFocus += new RoutedEventHandler(ControlGotFocus);
             btnSample.Click += new RoutedEventHandler(btnSample_Click);
         }
 
@@ -127,7 +127,7 @@ namespace TeldaLor
             ACAUtility.GaldeviaTTS.PlaySample(ACAUtility.ResourceStrings["String_SampleText"].ToString(),voices[cmbVoices.SelectedIndex], (int)sldVolume.Value, (int)sldRate.Value);
         }
 
-        private void cbGotFocus(object sender, RoutedEventArgs e)
+        private void ControlGotFocus(object sender, RoutedEventArgs e)
         {
             string msg=string.Empty;
             if (sender.GetType() == typeof(CheckBox))
