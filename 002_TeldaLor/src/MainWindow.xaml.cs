@@ -328,7 +328,7 @@ namespace TeldaLor
         /// Turns the saved key text (Keys.ToString(), e.g. "A", "D0", "F1") into the key; the
         /// "none" text and anything else gives Keys.None.
         /// </summary>
-        public Forms.Keys GetKeyChar(string keyText)
+        public Forms.Keys ParseKey(string keyText)
         {
             Forms.Keys key;
             return Enum.TryParse(keyText, out key) ? key : Forms.Keys.None;
@@ -347,7 +347,7 @@ namespace TeldaLor
             try
             {
                 ModifierKeys modifiers = (hotKey.Control ? ModifierKeys.Control : ModifierKeys.None) | (hotKey.Shift ? ModifierKeys.Shift : ModifierKeys.None);
-                this.hotKeys[index] = new HotKey(modifiers, this.GetKeyChar(hotKey.Key), this, HotKeyActions[index][0]);
+                this.hotKeys[index] = new HotKey(modifiers, this.ParseKey(hotKey.Key), this, HotKeyActions[index][0]);
                 this.hotKeys[index].HotKeyPressed += this.HotKey_Pressed;
             }
             catch (ApplicationException ex)

@@ -182,8 +182,8 @@ namespace TeldaLor
                     cbShft.IsChecked = ((HotKeys)lvHotKeys.SelectedItem).Shift;
                     // A key character of Keys.None matches no combo item, so the next step selects index
                     // 0, where the "none" entry is expected to be.
-                    cmbHotKeyChar.SelectedItem = MainWindow.Instance.GetKeyChar(((HotKeys)lvHotKeys.SelectedItem).Key);
-                    if (MainWindow.Instance.GetKeyChar(((HotKeys)lvHotKeys.SelectedItem).Key) == System.Windows.Forms.Keys.None)
+                    cmbHotKeyChar.SelectedItem = MainWindow.Instance.ParseKey(((HotKeys)lvHotKeys.SelectedItem).Key);
+                    if (MainWindow.Instance.ParseKey(((HotKeys)lvHotKeys.SelectedItem).Key) == System.Windows.Forms.Keys.None)
                     {
                         cmbHotKeyChar.SelectedIndex = 0;
                     }
