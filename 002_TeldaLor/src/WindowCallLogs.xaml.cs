@@ -185,7 +185,7 @@ namespace TeldaLor
 
                 // A new row is built for every event. Unlike the snapshot load, there is no
                 // name-or-number check here.
-                GetCallLogUpdate(eventEntry.entry);
+                AddCallLogEntry(eventEntry.entry);
 
                 //Refresh the List to reflect the changes
                 //As we have updated a List<Clas> we need to implicitly refresh it
@@ -231,7 +231,7 @@ namespace TeldaLor
                 //Our valid entry is determined by it having a name or a number
                 if (!string.IsNullOrEmpty(entry.calling_party_name) || !string.IsNullOrEmpty(entry.dialback_number))
                 {
-                    GetCallLogUpdate(entry);
+                    AddCallLogEntry(entry);
                 }
             }
         }
@@ -239,7 +239,7 @@ namespace TeldaLor
         /// <summary>
         /// It gives an update to the existing call log
         /// </summary>
-        private void GetCallLogUpdate(callLogEntry callEntry)
+        private void AddCallLogEntry(callLogEntry callEntry)
         {
             CallDetails details = new CallDetails();
 
@@ -290,7 +290,7 @@ namespace TeldaLor
 
 
             #region Process time/date in string format
-            string time = string.Empty;
+            string dayAndMonth = string.Empty;
             string date = string.Empty;
             string month = string.Empty;
 
@@ -306,12 +306,12 @@ namespace TeldaLor
                     month = details.FullDateTime.ToString("M", System.Globalization.CultureInfo.CreateSpecificCulture(System.Threading.Thread.CurrentThread.CurrentCulture.Name)).
                         Substring(0, details.FullDateTime.Month.ToString().Length + 1);
 
-                    time = month + " " + date;
+                    dayAndMonth = month + " " + date;
                 }
             }
             else if (System.Threading.Thread.CurrentThread.CurrentCulture.Name == "ko-KR" || System.Threading.Thread.CurrentThread.CurrentCulture.Name == "ja-JP")
             {
-                time = details.FullDateTime.ToString("M", System.Globalization.CultureInfo.CreateSpecificCulture(System.Threading.Thread.CurrentThread.CurrentCulture.Name));
+                dayAndMonth = details.FullDateTime.ToString("M", System.Globalization.CultureInfo.CreateSpecificCulture(System.Threading.Thread.CurrentThread.CurrentCulture.Name));
 
             }
             else 
@@ -343,12 +343,12 @@ namespace TeldaLor
                     month = month.Substring(0, 3);
                 }
                     
-                time = date + " " + month;
+                dayAndMonth = date + " " + month;
             }
             
             // The shown time is the day/month text followed by the culture's long time pattern. In
             // en-US, for example, this gives something like "07 Mar 3:05:09 PM".
-            details.Time = time + " " + details.FullDateTime.ToString("T", System.Globalization.CultureInfo.CreateSpecificCulture(System.Threading.Thread.CurrentThread.CurrentCulture.Name));
+            details.Time = dayAndMonth + " " + details.FullDateTime.ToString("T", System.Globalization.CultureInfo.CreateSpecificCulture(System.Threading.Thread.CurrentThread.CurrentCulture.Name));
             #endregion
             details.Duration = callEntry.duration;
             details.NumberOfCalls = callEntry.number_of_calls;
@@ -497,10 +497,8 @@ namespace TeldaLor
 
         private void ButtonOK_GotFocus(object sender, RoutedEventArgs e)
         {
-            string message = ACAUtility.ResourceStrings["String_Ok"].ToString();
-
             //Play out the Tooltip
-            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(ACAUtility.PromptLow), new MessageTTS(message, "ScreenExit"));
+            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(ACAUtility.PromptLow), new MessageTTS(ACAUtility.ResourceStrings["String_Ok"].ToString(), "ScreenExit"));
         }
 
         private void ButtonClearLogs_GotFocus(object sender, RoutedEventArgs e)
@@ -535,18 +533,14 @@ namespace TeldaLor
 
         private void MinimizeButton_GotFocus(object sender, RoutedEventArgs e)
         {
-            string message = ACAUtility.ResourceStrings["String_Minimize_CallLog"].ToString();
-
             //Play out the Tooltip
-            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(ACAUtility.PromptLow), new MessageTTS(message, "ScreenExit"));
+            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(ACAUtility.PromptLow), new MessageTTS(ACAUtility.ResourceStrings["String_Minimize_CallLog"].ToString(), "ScreenExit"));
         }
 
         private void CloseButton_GotFocus(object sender, RoutedEventArgs e)
         {
-            string message = ACAUtility.ResourceStrings["String_Close_CallLog"].ToString();
-
             //Play out the Tooltip
-            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(ACAUtility.PromptLow), new MessageTTS(message, "ScreenExit"));
+            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(ACAUtility.PromptLow), new MessageTTS(ACAUtility.ResourceStrings["String_Close_CallLog"].ToString(), "ScreenExit"));
         }
         #endregion
     }
