@@ -653,7 +653,7 @@ namespace TeldaLor
 
         public void UpdateConferenceButtonVisibility()
         {
-            int iRet = 0;
+            int connectedCallCount = 0;
             UserControlCallToast activeCallToast = null;
 
             Action SetAction = () =>
@@ -669,7 +669,7 @@ namespace TeldaLor
                             {
                                 if (item.CallStatus == ACAUtility.ResourceStrings["String_Answered"].ToString() || item.CallStatus == ACAUtility.ResourceStrings["String_On_Hold"].ToString() || item.CallStatus == ACAUtility.ResourceStrings["String_Off_Hold"].ToString())
                                 {
-                                    ++iRet;
+                                    ++connectedCallCount;
 
                                     if (!item.IsCallOnHold && !item.sessionData.held && item.sessionData.holdbuttonvisibility == Visibility.Visible)
                                     {
@@ -683,8 +683,8 @@ namespace TeldaLor
                         {
                             // The button is shown only when more than one call is answered, on
                             // hold or off hold. For example, one held call plus one active call
-                            // gives iRet = 2.
-                            activeCallToast.ConferenceButtonVisibility(iRet > 1);
+                            // gives connectedCallCount = 2.
+                            activeCallToast.ConferenceButtonVisibility(connectedCallCount > 1);
                         }
 
                     }
