@@ -234,8 +234,7 @@ namespace TeldaLor
                 // never stops the focus call below.
                 try
                 {
-                    WindowCallToast wCallToast = WindowCallToast.Instance;
-                    wCallToast.UpdateConferenceButtonVisibility();
+                    WindowCallToast.Instance.UpdateConferenceButtonVisibility();
                 }
                 catch { }
 
@@ -243,14 +242,14 @@ namespace TeldaLor
             }
         }
 
-        public void ConferenceButtonVisibility(bool bCongAvailable)
+        public void ConferenceButtonVisibility(bool conferenceAvailable)
         {
             // Invoke, not BeginInvoke, so the caller blocks until the button state is applied on
             // the UI thread.
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
             {
-                ButtonConference.Visibility = bCongAvailable ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
-                ButtonConference.Width = bCongAvailable ? 35 : 0;
+                ButtonConference.Visibility = conferenceAvailable ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
+                ButtonConference.Width = conferenceAvailable ? 35 : 0;
             }));
         }
 
@@ -259,17 +258,17 @@ namespace TeldaLor
         {
             if (sessionData.held)
             {
-                WindowCallToast wall = WindowCallToast.Instance;
-                UserControlCallToast ucct = wall.GetActiveCallToast();
-                if (ucct != null)
+                WindowCallToast windowCallToast = WindowCallToast.Instance;
+                UserControlCallToast activeToast = windowCallToast.GetActiveCallToast();
+                if (activeToast != null)
                 {
                     // CallId is compared by reference with ==, not by value; if that same call is
                     // active it is just retrieved, otherwise the active call and this one are
                     // swapped.
-                    if (ucct.CallId == sessionData.callId)
+                    if (activeToast.CallId == sessionData.callId)
                         adapter.RetrieveCall(sessionData.callId);
                     else
-                        adapter.AlternateCall(ucct.CallId, sessionData.callId);
+                        adapter.AlternateCall(activeToast.CallId, sessionData.callId);
                 }
                 else
                     adapter.RetrieveCall(sessionData.callId);
@@ -322,14 +321,14 @@ namespace TeldaLor
             if (sessionData.held)
             {
 
-                WindowCallToast wall = WindowCallToast.Instance;
-                UserControlCallToast ucct = wall.GetActiveCallToast();
-                if (ucct != null)
+                WindowCallToast windowCallToast = WindowCallToast.Instance;
+                UserControlCallToast activeToast = windowCallToast.GetActiveCallToast();
+                if (activeToast != null)
                 {
-                    if (ucct.CallId == sessionData.callId)
+                    if (activeToast.CallId == sessionData.callId)
                         adapter.RetrieveCall(sessionData.callId);
                     else
-                        adapter.AlternateCall(ucct.CallId, sessionData.callId);
+                        adapter.AlternateCall(activeToast.CallId, sessionData.callId);
                 }
                 else
                     adapter.RetrieveCall(sessionData.callId);
@@ -361,8 +360,7 @@ namespace TeldaLor
 
         private void buttonConference_Click(object sender, RoutedEventArgs e)
         {
-            WindowCallToast wCallToast = WindowCallToast.Instance;
-            wCallToast.InitiateAdHocConferenceCall();
+            WindowCallToast.Instance.InitiateAdHocConferenceCall();
         }
 
 
