@@ -225,16 +225,16 @@ namespace TeldaLor
         }
 
         //This method sets the button state to reflect the status of the Mute
-        public void SetMuteState(bool var)
+        public void SetMuteState(bool muted)
         {
             // Repeated calls with the same state do nothing, so images and tooltip are only
             // rewritten on a change.
-            if (var == mute)
+            if (muted == mute)
             {
                 return;
             }
 
-            mute = var;
+            mute = muted;
             // The tooltip names the action a click would perform: when muted it offers Unmute.
             if (mute == true)
             {
@@ -253,7 +253,7 @@ namespace TeldaLor
         }
 
         //This method sets the button state to reflect the status of the Hold
-        public void SetHoldState(bool var)
+        public void SetHoldState(bool held)
         {
             // Hold state is not tracked for remote sessions, so the hold button keeps the Join
             // look set by the REMOTE view.
@@ -262,12 +262,12 @@ namespace TeldaLor
                 return;
             }
 
-            if (var == hold)
+            if (held == hold)
             {
                 return;
             }
 
-            hold = var;
+            hold = held;
             // A held call shows the answer images with a Retrieve tooltip, because pressing it
             // resumes the call.
             if (hold == true)
