@@ -110,9 +110,7 @@ namespace TeldaLor
 
                     ttsText += " " + ACAUtility.ResourceStrings["String_Order"].ToString();
 
-                    string headerClicked1 = headerClicked.Tag as string;
-
-                    Sort(headerClicked1, direction);
+                    Sort(headerClicked.Tag as string, direction);
 
                     if (direction == ListSortDirection.Ascending)
                     {
@@ -374,15 +372,15 @@ namespace TeldaLor
 
                 if (((System.Windows.Controls.Button)(sender)).Tag != null)
                 {
-                    string name = ((System.Windows.Controls.Button)(sender)).Tag.ToString();
+                    string number = ((System.Windows.Controls.Button)(sender)).Tag.ToString();
 
                     try
                     {
                         // Only numeric tags are announced; anything that fails to parse leaves
                         // ttsText empty and nothing is spoken.
-                        Double.Parse(name);
+                        Double.Parse(number);
 
-                        foreach (char d in name)
+                        foreach (char d in number)
                         {
                             ttsText = ttsText + " " + ACAUtility.GetTranslatedNumber(d.ToString());
                         }
@@ -431,9 +429,9 @@ namespace TeldaLor
             // show None.
             if (value != null && value is InterfaceClassLibrary.callType)
             {
-                InterfaceClassLibrary.callType numberType = (InterfaceClassLibrary.callType)value;
+                InterfaceClassLibrary.callType entryType = (InterfaceClassLibrary.callType)value;
 
-                switch (numberType)
+                switch (entryType)
                 {
                     case InterfaceClassLibrary.callType.incoming:
                         return "IncomingCall";
