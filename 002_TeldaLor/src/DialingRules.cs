@@ -243,8 +243,7 @@ namespace TeldaLor
                 {
                     if (IsAreaCodeWithZero && (nNumberLen + 1 == Convert.ToInt32(national_phone_no_len[i])) && !sInputNumber.StartsWith("0"))
                     {
-                        string sNationalNumber = "0" + sInputNumber;
-                        return ProcessNationalNumber(sNationalNumber);
+                        return ProcessNationalNumber("0" + sInputNumber);
                     }
                 }
             }
@@ -437,7 +436,7 @@ namespace TeldaLor
             }
             string areaCityCode = Properties.Settings.Default.DialingRulesAreaCityCode;
             // Dial prefix for LD
-            string dialingPrefixLocal = Properties.Settings.Default.DialingRulesNumberForLongDistance;
+            string dialingPrefixLongDistance = Properties.Settings.Default.DialingRulesNumberForLongDistance;
             // Dial prefix for INTL
             string dialingPrefixInternational = Properties.Settings.Default.DialingRulesNumberForInternational;
             string internalExtsnLen = Properties.Settings.Default.DialingRulesInternalExtensionsLength;
@@ -479,13 +478,12 @@ namespace TeldaLor
                                 return dialingPrefixOutside + nationalNo;  
                         else
                         {
-                            string strTrim = nationalNo.Remove(0, areaCityCode.Length);  // Remove area code in number
-                            return dialingPrefixOutside + strTrim;
+                            return dialingPrefixOutside + nationalNo.Remove(0, areaCityCode.Length);  // Remove area code in number
                         }
                     }
                     else // long distance number
                     {
-                        return dialingPrefixOutside + dialingPrefixLocal + nationalNo;
+                        return dialingPrefixOutside + dialingPrefixLongDistance + nationalNo;
 
                     }
                 }
@@ -563,9 +561,9 @@ namespace TeldaLor
                         else
                         {
                             if (phoneNo.StartsWith(countryCode.Substring(1)))
-                                return dialingPrefixOutside + dialingPrefixLocal + newString;
+                                return dialingPrefixOutside + dialingPrefixLongDistance + newString;
                             else
-                                return dialingPrefixOutside + dialingPrefixLocal + phoneNo; // long distance number
+                                return dialingPrefixOutside + dialingPrefixLongDistance + phoneNo; // long distance number
                         }
                     }
                     else
@@ -586,8 +584,7 @@ namespace TeldaLor
         public static string CleanTheNo(string raw_no)
         {
             string regex_pattern = "[\\s\\.()@-]";
-            string ret = Regex.Replace(raw_no, regex_pattern, "");
-            return ret;
+            return Regex.Replace(raw_no, regex_pattern, "");
         }
     }
 }
