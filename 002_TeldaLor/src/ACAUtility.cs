@@ -83,7 +83,7 @@ namespace TeldaLor
                 MessageTTS msg = (MessageTTS)mesg;
                 if ((bool)Properties.Settings.Default["Vocalize" + msg.Id] && GaldeviaTTS != null)
                 {
-                    GaldeviaTTS.PromptHigh(msg.Messsage);
+                    GaldeviaTTS.PromptHigh(msg.Message);
                 }
             }
             catch (System.Configuration.SettingsPropertyNotFoundException ex)
@@ -105,7 +105,7 @@ namespace TeldaLor
                 MessageTTS msg = (MessageTTS)mesg;
                 if ((bool)Properties.Settings.Default["Vocalize" + msg.Id] && GaldeviaTTS != null)
                 {
-                    GaldeviaTTS.PromptMedium(msg.Messsage);
+                    GaldeviaTTS.PromptMedium(msg.Message);
                 }
             }
             catch (System.Configuration.SettingsPropertyNotFoundException ex)
@@ -127,7 +127,7 @@ namespace TeldaLor
                 MessageTTS msg = (MessageTTS)mesg;
                 if ((bool)Properties.Settings.Default["Vocalize" + msg.Id] && GaldeviaTTS != null)
                 {
-                    GaldeviaTTS.PromptLow(msg.Messsage);
+                    GaldeviaTTS.PromptLow(msg.Message);
                 }
             }
             catch (System.Configuration.SettingsPropertyNotFoundException ex)
@@ -339,8 +339,7 @@ namespace TeldaLor
                 if (number != null)
                 {
                     // Removes - ( ) + and spaces 
-                    string pattern = "[- ()+]";
-                    number = Regex.Replace(number, @pattern, String.Empty);
+                    number = Regex.Replace(number, "[- ()+]", String.Empty);
                 }
                 else
                 {
@@ -430,8 +429,7 @@ namespace TeldaLor
                         {
                             Process _process = new Process();
                             _process.StartInfo.FileName = System.Windows.Forms.Application.StartupPath + "\\CAWebBrowserHost.exe";
-                            string url1 = string.Format("\"{0}\"", url);
-                            _process.StartInfo.Arguments = url1;
+                            _process.StartInfo.Arguments = string.Format("\"{0}\"", url);
                             _process.Start();
 
                             ThreadPool.QueueUserWorkItem(PromptLow, new MessageTTS(ResourceStrings["String_Onex_Portal_For_IPOffice"].ToString() + ResourceStrings["String_Opened"].ToString(), "ScreenExit"));
@@ -513,8 +511,7 @@ namespace TeldaLor
                     return null;
 
                 // Fall back to the 32 bit registry view on 64 bit systems
-                var oneXPIEversion64 = ReadRegistry("SOFTWARE\\Wow6432Node\\Microsoft\\Internet Explorer");
-                return oneXPIEversion64;
+                return ReadRegistry("SOFTWARE\\Wow6432Node\\Microsoft\\Internet Explorer");
             }
             else
             {
@@ -536,14 +533,14 @@ namespace TeldaLor
         /// <returns></returns>
         public static bool IsDefaultBrowserIE()
         {
-            RegistryKey UCRK = Registry.ClassesRoot;
-            RegistryKey UCRKssl = UCRK.OpenSubKey("HTTP\\shell\\open\\command");
-            string s = string.Empty;
-            if (UCRKssl != null)
+            RegistryKey classesRoot = Registry.ClassesRoot;
+            RegistryKey httpOpenCommandKey = classesRoot.OpenSubKey("HTTP\\shell\\open\\command");
+            string openCommand = string.Empty;
+            if (httpOpenCommandKey != null)
             {
-                s = UCRKssl.GetValue(null).ToString();
+                openCommand = httpOpenCommandKey.GetValue(null).ToString();
             }
-            return s.ToLower().Contains("iexplore");
+            return openCommand.ToLower().Contains("iexplore");
         }
 
         #region Toast Windows UI Helpers
@@ -641,8 +638,7 @@ namespace TeldaLor
         {
             try
             {
-                var dt = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(seconds).ToLocalTime();
-                return dt;
+                return new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(seconds).ToLocalTime();
             }
             catch (Exception ex)
             {
@@ -672,8 +668,7 @@ namespace TeldaLor
             string port;
             string server;
 
-            ushort uport = Settings.Default.ApplicationServerPort;
-            port = uport.ToString();
+            port = Settings.Default.ApplicationServerPort.ToString();
             server = Settings.Default.ApplicationServerAddress.ToString();
 
             // Check for secure mode for communication
@@ -937,10 +932,10 @@ namespace TeldaLor
     {
         public MessageTTS(string mesg, string id)
         {
-            Messsage = mesg;
+            Message = mesg;
             Id = id;
         }
-        public string Messsage;
+        public string Message;
         public string Id;
     }
 
