@@ -85,21 +85,21 @@ namespace TeldaLor
             }
             CultureInfo systemCulture = cultureInformation;
 
-            String NameAssistant = "";
+            String customCulturePrefix = "";
 
             // Now set the CultureInfo for all instances of this application
             try
             {
 
                 //If location is set to Japan, set CurrentCulture CurrentUICulture to en-JP
-                if (iMInJapan())
+                if (IsLocationJapan())
                 {
                     //Current Culture is not Japanese
                     if (Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName != "ja")
                     {
                         CultureAndRegionInfoBuilder cultureEnJP = null;
 
-                        cultureEnJP = new CultureAndRegionInfoBuilder(NameAssistant + "en-JP", CultureAndRegionModifiers.None);
+                        cultureEnJP = new CultureAndRegionInfoBuilder(customCulturePrefix + "en-JP", CultureAndRegionModifiers.None);
                         CultureInfo englishCI = new CultureInfo("en-US");
 
                         cultureEnJP.LoadDataFromCultureInfo(englishCI);
@@ -113,12 +113,12 @@ namespace TeldaLor
                         {
                             // if the culture already exists, an exception is thrown,
                             // so, unregister it and try again
-                            try { CultureAndRegionInfoBuilder.Unregister(NameAssistant + "en-JP"); }
+                            try { CultureAndRegionInfoBuilder.Unregister(customCulturePrefix + "en-JP"); }
                             catch { } // if it still throws an exception, we definitely have a problem
                         }
 
-                        Thread.CurrentThread.CurrentUICulture = new CultureInfo(NameAssistant + "en-JP");
-                        Thread.CurrentThread.CurrentCulture = new CultureInfo(NameAssistant + "en-JP");
+                        Thread.CurrentThread.CurrentUICulture = new CultureInfo(customCulturePrefix + "en-JP");
+                        Thread.CurrentThread.CurrentCulture = new CultureInfo(customCulturePrefix + "en-JP");
                     }
                     else
                     { // JA - JA with any location
@@ -131,30 +131,30 @@ namespace TeldaLor
                 {
                     if (Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName == "ja")
                     {
-                        CultureAndRegionInfoBuilder cultureEnJP = null;
+                        CultureAndRegionInfoBuilder cultureJaUS = null;
 
-                        cultureEnJP = new CultureAndRegionInfoBuilder(NameAssistant + "ja-US", CultureAndRegionModifiers.None);
+                        cultureJaUS = new CultureAndRegionInfoBuilder(customCulturePrefix + "ja-US", CultureAndRegionModifiers.None);
                         CultureInfo englishCI = new CultureInfo("en-US");
 
-                        cultureEnJP.LoadDataFromCultureInfo(englishCI);
+                        cultureJaUS.LoadDataFromCultureInfo(englishCI);
 
                         RegionInfo NationRegion = new RegionInfo("US");
-                        cultureEnJP.LoadDataFromRegionInfo(NationRegion);
+                        cultureJaUS.LoadDataFromRegionInfo(NationRegion);
 
                         try
                         {
-                            cultureEnJP.Register();
+                            cultureJaUS.Register();
                         }
                         catch
                         {
                             // if the culture already exists, an exception is thrown,
                             // so, unregister it and try again
-                            try { CultureAndRegionInfoBuilder.Unregister(NameAssistant + "ja-US"); }
+                            try { CultureAndRegionInfoBuilder.Unregister(customCulturePrefix + "ja-US"); }
                             catch { } // if it still throws an exception, we definitely have a problem
                         }
 
-                        Thread.CurrentThread.CurrentUICulture = new CultureInfo(NameAssistant + "ja-US");
-                        Thread.CurrentThread.CurrentCulture = new CultureInfo(NameAssistant + "ja-US");
+                        Thread.CurrentThread.CurrentUICulture = new CultureInfo(customCulturePrefix + "ja-US");
+                        Thread.CurrentThread.CurrentCulture = new CultureInfo(customCulturePrefix + "ja-US");
                     }
                     else
                     {
@@ -216,7 +216,7 @@ namespace TeldaLor
         }
 
         // To detect if the plugin is installed in Japan
-        private bool iMInJapan()
+        private bool IsLocationJapan()
         {
             try
             {
