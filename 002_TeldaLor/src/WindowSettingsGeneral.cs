@@ -127,7 +127,7 @@ namespace TeldaLor
             }
 
             // 112 is Keys.F1. i runs from 1 to 11, so i = 11 gives 122, which is Keys.F11.
-            int startf = 112; // 'F1'
+            int startf = (int)System.Windows.Forms.Keys.F1; // 'F1'
             for (int i = 1; i < 12; i++)
             {
                 keys.Add("F" + i.ToString(), (System.Windows.Forms.Keys)(startf + (i - 1)));                
