@@ -546,8 +546,7 @@ namespace TeldaLor
                 windowCallToast.Show();
 
                 Console.WriteLine("outgoing " + calledNumber);
-                var x = Settings.Default.ScreenPopBrowserEnabled;
-                Console.WriteLine(x.ToString() + Settings.Default.PoponOutdial.ToString());
+                Console.WriteLine(Settings.Default.ScreenPopBrowserEnabled.ToString() + Settings.Default.PoponOutdial.ToString());
             });
 
             if (!Application.Current.Dispatcher.CheckAccess())
