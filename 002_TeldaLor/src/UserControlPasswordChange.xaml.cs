@@ -116,20 +116,17 @@ namespace TeldaLor
 
         private void ButtonChangePassword_GotFocus(object sender, RoutedEventArgs e)
         {
-            string str = ACAUtility.ResourceStrings["String_Change_Password"].ToString();
-            ThreadPool.QueueUserWorkItem(ACAUtility.PromptHigh, new MessageTTS(str, "SystemNotifications"));
+            ThreadPool.QueueUserWorkItem(ACAUtility.PromptHigh, new MessageTTS(ACAUtility.ResourceStrings["String_Change_Password"].ToString(), "SystemNotifications"));
         }
 
         private void ButtonConfirm_GotFocus(object sender, RoutedEventArgs e)
         {
-            string str = ACAUtility.ResourceStrings["String_Confirm"].ToString();
-            ThreadPool.QueueUserWorkItem(ACAUtility.PromptHigh, new MessageTTS(str, "SystemNotifications"));
+            ThreadPool.QueueUserWorkItem(ACAUtility.PromptHigh, new MessageTTS(ACAUtility.ResourceStrings["String_Confirm"].ToString(), "SystemNotifications"));
         }
 
         private void ButtonCancel_GotFocus(object sender, RoutedEventArgs e)
         {
-            string str = ACAUtility.ResourceStrings["String_Cancel"].ToString();
-            ThreadPool.QueueUserWorkItem(ACAUtility.PromptHigh, new MessageTTS(str, "SystemNotifications"));
+            ThreadPool.QueueUserWorkItem(ACAUtility.PromptHigh, new MessageTTS(ACAUtility.ResourceStrings["String_Cancel"].ToString(), "SystemNotifications"));
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)
@@ -370,7 +367,7 @@ namespace TeldaLor
                     }
                     else if (_settings.IpoUser.MinPasswordComplexity == 3)
                     {
-                        strComplexity = strComplexity = ACAUtility.ResourceStrings["String_MessageComplexityHigh"].ToString();
+                        strComplexity = ACAUtility.ResourceStrings["String_MessageComplexityHigh"].ToString();
                     }
 
                     MessageHeaderText.Text = String.Format(ACAUtility.ResourceStrings["String_MessageComplexityRule"].ToString(), strComplexity);
