@@ -20,11 +20,9 @@ namespace TeldaLor
             InitializeComponent();
             label3.Text = MainWindow.Instance.GetProductVersion(Assembly.GetExecutingAssembly().GetName().Version.ToString());
 
-            string team = string.Empty;
             try
             {
-                team = ACAUtility.ResourceStrings["String_Galdevia_Copyright"].ToString();
-                label4.Text = team;
+                label4.Text = ACAUtility.ResourceStrings["String_Galdevia_Copyright"].ToString();
             }
             catch { }
 
