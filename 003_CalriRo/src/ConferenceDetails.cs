@@ -67,8 +67,7 @@ namespace CalriRo
 
             }
 
-            AudioAccessNumbers numbers = new AudioAccessNumbers(listAudioNumbers);
-            _AudioAccessNumbers = numbers;
+            _AudioAccessNumbers = new AudioAccessNumbers(listAudioNumbers);
 
             // When web conferencing is off, the URL and participant code stay null. The location
             // and tag code then treat them as absent.
@@ -107,8 +106,7 @@ namespace CalriRo
                 listAudioNumbers.Add(number);
             }
 
-            AudioAccessNumbers numbers = new AudioAccessNumbers(listAudioNumbers);
-            _AudioAccessNumbers = numbers;
+            _AudioAccessNumbers = new AudioAccessNumbers(listAudioNumbers);
             _ParticipantWebConferenceUrl = info.ParticipantWebCollabUrl;
             _ParticipantCode = info.ParticipantCode;
         }
@@ -125,18 +123,18 @@ namespace CalriRo
     /// </summary>
     public class AudioAccessNumbers
     {
-        private List<AudioAccessNumber> _SortedAudioAccessNumbers;
+        private List<AudioAccessNumber> _audioAccessNumbers;
 
         public AudioAccessNumbers(List<AudioAccessNumber> numbers)
         {
-            _SortedAudioAccessNumbers = numbers;
+            _audioAccessNumbers = numbers;
         }
 
         /// <summary>
         /// Each read returns a fresh copy sorted by display name, so callers cannot reorder or
         /// change the stored list through it. A null stored list makes this getter throw.
         /// </summary>
-        public List<AudioAccessNumber> SortedAudioAccessNumbers { get { List<AudioAccessNumber> listNumbers = new List<AudioAccessNumber>(_SortedAudioAccessNumbers); listNumbers.Sort((x,y)=>string.Compare(x.Name ,y.Name)); return listNumbers ; } }
+        public List<AudioAccessNumber> SortedAudioAccessNumbers { get { List<AudioAccessNumber> listNumbers = new List<AudioAccessNumber>(_audioAccessNumbers); listNumbers.Sort((x,y)=>string.Compare(x.Name ,y.Name)); return listNumbers ; } }
     }
 
     public class AudioAccessNumber
