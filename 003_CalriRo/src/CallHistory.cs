@@ -125,15 +125,14 @@ namespace CalriRo
         /// 2000+0x18=2024, month 1, day 0x10=16, hour 0x0E=14, minute 5. Seconds are always 0. An
         /// out-of-range byte such as month 0 makes the DateTime constructor throw.
         /// </summary>
-        private DateTime ConvertBinaryTimeToDateTime(Int64 unixTime)
+        private DateTime ConvertBinaryTimeToDateTime(Int64 packedTime)
         {
-            int year = (int)((unixTime & 0x000000FF00000000) >> 32) + 2000;
-            int month = (int)((unixTime & 0x00000000FF000000) >> 24);
-            int day = (int)((unixTime & 0x0000000000FF0000) >> 16);
-            int hour = (int)((unixTime & 0x000000000000FF00) >> 8);
-            int minute = (int)(unixTime & 0x00000000000000FF);
-            DateTime xMPPTimeStamp = new DateTime(year, month, day, hour, minute, 0);
-            return xMPPTimeStamp;
+            int year = (int)((packedTime & 0x000000FF00000000) >> 32) + 2000;
+            int month = (int)((packedTime & 0x00000000FF000000) >> 24);
+            int day = (int)((packedTime & 0x0000000000FF0000) >> 16);
+            int hour = (int)((packedTime & 0x000000000000FF00) >> 8);
+            int minute = (int)(packedTime & 0x00000000000000FF);
+            return new DateTime(year, month, day, hour, minute, 0);
         }
 
         public class VMObject
@@ -147,62 +146,62 @@ namespace CalriRo
 
         /// <summary>
         /// Builds a short "day month time" label for the current culture. On any exception it falls
-        /// back to the plain DateTime.ToString() kept in temp.
+        /// back to the plain DateTime.ToString() kept in formatted.
         /// </summary>
         private string FormatDateTime(DateTime time)
         {
-            string temp = time.ToString();
+            string formatted = time.ToString();
             try
             {
                 string display = string.Empty;
-                string middle = string.Empty;
-                string date = string.Empty;
+                string dayPart = string.Empty;
+                string monthPart = string.Empty;
 
                 // For zh-CN the "M" pattern is sliced by the digit counts of month and day, plus
                 // one character each, and the month part is placed first.
                 if (Thread.CurrentThread.CurrentCulture.Name == "zh-CN")
                 {
-                    middle = time.ToString("M", CultureInfo.CreateSpecificCulture(Thread.CurrentThread.CurrentCulture.Name)).Substring(time.Month.ToString().Length + 1, time.Day.ToString().Length + 1);
-                    date = time.ToString("M", CultureInfo.CreateSpecificCulture(Thread.CurrentThread.CurrentCulture.Name)).Substring(0, time.Month.ToString().Length + 1);
-                    display = date + " " + middle;
+                    dayPart = time.ToString("M", CultureInfo.CreateSpecificCulture(Thread.CurrentThread.CurrentCulture.Name)).Substring(time.Month.ToString().Length + 1, time.Day.ToString().Length + 1);
+                    monthPart = time.ToString("M", CultureInfo.CreateSpecificCulture(Thread.CurrentThread.CurrentCulture.Name)).Substring(0, time.Month.ToString().Length + 1);
+                    display = monthPart + " " + dayPart;
                 }
                 else
                 {
-                    middle = Utility.AddLeadingChar(time.Day.ToString(), "0", 2);
+                    dayPart = Utility.AddLeadingChar(time.Day.ToString(), "0", 2);
                     if (Thread.CurrentThread.CurrentCulture.Name == "de-DE")
                     {
-                        middle += ".";
+                        dayPart += ".";
                     }
                     // Strips digits, " de " and spaces from the month-day pattern to leave the
                     // month name. The name is then cut to at most three letters.
-                    date = Utility.RemoveDigits(time.ToString("M", CultureInfo.CreateSpecificCulture(Thread.CurrentThread.CurrentCulture.Name))).Replace(" de ", "").Replace(" ", "");
+                    monthPart = Utility.RemoveDigits(time.ToString("M", CultureInfo.CreateSpecificCulture(Thread.CurrentThread.CurrentCulture.Name))).Replace(" de ", "").Replace(" ", "");
                     // For sv-SE the first three characters of what remains are dropped.
                     if (Thread.CurrentThread.CurrentCulture.Name == "sv-SE")
                     {
-                        date = date.Substring(3, date.Length - 3);
+                        monthPart = monthPart.Substring(3, monthPart.Length - 3);
                     }
-                    if (date.Length > 3)
+                    if (monthPart.Length > 3)
                     {
                         // For de-DE a leading "." left over from the day part is skipped before
                         // taking three letters.
-                        if (Thread.CurrentThread.CurrentCulture.Name == "de-DE" && date.StartsWith("."))
+                        if (Thread.CurrentThread.CurrentCulture.Name == "de-DE" && monthPart.StartsWith("."))
                         {
-                            date = date.Substring(1, 3);
+                            monthPart = monthPart.Substring(1, 3);
                         }
                         else
                         {
-                            date = date.Substring(0, 3);
+                            monthPart = monthPart.Substring(0, 3);
                         }
                     }
-                    display = middle + " " + date;
+                    display = dayPart + " " + monthPart;
                 }
 
                 // The time is always appended in the culture's long time format.
-                temp = display + " " + time.ToString("T", CultureInfo.CreateSpecificCulture(Thread.CurrentThread.CurrentCulture.Name));
+                formatted = display + " " + time.ToString("T", CultureInfo.CreateSpecificCulture(Thread.CurrentThread.CurrentCulture.Name));
             }
             catch { }
 
-            return temp;
+            return formatted;
         }
 
         public string LastIncomingCall
