@@ -81,10 +81,10 @@ namespace CalriRo
         }
 
         /// <summary>
-        /// ignorePresence is not read in this constructor. doNoSetSelfPresence stops the logged-in
+        /// ignorePresence is not read in this constructor. doNotSetSelfPresence stops the logged-in
         /// user's presence from being pushed from this contact.
         /// </summary>
-        public Contact(directoryContact contact, bool ignorePresence = true, bool doNoSetSelfPresence = false)
+        public Contact(directoryContact contact, bool ignorePresence = true, bool doNotSetSelfPresence = false)
         {
             this._dirContact = contact;
             _xmppPresenceStates = new Dictionary<string, XMPPPresenceState>();
@@ -148,9 +148,9 @@ namespace CalriRo
             {
                 // The generic avatar is set before the self-presence check. An exception there
                 // therefore still leaves an avatar.
-                this._avatarURI = new Uri(string.Format("pack://application:,,,/CalriRo;component/Images/avatar_generic.png"));
+                this._avatarURI = new Uri("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
 
-                if (!doNoSetSelfPresence && this.DirectoryContact.contactType == ContactType.PRIMARY)
+                if (!doNotSetSelfPresence && this.DirectoryContact.contactType == ContactType.PRIMARY)
                 {
                     // This contact is treated as the logged-in user when its work phone equals the
                     // configured extension. When data is set, it must also equal the configured
@@ -289,7 +289,7 @@ namespace CalriRo
                         }
                     }
                 }
-                this._avatarURI = new Uri(string.Format("pack://application:,,,/CalriRo;component/Images/avatar_generic.png"));
+                this._avatarURI = new Uri("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
             }
             catch (Exception ex)
             {
@@ -305,10 +305,10 @@ namespace CalriRo
         /// </summary>
         public TelehonyPresenceState SetContactTelephonyPresence(TelephonyPresence presence)
         {
-            string _NoAnswerForwardNumber = string.Empty;
+            string forwardNumber = string.Empty;
             if (presence.fwdon && !string.IsNullOrEmpty(presence.fwdTo))
             {
-                _NoAnswerForwardNumber = presence.fwdTo;
+                forwardNumber = presence.fwdTo;
             }
 
             // The off-hook flag is the negation of onhook. For example off hook with DND set gives
@@ -318,7 +318,7 @@ namespace CalriRo
             // otherwise. Both values give LOGGEDOFF.
             if (!presence.inservice && presence.onhook)
             {
-                if (_NoAnswerForwardNumber != null && _NoAnswerForwardNumber.Length > 0)
+                if (forwardNumber != null && forwardNumber.Length > 0)
                 {
                     rawPresence = 0x100;
                 }
@@ -410,76 +410,76 @@ namespace CalriRo
             // the trailing newline is trimmed.
             get
             {
-                string getPresence = string.Empty;
+                string presenceText = string.Empty;
                 if (this._systemPresence == TelehonyPresenceState.OFFLINE)
                 {
-                    getPresence = this._fullName + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyDND"].ToString();
+                    presenceText = this._fullName + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyDND"].ToString();
                 }
                 else if (this._systemPresence == TelehonyPresenceState.BUSY)
                 {
-                    getPresence = this._fullName + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyBusy"].ToString();
+                    presenceText = this._fullName + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyBusy"].ToString();
                 }
                 else if (this._systemPresence == TelehonyPresenceState.LOGGEDOFF)
                 {
-                    getPresence = this._fullName + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyLoggedOff"].ToString();
+                    presenceText = this._fullName + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyLoggedOff"].ToString();
                 }
                 else if (this._systemPresence == TelehonyPresenceState.AVAILABLE)
                 {
-                    getPresence = this._fullName + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyAvailable"].ToString();
+                    presenceText = this._fullName + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyAvailable"].ToString();
                 }
                 else if (this._systemPresence == TelehonyPresenceState.RINGING)
                 {
-                    getPresence = this._fullName + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyRinging"].ToString();
+                    presenceText = this._fullName + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyRinging"].ToString();
                 }
                 else if (this._systemPresence == TelehonyPresenceState.UNKNOWN)
                 {
-                    getPresence = this._fullName + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyUnknown"].ToString();
+                    presenceText = this._fullName + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyUnknown"].ToString();
                 }
                 else
                 {
-                    getPresence = this._fullName + " - " + this._systemPresence.ToString();
+                    presenceText = this._fullName + " - " + this._systemPresence.ToString();
                 }
 
                 if (!string.IsNullOrEmpty(this._teleStatus))
                 {
-                    getPresence = getPresence + this._teleStatus + "\n";
+                    presenceText = presenceText + this._teleStatus + "\n";
                 }
                 else
                 {
-                    getPresence = getPresence + "\n";
+                    presenceText = presenceText + "\n";
                 }
                 
                 foreach(string key in this.XmppPresenceStates.Keys)
                 {
-                    XMPPPresenceState xmppPresnce = (XMPPPresenceState) this.XmppPresenceStates[key];
+                    XMPPPresenceState xmppPresence = this.XmppPresenceStates[key];
 
-                    if (xmppPresnce == XMPPPresenceState.AVAILABLE)
+                    if (xmppPresence == XMPPPresenceState.AVAILABLE)
                     {
-                        getPresence = getPresence + key + " - " + UserControlMain.GetInstance().ResourceStrings["String_XMPPAvailable"].ToString() + "\n";
+                        presenceText = presenceText + key + " - " + UserControlMain.GetInstance().ResourceStrings["String_XMPPAvailable"].ToString() + "\n";
                     }
-                    else if (xmppPresnce == XMPPPresenceState.AWAY)
+                    else if (xmppPresence == XMPPPresenceState.AWAY)
                     {
-                        getPresence = getPresence + key + " - " + UserControlMain.GetInstance().ResourceStrings["String_XMPPAway"].ToString() + "\n";
+                        presenceText = presenceText + key + " - " + UserControlMain.GetInstance().ResourceStrings["String_XMPPAway"].ToString() + "\n";
                     }
-                    else if (xmppPresnce == XMPPPresenceState.DND)
+                    else if (xmppPresence == XMPPPresenceState.DND)
                     {
-                        getPresence = getPresence + key + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyBusy"].ToString() + "\n";
+                        presenceText = presenceText + key + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyBusy"].ToString() + "\n";
                     }
-                    else if (xmppPresnce == XMPPPresenceState.NOTAVAILABLE)
+                    else if (xmppPresence == XMPPPresenceState.NOTAVAILABLE)
                     {
-                        getPresence = getPresence + key + " - " + UserControlMain.GetInstance().ResourceStrings["String_XMPPNotAvailable"].ToString() + "\n"; ;
+                        presenceText = presenceText + key + " - " + UserControlMain.GetInstance().ResourceStrings["String_XMPPNotAvailable"].ToString() + "\n"; ;
                     }
-                    else if (xmppPresnce == XMPPPresenceState.OFFLINE)
+                    else if (xmppPresence == XMPPPresenceState.OFFLINE)
                     {
-                        getPresence = getPresence + key + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyLoggedOff"].ToString() + "\n";
+                        presenceText = presenceText + key + " - " + UserControlMain.GetInstance().ResourceStrings["String_TelephonyLoggedOff"].ToString() + "\n";
                     }
-                    else if (xmppPresnce == XMPPPresenceState.UNKNOWN)
+                    else if (xmppPresence == XMPPPresenceState.UNKNOWN)
                     {
-                        getPresence = getPresence + key + " - " + UserControlMain.GetInstance().ResourceStrings["String_XMPPUnknown"].ToString() + "\n";
+                        presenceText = presenceText + key + " - " + UserControlMain.GetInstance().ResourceStrings["String_XMPPUnknown"].ToString() + "\n";
                     }
                     else
                     {
-                        getPresence = getPresence + key + " - " + xmppPresnce.ToString() + "\n";
+                        presenceText = presenceText + key + " - " + xmppPresence.ToString() + "\n";
                     }
                 } 
 
@@ -487,14 +487,14 @@ namespace CalriRo
                 // as no message here.
                 if (!string.IsNullOrEmpty(this.XMPPStatusMsg) && this.XMPPStatusMsg != UserControlMain.GetInstance().ResourceStrings["String_SetStatusMsg"].ToString())
                 {
-                    getPresence = getPresence + "(" + this.XMPPStatusMsg + ")";
+                    presenceText = presenceText + "(" + this.XMPPStatusMsg + ")";
                 }
                 else
                 {
-                    getPresence = getPresence.Trim(); 
+                    presenceText = presenceText.Trim(); 
                 }
 
-                return getPresence;
+                return presenceText;
             }
         }
 
