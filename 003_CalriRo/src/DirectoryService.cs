@@ -250,7 +250,7 @@ namespace CalriRo
                         else
                         {
                             //avatar_generic  is set for other contacts who do not have avatar
-                            string genericImagePath = string.Format("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
+                            string genericImagePath = "pack://application:,,,/CalriRo;component/Images/avatar_generic.png";
                             cnt.AvatarURI = new Uri(genericImagePath);
                         }
                     }
@@ -262,7 +262,7 @@ namespace CalriRo
                         if (cnt.DirectoryContact.sysJID != null)
                         {
                             //avatar_generic  is set for other contacts who do not have avatar
-                            string genericImagePath = string.Format("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
+                            string genericImagePath = "pack://application:,,,/CalriRo;component/Images/avatar_generic.png";
                             cnt.AvatarURI = new Uri(genericImagePath);                            
                         }
                     }
@@ -302,14 +302,14 @@ namespace CalriRo
                             else
                             {
                                 //avatar_generic  is set for other contacts who do not have avatar
-                                string genericImagePath = string.Format("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
+                                string genericImagePath = "pack://application:,,,/CalriRo;component/Images/avatar_generic.png";
                                 cnt.AvatarURI = new Uri(genericImagePath);
                             }
                         }
                         else
                         {
                             //avatar_generic  is set for other contacts who do not have avatar
-                            string genericImagePath = string.Format("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
+                            string genericImagePath = "pack://application:,,,/CalriRo;component/Images/avatar_generic.png";
                             cnt.AvatarURI = new Uri(genericImagePath);
                         }
 
@@ -346,8 +346,7 @@ namespace CalriRo
         {
             if (!string.IsNullOrEmpty(imagePath))
             {
-                Uri imageUri = new Uri(imagePath);
-                return imageUri;
+                return new Uri(imagePath);
             }
             return null;
         }
@@ -373,9 +372,9 @@ namespace CalriRo
             // extension. A type with no '/' throws IndexOutOfRangeException.
             string[] imageType = e.ImageType.Split('/');
             string pathDir = dirPath + "\\" + @"Avatars" + "\\";
-            string path1 = pathDir + e.ImageName + "." + imageType[1];
+            string filePath = pathDir + e.ImageName + "." + imageType[1];
             string fullDir = Path.GetFullPath(pathDir);
-            string fullPath = Path.GetFullPath(path1);
+            string fullPath = Path.GetFullPath(filePath);
             // ImageName is a jid taken from the server, so the resolved path is checked to stay
             // inside the Avatars folder. A name such as "..\x" would resolve outside it and is
             // rejected. On rejection ImageName is cleared, and callers read a null ImageName as
@@ -388,7 +387,7 @@ namespace CalriRo
             }
             // From here on the normalized full path is used, so ImagePath always holds an absolute
             // path. ImagePath() needs that, because new Uri rejects relative paths.
-            path1 = fullPath;
+            filePath = fullPath;
             if (!Directory.Exists(pathDir))
             {
                 Directory.CreateDirectory(pathDir);
@@ -396,23 +395,23 @@ namespace CalriRo
             
             // Both branches overwrite the file with FileMode.Create, so a fresh photo always
             // replaces the one cached earlier under the same jid.
-            if (!File.Exists(path1))
+            if (!File.Exists(filePath))
             {
-                using (FileStream fs = new FileStream(path1, FileMode.Create))
+                using (FileStream fs = new FileStream(filePath, FileMode.Create))
                 {
                     fs.Write(e.ImageByte, 0, e.ImageByte.Length);
                     fs.Close();
                 }
             }
-            else if (File.Exists(path1))
+            else if (File.Exists(filePath))
             {
-                using (FileStream fs = new FileStream(path1, FileMode.Create))
+                using (FileStream fs = new FileStream(filePath, FileMode.Create))
                 {
                     fs.Write(e.ImageByte, 0, e.ImageByte.Length);
                     fs.Close();
                 }
             }
-            e.ImagePath = path1;
+            e.ImagePath = filePath;
         }
 
         private void GetXMPPPresence(SortableObservableCollection<Contact> contactList)
@@ -442,7 +441,7 @@ namespace CalriRo
                     List<PresenceState> presenceStates = new List<PresenceState>();
                     bool ignorePresenceState = false;
                     presenceStates = UserControlMain.GetInstance().Adapter.GetPresenceState(jabberidList);
-                    foreach (PresenceState PresenceState in presenceStates)
+                    foreach (PresenceState presence in presenceStates)
                     {
                         ignorePresenceState = false;
                         
@@ -451,8 +450,8 @@ namespace CalriRo
                         //Only problem when, we have profile api. Then logged in user
                         //jid is not shared will be ignored as well. 
                         //So we need to filter logged-in user presencestate.
-                        if (PresenceState.jid == UserControlMain.GetInstance().Me.DirectoryContact.sysJID
-                            && (!PresenceState.sharedPresence))
+                        if (presence.jid == UserControlMain.GetInstance().Me.DirectoryContact.sysJID
+                            && (!presence.sharedPresence))
                         {
                             ignorePresenceState = true;
                         }
@@ -465,27 +464,27 @@ namespace CalriRo
                             // so the later INVISIBLE branch only applies when the type is
                             // something other than NONE, UNAVAILABLE or UNINIT. Combinations that
                             // match no branch stay UNKNOWN.
-                            if ((PresenceState.mode == PresenceMode.UNDEFINED || PresenceState.mode == PresenceMode.INVISIBLE) && PresenceState.type == PresenceType.NONE)
+                            if ((presence.mode == PresenceMode.UNDEFINED || presence.mode == PresenceMode.INVISIBLE) && presence.type == PresenceType.NONE)
                             {
                                 state = XMPPPresenceState.AVAILABLE;
                             }
-                            else if (PresenceState.type == PresenceType.UNAVAILABLE)
+                            else if (presence.type == PresenceType.UNAVAILABLE)
                             {
                                 state = XMPPPresenceState.OFFLINE;
                             }
-                            else if (PresenceState.type == PresenceType.UNINIT)
+                            else if (presence.type == PresenceType.UNINIT)
                             {
                                 state = XMPPPresenceState.UNKNOWN;
                             }
-                            else if (PresenceState.mode == PresenceMode.AWAY)
+                            else if (presence.mode == PresenceMode.AWAY)
                             {
                                 state = XMPPPresenceState.AWAY;
                             }
-                            else if (PresenceState.mode == PresenceMode.DND)
+                            else if (presence.mode == PresenceMode.DND)
                             {
                                 state = XMPPPresenceState.DND;
                             }
-                            else if (PresenceState.mode == PresenceMode.INVISIBLE)
+                            else if (presence.mode == PresenceMode.INVISIBLE)
                             {
                                 state = XMPPPresenceState.UNKNOWN;
                             }
@@ -494,18 +493,18 @@ namespace CalriRo
                             {
                                 if (cnt.DirectoryContact.xmppIds != null)
                                 {
-                                    foreach (string xmppids in cnt.DirectoryContact.xmppIds)
+                                    foreach (string xmppId in cnt.DirectoryContact.xmppIds)
                                     {
-                                        if (xmppids == PresenceState.jid)
+                                        if (xmppId == presence.jid)
                                         {
                                             // Dictionary.Add throws if the same jid shows up twice
                                             // in the results for one contact. When that happens,
                                             // the outer catch logs the error and skips all
                                             // remaining presence processing.
-                                            cnt.XmppPresenceStates.Add(PresenceState.jid, state);
-                                            if (cnt.DirectoryContact.sysJID == PresenceState.jid)
+                                            cnt.XmppPresenceStates.Add(presence.jid, state);
+                                            if (cnt.DirectoryContact.sysJID == presence.jid)
                                             {
-                                                cnt.XMPPStatusMsg = PresenceState.status;
+                                                cnt.XMPPStatusMsg = presence.status;
                                             }
                                             // Each contact records a state only against its first
                                             // matching jid. Other contacts that share the same jid
@@ -529,10 +528,10 @@ namespace CalriRo
                     {
                         //OE, less than one contact id might be present in which case
                         //we need not overwrite first contact id's presence state.
-                        foreach (string xmppids in cnt.XmppPresenceStates.Keys)
+                        foreach (string xmppId in cnt.XmppPresenceStates.Keys)
                         {
                             XMPPPresenceState current = XMPPPresenceState.UNKNOWN;
-                            cnt.XmppPresenceStates.TryGetValue(xmppids, out current);
+                            cnt.XmppPresenceStates.TryGetValue(xmppId, out current);
                             if (current == XMPPPresenceState.DND)
                             {
                                 cnt.XMPPPresence = XMPPPresenceState.DND;
@@ -781,19 +780,19 @@ namespace CalriRo
         /// </summary>
         public void FilterPersonalDirectory(long grpID)
         {
-            bool flag;
+            bool inGroup;
             foreach (Contact con in _personalContacts)
             {
-                flag = false;
+                inGroup = false;
                 foreach (directoryContactGroup grp in con.DirectoryContact.groups)
                 {
                     if(grp.groupID==grpID)
                     {
-                        flag = true;
+                        inGroup = true;
                         break;
                     }
                 }
-                if(!flag)
+                if(!inGroup)
                 {
                     con.IsHidden = true;
                 }
@@ -947,14 +946,6 @@ namespace CalriRo
 
         public void UpdatePersonalContact(Contact contact)
         {
-            //Date: 3rd July 2013
-            //Task : Fix The hile adding a new contact, inserted data is like filling contact fileds
-            //(First name/dispaly name last name etc)into wrong fields if we change SortOrder in options menu.In file setings
-            //If we change 
-            //we can see that entries isn't made into dot_directory.xml] 
-            //file whenever we add new personal contact.   ==
-            //.solution:Assign contact name to contact.DirectoryContact.firstName,so that it will be saved
-            //in dot_directory.xml]
             personalDirectoryContact pDContact = new personalDirectoryContact();
             // FullName is saved into firstName so the stored record keeps the name as shown,
             // whatever the name sort order is.
@@ -989,15 +980,8 @@ namespace CalriRo
         
         public void AddPersonalContact(Contact contact)
         {
-            //Date: 3rd July 2013
-            //Task : Fix The hile adding a new contact, inserted data is like filling contact fileds
-            //(First name/dispaly name last name etc)into wrong fields if we change SortOrder in options menu.In file setings
-            //If we change 
-            //we can see that entries isn't made into dot_directory.xml] 
-            //file whenever we add new personal contact.   ==
-            //.solution:Assign contact name to contact.DirectoryContact.firstName,so that it will be saved
-            //in dot_directory.xml]
-            
+            // FullName is saved into firstName so the stored record keeps the name as shown,
+            // whatever the name sort order is.
             contact.DirectoryContact.firstName = contact.FullName;
             //In C# zero(0) is not considered as null
             //Corrected the values for the following two as the addresspicker limits the entries to 999
