@@ -64,7 +64,7 @@ namespace CalriRo
                     return null;
 
                 // The explorer and view fetched here are not used further in this method.
-                Outlook.Explorer objExplorer = (Outlook.Explorer) ThisAddIn.m_Application.ActiveExplorer();
+                Outlook.Explorer objExplorer = ThisAddIn.m_Application.ActiveExplorer();
                 Outlook.View view = objExplorer.CurrentView as Outlook.View;
                 
                 Word.Document wordDocumentOfAppItem = GetBody(iPOAppointmentItem);
@@ -376,8 +376,8 @@ namespace CalriRo
             GaldeviaInviteInfo info = new GaldeviaInviteInfo();
             // The invite tag holding the bookmark name marks a meeting created by this add-in.
             // Only then are the tagged properties trusted over the body text.
-            string appointmentIDString = GetUserPropertyValue(appointmentItem, GaldeviaInviteTag);
-            if (string.Compare(appointmentIDString, GaldeviaInviteBookmark) == 0)
+            string inviteTagValue = GetUserPropertyValue(appointmentItem, GaldeviaInviteTag);
+            if (string.Compare(inviteTagValue, GaldeviaInviteBookmark) == 0)
             {
                 try
                 {
@@ -486,8 +486,7 @@ namespace CalriRo
             }
             // Item1 is the participant code and Item2 is the web URL. Either one is an empty
             // string when it was not found.
-            Tuple<string, string> result = new Tuple<string, string>(participantCode, webCollabUrl);
-            return result;
+            return new Tuple<string, string>(participantCode, webCollabUrl);
         }
 
         /// <summary>
@@ -496,8 +495,7 @@ namespace CalriRo
         /// </summary>
         private bool IsValidInviteLine(string regExp, string line)
         {
-            Regex r = new Regex(regExp);
-            return r.IsMatch(line);
+            return new Regex(regExp).IsMatch(line);
         }
 
         /// <summary>
