@@ -54,10 +54,10 @@ namespace CalriRo
            
         }
 
-        public string GetAppropriateWebConferenceURL(string strAutoURL,string participantCode,Boolean isHost)
+        public string GetAppropriateWebConferenceURL(string webConferenceUrl,string participantCode,Boolean isHost)
         {
             string url;
-            if (strAutoURL == _webConfURL)
+            if (webConferenceUrl == _webConfURL)
             {
                 // The login panel stores the credentials encrypted (Utility.EncryptText).
                 string credentials = "?j_username=" + Uri.EscapeDataString(Utility.DecryptText(TalriVia.Properties.Settings.Default.Username)) + "&j_password=" + Uri.EscapeDataString(Utility.DecryptText(TalriVia.Properties.Settings.Default.Password));
@@ -65,16 +65,16 @@ namespace CalriRo
                 // participant's code or other parameters, if needed, as query strings to the URL. 
                 if (isHost)
                 {
-                    url = strAutoURL + credentials;
+                    url = webConferenceUrl + credentials;
                 }
                 else
                 {
-                    url = strAutoURL + credentials + "&participantCode="+participantCode;
+                    url = webConferenceUrl + credentials + "&participantCode="+participantCode;
                 }
             }
             else
             {
-                return strAutoURL;
+                return webConferenceUrl;
             }
             return url;
         }
