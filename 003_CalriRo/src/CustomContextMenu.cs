@@ -30,7 +30,6 @@ namespace CalriRo
 
         public string GetCustomUI(string ribbonID)
         {
-            string ribbonXml = string.Empty;
             switch (ribbonID)
             {
                 case "Microsoft.Outlook.Explorer":
@@ -42,8 +41,7 @@ namespace CalriRo
                     {
                         // The resource name is matched case-insensitively by GetResourceText. If
                         // the name is not found, the result is null.
-                        ribbonXml = GetResourceText("TalriVia.CustomContextMenu.xml");
-                        return ribbonXml;
+                        return GetResourceText("TalriVia.CustomContextMenu.xml");
                     }
                     else
                     {
@@ -323,23 +321,19 @@ namespace CalriRo
 
                 if (details != null)
                 {
-                    string nextxml;
                     if (!string.IsNullOrEmpty(details.WorkPhone))
                     {
                         // The phone number is placed into the XML attributes unescaped. A quote or
                         // angle bracket in a stored number would produce invalid menu XML.
-                        nextxml = string.Format("<button id=\"buttonCallWork\"  image=\"OutlookContact_Office.png\" label=\"{0} ({1})\"  tag=\"{1}\" onAction=\"OnMyButtonClick\"/>", UserControlMain.GetInstance().ResourceStrings["String_lblContactWorkPhone"].ToString(), details.WorkPhone);
-                        xmlbuilder.Append(nextxml);
+                        xmlbuilder.Append(string.Format("<button id=\"buttonCallWork\"  image=\"OutlookContact_Office.png\" label=\"{0} ({1})\"  tag=\"{1}\" onAction=\"OnMyButtonClick\"/>", UserControlMain.GetInstance().ResourceStrings["String_lblContactWorkPhone"].ToString(), details.WorkPhone));
                     }
                     if (!string.IsNullOrEmpty(details.MobilePhone))
                     {
-                        nextxml = string.Format("<button id=\"buttonCallMobile\"  image=\"OutlookContact_Mobile.png\" label=\"{0} ({1})\" tag=\"{1}\" onAction=\"OnMyButtonClick\"/>", UserControlMain.GetInstance().ResourceStrings["String_lblContactMobilePhone"].ToString(), details.MobilePhone);
-                        xmlbuilder.Append(nextxml);
+                        xmlbuilder.Append(string.Format("<button id=\"buttonCallMobile\"  image=\"OutlookContact_Mobile.png\" label=\"{0} ({1})\" tag=\"{1}\" onAction=\"OnMyButtonClick\"/>", UserControlMain.GetInstance().ResourceStrings["String_lblContactMobilePhone"].ToString(), details.MobilePhone));
                     }
                     if (!string.IsNullOrEmpty(details.HomePhone))
                     {
-                        nextxml = string.Format("<button id=\"buttonCallHome\"  image=\"home_phone.png\" label=\"{0} ({1})\" tag=\"{1}\" onAction=\"OnMyButtonClick\"/>", UserControlMain.GetInstance().ResourceStrings["String_lblContactHomePhone"].ToString(), details.HomePhone);
-                        xmlbuilder.Append(nextxml);
+                        xmlbuilder.Append(string.Format("<button id=\"buttonCallHome\"  image=\"home_phone.png\" label=\"{0} ({1})\" tag=\"{1}\" onAction=\"OnMyButtonClick\"/>", UserControlMain.GetInstance().ResourceStrings["String_lblContactHomePhone"].ToString(), details.HomePhone));
                     }
                 }
             }
@@ -472,10 +466,10 @@ namespace CalriRo
                     // other item types leave it disabled.
                     if (selection.Count == 1)
                     {
-                        Outlook.ContactItem items = selection[1] as Outlook.ContactItem;
-                        if (items != null)
+                        Outlook.ContactItem contact = selection[1] as Outlook.ContactItem;
+                        if (contact != null)
                         {
-                            ContactNumbers details = new ContactNumbers(items);
+                            ContactNumbers details = new ContactNumbers(contact);
                             if (details != null)
                             {
                                 if (!String.IsNullOrEmpty(details.WorkPhone))
@@ -541,27 +535,23 @@ namespace CalriRo
 
                 if (selection.Count == 1)
                 {
-                    Outlook.ContactItem items = selection[1] as Outlook.ContactItem;
-                    if (items != null)
+                    Outlook.ContactItem contact = selection[1] as Outlook.ContactItem;
+                    if (contact != null)
                     {
-                        ContactNumbers details = new ContactNumbers(items);
+                        ContactNumbers details = new ContactNumbers(contact);
                         if (details != null)
                         {
-                            string nextxml;
                             if (!String.IsNullOrEmpty(details.WorkPhone))
                             {
-                                nextxml = string.Format("<button id=\"buttonCallWork\"  image=\"OutlookContact_Office.png\" label=\"{0} ({1})\" tag=\"{1}\" onAction=\"OnMyButtonClick\"/>", UserControlMain.GetInstance().ResourceStrings["String_lblContactWorkPhone"].ToString(), details.WorkPhone);
-                                xmlbuilder.Append(nextxml);
+                                xmlbuilder.Append(string.Format("<button id=\"buttonCallWork\"  image=\"OutlookContact_Office.png\" label=\"{0} ({1})\" tag=\"{1}\" onAction=\"OnMyButtonClick\"/>", UserControlMain.GetInstance().ResourceStrings["String_lblContactWorkPhone"].ToString(), details.WorkPhone));
                             }
                             if (!String.IsNullOrEmpty(details.MobilePhone))
                             {
-                                nextxml = string.Format("<button id=\"buttonCallMobile\"  image=\"OutlookContact_Mobile.png\" label=\"{0} ({1})\" tag=\"{1}\" onAction=\"OnMyButtonClick\"/>", UserControlMain.GetInstance().ResourceStrings["String_lblContactMobilePhone"].ToString(), details.MobilePhone);
-                                xmlbuilder.Append(nextxml);
+                                xmlbuilder.Append(string.Format("<button id=\"buttonCallMobile\"  image=\"OutlookContact_Mobile.png\" label=\"{0} ({1})\" tag=\"{1}\" onAction=\"OnMyButtonClick\"/>", UserControlMain.GetInstance().ResourceStrings["String_lblContactMobilePhone"].ToString(), details.MobilePhone));
                             }
                             if (!String.IsNullOrEmpty(details.HomePhone))
                             {
-                                nextxml = string.Format("<button id=\"buttonCallHome\"  image=\"home_phone.png\" label=\"{0} ({1})\" tag=\"{1}\" onAction=\"OnMyButtonClick\"/>", UserControlMain.GetInstance().ResourceStrings["String_lblContactHomePhone"].ToString(), details.HomePhone);
-                                xmlbuilder.Append(nextxml);
+                                xmlbuilder.Append(string.Format("<button id=\"buttonCallHome\"  image=\"home_phone.png\" label=\"{0} ({1})\" tag=\"{1}\" onAction=\"OnMyButtonClick\"/>", UserControlMain.GetInstance().ResourceStrings["String_lblContactHomePhone"].ToString(), details.HomePhone));
                             }
                         }
                     }
@@ -608,8 +598,7 @@ namespace CalriRo
                                 // spaces or dashes. The index makes each button id unique within
                                 // this menu, as the ribbon requires: buttonConference0,
                                 // buttonConference1, and so on.
-                                string nextxml = string.Format("<button id=\"buttonConference{1}\"  image=\"calltype_bridge_in.png\" label=\"{0}\"  tag=\"{0}\" onAction=\"OnMyButtonClick\"/>", number, index.ToString());
-                                xmlbuilder.Append(nextxml);
+                                xmlbuilder.Append(string.Format("<button id=\"buttonConference{1}\"  image=\"calltype_bridge_in.png\" label=\"{0}\"  tag=\"{0}\" onAction=\"OnMyButtonClick\"/>", number, index));
                                 index++;
                             }
                         }
