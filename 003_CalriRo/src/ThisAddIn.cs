@@ -88,9 +88,9 @@ namespace CalriRo
             btnShowHide.Caption = "Show/Hide Plug-In";
             btnShowHide.Click += new _CommandBarButtonEvents_ClickEventHandler(btnShowHide_Click);
 
-            CommandBarButton cbba = (CommandBarButton)commandBar.Controls.Add(MsoControlType.msoControlButton, Type.Missing, Type.Missing, Type.Missing, true);
-            cbba.Caption = "Export Appointments";
-            cbba.Click += new _CommandBarButtonEvents_ClickEventHandler(cbba_Click);
+            CommandBarButton btnExportAppointments = (CommandBarButton)commandBar.Controls.Add(MsoControlType.msoControlButton, Type.Missing, Type.Missing, Type.Missing, true);
+            btnExportAppointments.Caption = "Export Appointments";
+            btnExportAppointments.Click += new _CommandBarButtonEvents_ClickEventHandler(btnExportAppointments_Click);
 
             commandBar.Visible = true;
         }
@@ -183,8 +183,7 @@ namespace CalriRo
                 if (this.Application != null && !string.IsNullOrEmpty(this.Application.Version) &&
                     (this.Application.Version.StartsWith("14") || this.Application.Version.StartsWith("15")))
                 {
-                    CustomContextMenu customRibbon = new CustomContextMenu(m_Application);
-                    return customRibbon;
+                    return new CustomContextMenu(m_Application);
                 }
                 else
                 {
@@ -233,7 +232,7 @@ namespace CalriRo
                             {
                                 MailItem objMailItem = eenum.Current as MailItem;
 
-                                string senderEmailAddress = "";
+                                string emailAddress = "";
 
                                 try
                                 {
@@ -242,31 +241,28 @@ namespace CalriRo
                                         MailItem item = objMailItem.Reply();
                                         // To holds the display name; the SMTP address is read off the reply's recipient, as below.
                                         foreach (Recipient replyRecipient in item.Recipients)
-                                            senderEmailAddress = replyRecipient.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x39FE001E").ToString();
+                                            emailAddress = replyRecipient.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x39FE001E").ToString();
 
                                         //Avoid replying to the mail
                                         item.Delete();
                                     }
                                     else
                                     {
-                                        senderEmailAddress = objMailItem.SenderEmailAddress;
+                                        emailAddress = objMailItem.SenderEmailAddress;
                                     }
 
-                                    if (!String.IsNullOrEmpty(senderEmailAddress) && !emailIDs.Contains(senderEmailAddress))
+                                    if (!String.IsNullOrEmpty(emailAddress) && !emailIDs.Contains(emailAddress))
                                     {
-                                        emailIDs.Add(senderEmailAddress);
+                                        emailIDs.Add(emailAddress);
                                     }
 
-                                    Recipients mailRecipients = objMailItem.Recipients;
-
-                                    foreach (Recipient recipient in mailRecipients)
+                                    foreach (Recipient recipient in objMailItem.Recipients)
                                     {
-                                        PropertyAccessor oPropertyAccessor = recipient.PropertyAccessor;
-                                        senderEmailAddress = oPropertyAccessor.GetProperty
+                                        emailAddress = recipient.PropertyAccessor.GetProperty
                                             ("http://schemas.microsoft.com/mapi/proptag/0x39FE001E").ToString(); 
 
-                                        if (!String.IsNullOrEmpty(senderEmailAddress) && !emailIDs.Contains(senderEmailAddress))
-                                            emailIDs.Add(senderEmailAddress);
+                                        if (!String.IsNullOrEmpty(emailAddress) && !emailIDs.Contains(emailAddress))
+                                            emailIDs.Add(emailAddress);
                                     }
                                 }
                                 catch (System.Exception ex)
@@ -336,7 +332,7 @@ namespace CalriRo
             PluginPane.Visible = !PluginPane.Visible;
         }
 
-        private void cbba_Click(CommandBarButton Ctrl, ref bool CancelDefault)
+        private void btnExportAppointments_Click(CommandBarButton Ctrl, ref bool CancelDefault)
         {
             CalriRo.Export.ExportAppointments();
         }
@@ -528,8 +524,7 @@ namespace CalriRo
             }
             catch (System.Exception e)
             {
-                string message = e.ToString() + " Stack Trace : " + e.StackTrace;
-                Globals.ReportError(message);
+                Globals.ReportError(e.ToString() + " Stack Trace : " + e.StackTrace);
             }
 
             //Enable visual style for the application
