@@ -17,7 +17,7 @@ namespace CalriRo
     {
         #region fields
 
-        DirectoryEntry de;
+        DirectoryEntry directoryRoot;
 
         /// <summary>
         /// UserControlMain hosting Contacts
@@ -112,13 +112,13 @@ namespace CalriRo
                 UserContactList = new List<UserControlContact>();
 
                 // Takes the first child of the global catalog as the directory root. With no
-                // children, reading Current throws; the inner catch logs it and leaves de null.
+                // children, reading Current throws; the inner catch logs it and leaves directoryRoot null.
                 DirectoryEntry gc = new DirectoryEntry("GC:");
                 IEnumerator it = gc.Children.GetEnumerator();
                 it.MoveNext();
                 try
                 {
-                    de = (DirectoryEntry)it.Current;
+                    directoryRoot = (DirectoryEntry)it.Current;
                 }
                 catch (Exception ex)
                 {
