@@ -120,14 +120,12 @@ namespace CalriRo
                 _contact = Utility.GetDummyContactForAvatar();
                 if(this.IsConference())
                 {
-                    string path = string.Format("pack://application:,,,/CalriRo;component/Images/action_conf_AT.png");
-                    _contact.AvatarURI = new Uri(path);
+                    _contact.AvatarURI = new Uri("pack://application:,,,/CalriRo;component/Images/action_conf_AT.png");
                 }
             }
             else if(_contact.AvatarURI == null)
             {
-                string path = string.Format("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
-                _contact.AvatarURI = new Uri(path);
+                _contact.AvatarURI = new Uri("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
             }
             // The avatar binding reads AvatarURI from DataContext, so it is assigned again after
             // _contact has been replaced.
@@ -151,34 +149,34 @@ namespace CalriRo
             RestoreSize();
 
             // Logic to show the call-type icons (Incoming/Outgoing/Conference).
-            string path1 = "";
+            string callTypeIconPath = "";
 
             // Conference takes precedence over direction. If the direction is neither incoming nor
             // outgoing, the previous icon and tooltip stay.
             if (IsConference())
             {
-                path1 = string.Format("pack://application:,,,/CalriRo;"
-                    + "component/Images/calltype_conference.png");
+                callTypeIconPath = "pack://application:,,,/CalriRo;"
+                    + "component/Images/calltype_conference.png";
                 ImageCallType.Source = new System.Windows.Media.Imaging.
-                    BitmapImage(new Uri(path1));
+                    BitmapImage(new Uri(callTypeIconPath));
 
                 ImageCallType.SetResourceReference(ToolTipProperty, "String_LabelConference");
             }
             else if (callData.direction == CallDirection.INCOMING)
             {
-                path1 = string.Format("pack://application:,,,/CalriRo;"
-                    + "component/Images/calltype_incoming.png");
+                callTypeIconPath = "pack://application:,,,/CalriRo;"
+                    + "component/Images/calltype_incoming.png";
                 ImageCallType.Source = new System.Windows.Media.Imaging.
-                    BitmapImage(new Uri(path1));
+                    BitmapImage(new Uri(callTypeIconPath));
 
                 ImageCallType.SetResourceReference(ToolTipProperty, "String_LabelIncoming");
             }
             else if (callData.direction == CallDirection.OUTGOING)
             {
-                path1 = string.Format("pack://application:,,,/CalriRo;"
-                    + "component/Images/calltype_outgoing.png");
+                callTypeIconPath = "pack://application:,,,/CalriRo;"
+                    + "component/Images/calltype_outgoing.png";
                 ImageCallType.Source = new System.Windows.Media.Imaging.
-                    BitmapImage(new Uri(path1));
+                    BitmapImage(new Uri(callTypeIconPath));
 
                 ImageCallType.SetResourceReference(ToolTipProperty, "String_LabelOutgoing");
             }
@@ -193,9 +191,9 @@ namespace CalriRo
                 // grids become 264 and the control 280. With 7 participants (140) and a MaxHeight
                 // of 100, 100 is used.
                 conferenceActionPanel.Height = this.AssociatedConference.Participants.Count() * 20;
-                int secondHeight = (Convert.ToInt32((this.AssociatedConference.Participants.Count() * 20) > scrollViewerParticipantList.MaxHeight ?
+                int participantListHeight = (Convert.ToInt32((this.AssociatedConference.Participants.Count() * 20) > scrollViewerParticipantList.MaxHeight ?
                                     scrollViewerParticipantList.MaxHeight : this.AssociatedConference.Participants.Count() * 20));
-                this.AdjustHeight(secondHeight);
+                this.AdjustHeight(participantListHeight);
 
                 if (this.AssociatedConference.CanLockConference)
                 {
@@ -334,9 +332,7 @@ namespace CalriRo
         {
             // On a consultation call, the consult button completes the transfer between this call
             // and the original call. Otherwise it opens the consult input panel.
-            bool isTransferCall = callData.isConsultationCall;
-
-            if (!isTransferCall)
+            if (!callData.isConsultationCall)
             {
                 AdjustHeight(50 + Convert.ToInt32(scrollViewerParticipantList.ActualHeight));
                 transferActionInput.CallData = callData;
@@ -445,7 +441,7 @@ namespace CalriRo
             // used.
             foreach(UserControlCallAppearance ucca in UserControlMain.GetInstance().CallList.Children){
                 if(ucca.CallButtons.GetButtonView()==UserControlCallButtons.ButtonView.HELD){
-                    HeldCall=((UserControlCallAppearance)ucca).GetCallData().connectionId;
+                    HeldCall=ucca.GetCallData().connectionId;
                 }
             }
 
@@ -662,7 +658,7 @@ namespace CalriRo
 
         #region Conference stuff
 
-        private delegate void DelegateDropconference(Conferencce id);
+        private delegate void DelegateDropconference(Conferencce conference);
 
         /// <summary>
         /// The call is first moved to the UI thread, then handed to the thread pool. That way the
@@ -690,7 +686,7 @@ namespace CalriRo
             }
         }
 
-        private delegate void DelegateMuteconference(Conferencce id);
+        private delegate void DelegateMuteconference(Conferencce conference);
 
         internal void MuteConference(Conferencce conference)
         {
@@ -714,7 +710,7 @@ namespace CalriRo
             }
         }
 
-        private delegate void DelegateUnMuteconference(Conferencce id);
+        private delegate void DelegateUnMuteconference(Conferencce conference);
 
         internal void UnMuteConference(Conferencce conference)
         {
@@ -761,7 +757,7 @@ namespace CalriRo
             }
         }
 
-        private delegate void DelegateUnLockconference(Conferencce id);
+        private delegate void DelegateUnLockconference(Conferencce conference);
 
         internal void UnLockConference(Conferencce conference)
         {
@@ -811,14 +807,14 @@ namespace CalriRo
             // identifies the call to the adapter.
             if (callData.isCallBeingRecorded)
             {
-                UserControlMain.GetInstance().Adapter.StopRecordCall(((object[])callData.connectionId.Items)[0].ToString());
+                UserControlMain.GetInstance().Adapter.StopRecordCall(callData.connectionId.Items[0].ToString());
             }
             else
             {
-                bool recordCall = UserControlMain.GetInstance().Adapter.RecordCall(((object[])callData.connectionId.Items)[0].ToString());
+                bool recordingStarted = UserControlMain.GetInstance().Adapter.RecordCall(callData.connectionId.Items[0].ToString());
                 // A failed start shows the red message, which stays until the next
                 // UpdateActiveCall.
-                this.lblMessage.Visibility = recordCall ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
+                this.lblMessage.Visibility = recordingStarted ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
             }
         }
         #endregion Conference stuff
