@@ -83,8 +83,7 @@ namespace CalriRo
             {
                 if (_contact.AvatarURI == null)
                 {
-                      string resourceLocation = string.Format("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
-                      _contact.AvatarURI = new Uri(resourceLocation);
+                      _contact.AvatarURI = new Uri("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
                 }
 
             }
@@ -109,19 +108,19 @@ namespace CalriRo
             if (IsConference())
             {
 
-                callTypeImgSource = string.Format("pack://application:,,,/CalriRo;component/Images/calltype_conference.png");
+                callTypeImgSource = "pack://application:,,,/CalriRo;component/Images/calltype_conference.png";
                 ButtonCallType.Source = new BitmapImage(new Uri(callTypeImgSource));
                 ButtonCallType.SetResourceReference(FrameworkElement.ToolTipProperty, "String_LabelConference");
             }
             else if (callData.direction == CallDirection.INCOMING)
             {
-                callTypeImgSource = string.Format("pack://application:,,,/CalriRo;component/Images/calltype_incoming.png");
+                callTypeImgSource = "pack://application:,,,/CalriRo;component/Images/calltype_incoming.png";
                 ButtonCallType.Source = new BitmapImage(new Uri(callTypeImgSource));
                 ButtonCallType.SetResourceReference(FrameworkElement.ToolTipProperty, "String_LabelIncoming");
             }
             else if (callData.direction == CallDirection.OUTGOING)
             {
-                callTypeImgSource = string.Format("pack://application:,,,/CalriRo;component/Images/calltype_outgoing.png");
+                callTypeImgSource = "pack://application:,,,/CalriRo;component/Images/calltype_outgoing.png";
                 ButtonCallType.Source = new BitmapImage(new Uri(callTypeImgSource));
                 ButtonCallType.SetResourceReference(FrameworkElement.ToolTipProperty, "String_LabelOutgoing");
             }
@@ -627,8 +626,7 @@ namespace CalriRo
             // "1234". Without the separator, pos is -1 and only the first two characters are
             // removed.
             int pos = label.IndexOf(":  ");
-            string number = label.Remove(0, pos + 3);
-            return number;
+            return label.Remove(0, pos + 3);
         }
 
         private void menuItemNumberConf_Click(object sender, RoutedEventArgs e)
@@ -674,8 +672,7 @@ namespace CalriRo
             {
                 if (_contact.AvatarURI == null)
                 {
-                    string resourceLocation = string.Format("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
-                    _contact.AvatarURI = new Uri(resourceLocation);
+                    _contact.AvatarURI = new Uri("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
                 }
 
             }
@@ -692,8 +689,7 @@ namespace CalriRo
         /// <returns></returns>
         public bool IsAutoStartVideo()
         {
-            bool ret = false;
-            return ret;
+            return false;
         }
 
         public bool IsEstablished()
@@ -972,12 +968,12 @@ namespace CalriRo
         /// </summary>
         private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            int numberAllowedForConference = 0;
+            int visibleCount = 0;
             foreach (UserControlCallAppearance ca in UserControlMain.GetInstance().CallList.Children)
             {
                 if (ca != null && ca.IsVisible == true)
                 {
-                    numberAllowedForConference++;
+                    visibleCount++;
 
                 }
             }
@@ -985,7 +981,7 @@ namespace CalriRo
             {
                 if(c != null)
                 {
-                    c.spContact.Width = numberAllowedForConference > 1 ? 181 : 196;
+                    c.spContact.Width = visibleCount > 1 ? 181 : 196;
 
                 }
             }
