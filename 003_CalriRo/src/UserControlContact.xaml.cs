@@ -13,7 +13,7 @@ namespace CalriRo
     {
         new public static readonly DependencyProperty ContactProperty = DependencyProperty.Register("Contact", typeof(directoryContact), typeof(UserControlContact));
         public static readonly DependencyProperty GridBackgroundProperty = DependencyProperty.Register("GridBackground", typeof(Brush), typeof(UserControlContact), new FrameworkPropertyMetadata(Brushes.GhostWhite));
-        public static readonly DependencyProperty GridHeightProperty = DependencyProperty.Register("GridHeight", typeof(double), typeof(UserControlContact), new FrameworkPropertyMetadata(Convert.ToDouble(22)));
+        public static readonly DependencyProperty GridHeightProperty = DependencyProperty.Register("GridHeight", typeof(double), typeof(UserControlContact), new FrameworkPropertyMetadata(22d));
         public static readonly DependencyProperty StatusVisibilityProperty = DependencyProperty.Register("StatusVisibility", typeof(Visibility), typeof(UserControlContact), new FrameworkPropertyMetadata(Visibility.Collapsed));
 
         private directoryContact _dirContact = null;
@@ -230,7 +230,7 @@ namespace CalriRo
                 // System.Timers.Timer raises Elapsed on a thread-pool thread, so the tick is
                 // posted back to the dispatcher with the same sender and args; the re-entered call
                 // then passes CheckAccess and touches TextBlockTime on the UI thread.
-                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Delegate)(new System.Timers.ElapsedEventHandler(callTimer_Elapsed)), sender, e);
+                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Timers.ElapsedEventHandler(callTimer_Elapsed), sender, e);
                 return;
             }
 
@@ -377,25 +377,25 @@ namespace CalriRo
             }
         }
 
-        public void SetMuteState(bool var)
+        public void SetMuteState(bool muted)
         {
-            if (var != mute)
+            if (muted != mute)
             {
-                mute = var;
+                mute = muted;
             }
         }
 
 
-        public void SetHoldState(bool var)
+        public void SetHoldState(bool held)
         {
             // In a remote session hold changes are ignored, so both the button look and the hold
             // flag stay as they are.
             if (callData.remoteSession)
                 return;
 
-            if (var != hold)
+            if (held != hold)
             {
-                hold = var;
+                hold = held;
 
                 // When held, the hold button takes the answer images and the Unhold tooltip, so
                 // the same button resumes the call.
