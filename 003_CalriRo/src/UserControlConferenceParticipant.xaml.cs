@@ -11,7 +11,7 @@ namespace CalriRo
 	/// </summary>
 	public partial class UserControlConferenceParticipant : UserControl
 	{
-        private Participant particpant;
+        private Participant participant;
         private Contact _contact;
         private CallSessionData callData;
         private IAdapter adapter;
@@ -32,9 +32,9 @@ namespace CalriRo
 			// InitializeComponent must come first, because UpdateParticipant writes to the named
 			// elements.
 			this.InitializeComponent();
-            this.particpant = _participant;
+            this.participant = _participant;
             this.adapter = _adapter;
-            UpdateParticipant(this.particpant);
+            UpdateParticipant(this.participant);
 		}
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace CalriRo
  
         public Participant Participant
         {
-            get { return particpant; }
+            get { return participant; }
         }
 
         public Contact Contact
@@ -63,15 +63,15 @@ namespace CalriRo
         /// </summary>
         public Boolean IsDropped
         {
-            get { return particpant.IsDropped; }
+            get { return participant.IsDropped; }
             set
             {
                 isDropped = value;
                 if (value)
                 {
                     //set image to exit
-                    if ((this.particpant.Conference.Originator != null) &&
-                       (this.particpant.Conference.Originator.Extn == this.particpant.Extn))
+                    if ((this.participant.Conference.Originator != null) &&
+                       (this.participant.Conference.Originator.Extn == this.participant.Extn))
                     {
                         //set moderator image
                         this.ImageButtonParticipantState.ImageNormal = @"pack://application:,,,/CalriRo;component/Images/listing_conf_moderator_exit.gif";
@@ -96,8 +96,8 @@ namespace CalriRo
                 {
 
                     //set image to normal
-                    if ((this.particpant.Conference.Originator != null) &&
-                        (this.particpant.Conference.Originator.Extn == this.particpant.Extn))
+                    if ((this.participant.Conference.Originator != null) &&
+                        (this.participant.Conference.Originator.Extn == this.participant.Extn))
                     {
                         //set moderator image
                         this.ImageButtonParticipantState.ImageNormal = @"pack://application:,,,/CalriRo;component/Images/listing_conf_moderator.gif";
@@ -114,7 +114,7 @@ namespace CalriRo
                     // The buttons are shown again only when the conference can drop participants;
                     // otherwise they keep their current visibility. The mute button's final state
                     // comes from UpdateParticipant.
-                    if (this.particpant.Conference.CanDropParticipants)
+                    if (this.participant.Conference.CanDropParticipants)
                     {
                         this.ImageButtonDropParticipant.Visibility = Visibility.Visible;
 
@@ -132,15 +132,15 @@ namespace CalriRo
         /// </summary>
         public Boolean IsHeld
         {
-            get { return particpant.IsHeld; }
+            get { return participant.IsHeld; }
             set
             {
                 isHeld = value;
                 if (value)
                 {
                     //set image to held
-                    if ((this.particpant.Conference.Originator != null) &&
-                        (this.particpant.Conference.Originator.Extn == this.particpant.Extn))
+                    if ((this.participant.Conference.Originator != null) &&
+                        (this.participant.Conference.Originator.Extn == this.participant.Extn))
                     {
                         //set moderator image
                         this.ImageButtonParticipantState.ImageNormal = @"pack://application:,,,/CalriRo;component/Images/listing_conf_moderator_held.gif";
@@ -160,8 +160,8 @@ namespace CalriRo
                 else
                 {
                     //set image to normal
-                    if ((this.particpant.Conference.Originator != null) &&
-                        (this.particpant.Conference.Originator.Extn == this.particpant.Extn))
+                    if ((this.participant.Conference.Originator != null) &&
+                        (this.participant.Conference.Originator.Extn == this.participant.Extn))
                     {
                         //set moderator image
                         this.ImageButtonParticipantState.ImageNormal = @"pack://application:,,,/CalriRo;component/Images/listing_conf_moderator.gif";
@@ -186,15 +186,15 @@ namespace CalriRo
         /// </summary>
         public Boolean IsActiveSpeaker
         {
-            get { return particpant.IsActiveSpeaker; }
+            get { return participant.IsActiveSpeaker; }
             set
             {
                 isActiveSpeaker = value;
                 if (value)
                 {
                     //set image to active speaker
-                    if ((this.particpant.Conference.Originator != null) &&
-                        (this.particpant.Conference.Originator.Extn == this.particpant.Extn))
+                    if ((this.participant.Conference.Originator != null) &&
+                        (this.participant.Conference.Originator.Extn == this.participant.Extn))
                     {
                         //set moderator image
                         this.ImageButtonParticipantState.ImageNormal = @"pack://application:,,,/CalriRo;component/Images/listing_conf_moderator_new.gif";
@@ -214,8 +214,8 @@ namespace CalriRo
                 else
                 {
                     //set image to normal
-                    if ((this.particpant.Conference.Originator != null) &&
-                        (this.particpant.Conference.Originator.Extn == this.particpant.Extn))
+                    if ((this.participant.Conference.Originator != null) &&
+                        (this.participant.Conference.Originator.Extn == this.participant.Extn))
                     {
                         //set moderator image
                         this.ImageButtonParticipantState.ImageNormal = @"pack://application:,,,/CalriRo;component/Images/listing_conf_moderator.gif";
@@ -239,7 +239,7 @@ namespace CalriRo
         /// </summary>
         public Boolean IsMuted
         {
-            get { return particpant.IsMuted; }
+            get { return participant.IsMuted; }
             set
             {
                 isMuted = value;
@@ -257,8 +257,8 @@ namespace CalriRo
 
 
                     //set image to muted
-                    if ((this.particpant.Conference.Originator != null) &&
-                        (this.particpant.Conference.Originator.Extn == this.particpant.Extn))
+                    if ((this.participant.Conference.Originator != null) &&
+                        (this.participant.Conference.Originator.Extn == this.participant.Extn))
                     {
                         //set moderator image
                         this.ImageButtonParticipantState.ImageNormal = @"pack://application:,,,/CalriRo;component/Images/listing_conf_moderator_mute.gif";
@@ -288,12 +288,12 @@ namespace CalriRo
 
 
                     //set image if not dropped
-                    if (!this.particpant.IsDropped)
+                    if (!this.participant.IsDropped)
                     {
                         // Reached only for a participant who has not been dropped, so unmuting
                         // does not replace the exit icon.
-                        if ((this.particpant.Conference.Originator != null) &&
-                           (this.particpant.Conference.Originator.Extn == this.particpant.Extn))
+                        if ((this.participant.Conference.Originator != null) &&
+                           (this.participant.Conference.Originator.Extn == this.participant.Extn))
                         {
                             //set moderator image
                             this.ImageButtonParticipantState.ImageNormal = @"pack://application:,,,/CalriRo;component/Images/listing_conf_moderator.gif";
@@ -328,12 +328,12 @@ namespace CalriRo
         /// </summary>
         public void UpdateParticipant(Participant _participant)
         {
-            this.particpant = _participant;
-            this.ParticipantName = particpant.Name;
+            this.participant = _participant;
+            this.ParticipantName = participant.Name;
             ImageButtonParticipantState.Visibility = Visibility.Visible;
 
             //update drop state
-            if(particpant.Conference.CanDropParticipants) {
+            if(participant.Conference.CanDropParticipants) {
                 ImageButtonDropParticipant.Visibility = Visibility.Visible;
             }
             else
@@ -343,10 +343,10 @@ namespace CalriRo
             // This must run before the mute block below, which reads the isDropped field this
             // setter writes. It must also run before IsMuted, whose unmuted branch leaves the exit
             // icon in place for a dropped participant.
-            IsDropped = particpant.IsDropped;
+            IsDropped = participant.IsDropped;
 
             //update mute state
-            if (particpant.Conference.CanMuteParticipants)
+            if (participant.Conference.CanMuteParticipants)
             {
                 // isDropped was just set by the IsDropped assignment above.
                 if (!isDropped)
@@ -363,28 +363,28 @@ namespace CalriRo
             {
                 ImageButtonMuteParticipant.Visibility = Visibility.Hidden;
             }
-            IsMuted = particpant.IsMuted;
+            IsMuted = participant.IsMuted;
 
             //update hold state
-            if(particpant.IsHeld)
+            if(participant.IsHeld)
             {
                 // Held and active speaker are applied only when true. Each setter rewrites the
                 // shared state icon, so the last one to run wins: active speaker, then held, then
                 // muted, then dropped or normal.
-                IsHeld = particpant.IsHeld;
+                IsHeld = participant.IsHeld;
             }
 
             //update active state
-            if ((!particpant.IsMuted) && (particpant.IsActiveSpeaker))
+            if ((!participant.IsMuted) && (participant.IsActiveSpeaker))
             {
                 // The active-speaker icon is shown only for an unmuted participant, so a muted
                 // speaker keeps the mute icon.
-                IsActiveSpeaker = (particpant.IsActiveSpeaker);
+                IsActiveSpeaker = (participant.IsActiveSpeaker);
             }
 
             // Without a directory match the row shows a dummy contact, so the avatar binding
             // always has a source.
-            _contact = Utility.GetContactByNumber(this.particpant.Extn, UserControlMain.GetInstance().DirectoryService.ContactDirectory);
+            _contact = Utility.GetContactByNumber(this.participant.Extn, UserControlMain.GetInstance().DirectoryService.ContactDirectory);
             if (_contact == null)
             {
                 _contact = Utility.GetDummyContactForAvatar();
@@ -395,8 +395,7 @@ namespace CalriRo
                 // the lookup returned.
                 if (_contact.AvatarURI == null)
                 {
-                    string tempPhotoURI = string.Format(@"pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
-                    _contact.AvatarURI = new Uri(tempPhotoURI, UriKind.RelativeOrAbsolute);
+                    _contact.AvatarURI = new Uri(@"pack://application:,,,/CalriRo;component/Images/avatar_generic.png", UriKind.RelativeOrAbsolute);
                 }
             }
             // The XAML binds the photo to AvatarURI on this data context.
@@ -406,7 +405,7 @@ namespace CalriRo
 		private void ImageButtonMute_Click(object sender, RoutedEventArgs e)
 		{
           
-            MuteParticipantInConference(this.particpant, this.particpant.Conference);
+            MuteParticipantInConference(this.participant, this.participant.Conference);
 		}
 
         public void MuteParticipantInConference(Participant participant, Conferencce conf)
@@ -414,7 +413,7 @@ namespace CalriRo
             // The choice follows the participant's current mute state. The adapter performs the
             // change, and this row's icons change only when IsMuted is set or UpdateParticipant
             // runs again.
-            if (this.particpant.IsMuted)
+            if (this.participant.IsMuted)
             {
                 adapter.UnMuteParticipantInConference(participant, conf);
             }
@@ -431,7 +430,7 @@ namespace CalriRo
 		{
 
             // The row is not removed here; the adapter handles the drop.
-            adapter.DropParticipantFromConference(this.particpant, this.particpant.Conference);
+            adapter.DropParticipantFromConference(this.participant, this.participant.Conference);
 		
 		}
 	}
