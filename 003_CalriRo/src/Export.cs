@@ -32,8 +32,7 @@ namespace CalriRo
             string contactName="";
             try
             {
-                Outlook.NavigationPane oNavPane = olapp.ActiveExplorer().NavigationPane;
-                contactsModule = oNavPane.Modules.GetNavigationModule(Outlook.OlNavigationModuleType.olModuleContacts) as Outlook.ContactsModule;
+                contactsModule = olapp.ActiveExplorer().NavigationPane.Modules.GetNavigationModule(Outlook.OlNavigationModuleType.olModuleContacts) as Outlook.ContactsModule;
                 List<Outlook.ContactItem> lstIpoContacts = new List<Outlook.ContactItem>();
 
                 if (contactsModule != null)
@@ -157,9 +156,9 @@ namespace CalriRo
                     sb.Append(olAppItm.Start.ToString() + ",");
                     sb.Append(olAppItm.End.ToString() + ",");
                     sb.Append(olAppItm.Duration.ToString() + ",");
-                    sb.Append((olAppItm.Subject == null ? "" : ReplaceCommaLine(olAppItm.Subject.ToString())) + ",");
-                    sb.Append((olAppItm.Location == null ? "" : ReplaceCommaLine(olAppItm.Location.ToString())) + ",");
-                    sb.Append(olAppItm.Body == null ? "" : ReplaceCommaLine(olAppItm.Body.ToString()));
+                    sb.Append((olAppItm.Subject == null ? "" : ReplaceCommaLine(olAppItm.Subject)) + ",");
+                    sb.Append((olAppItm.Location == null ? "" : ReplaceCommaLine(olAppItm.Location)) + ",");
+                    sb.Append(olAppItm.Body == null ? "" : ReplaceCommaLine(olAppItm.Body));
 
                     WriteToFile(sb.ToString());
                 }
@@ -168,7 +167,7 @@ namespace CalriRo
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString(), "ExportAppointments");
+                MessageBox.Show(ex.Message, "ExportAppointments");
             }
 
 
@@ -200,7 +199,7 @@ namespace CalriRo
         {
             // Commas and Windows line breaks are turned into spaces so a field cannot split a row;
             // a lone "\n" is left in place.
-            return StrTemp.Replace("\r\n", " ").Replace(",", " ").ToString();
+            return StrTemp.Replace("\r\n", " ").Replace(",", " ");
 
         }
     }
