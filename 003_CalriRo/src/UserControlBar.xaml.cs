@@ -42,8 +42,8 @@ namespace CalriRo
                 Down.ContextMenu.Placement = PlacementMode.Relative;
                 Down.ContextMenu.PlacementTarget = Down;
                 Down.ContextMenu.PlacementRectangle = new Rect(
-                    new Point(Convert.ToDouble(-22), Convert.ToDouble(20)),
-                    new Point(Convert.ToDouble(302), Convert.ToDouble(20))
+                    new Point(-22, 20),
+                    new Point(302, 20)
                 );
             }
             catch (Exception ex)
@@ -92,8 +92,7 @@ namespace CalriRo
         private void About_Click(object sender, RoutedEventArgs e)
         {
             // Each click creates a new dialog, so repeated clicks open separate About windows.
-            WindowAboutDialog wt = new WindowAboutDialog();
-            wt.Show();
+            new WindowAboutDialog().Show();
         }
 
         private void Logs_Click(object sender, RoutedEventArgs e)
