@@ -25,17 +25,17 @@ namespace CalriRo
         private static Dictionary<string, Image> smileys;
 
         private string LoggedInUserName;
-        private Hashtable htContacts = new Hashtable();
+        private Hashtable contactNotes = new Hashtable();
         private List<FullIMUser> FullIMUserList;
         private List<UserControlIMContact> usercontrolIMcontactList;//not being used...may be we can get rid of this
         private FullIMUser ActivefullIMUser;
-        private FullIMUser Blinking_UserControlIMContact;
+        private FullIMUser blinkingFullIMUser;
         private FullIMUser MyBuddy;
         private FullIMUser Everyone;
         private CustomizedTypeFace typeface;
         private Socket socket;
         private bool smileyOn;
-        private double initHeight;
+        private double lastHeight;
         private bool toolTipsUpdated = false;
 
         public UserControlIM()
@@ -61,8 +61,8 @@ namespace CalriRo
                 rtbIMCurrent.Document.FontStyle = typeface.FontStyle;
                 rtbIMCurrent.Document.FontWeight = typeface.FontWeight;
 
-                Thread d = new Thread(new ThreadStart(this.ListenStart));
-                d.SetApartmentState(ApartmentState.STA);
+                Thread listenThread = new Thread(new ThreadStart(this.ListenStart));
+                listenThread.SetApartmentState(ApartmentState.STA);
             }
             catch (Exception ex)
             {
@@ -74,15 +74,15 @@ namespace CalriRo
         }
 
         //command for ctrl+enter, makes sure that when control has its field active the item is sent
-        void myCommandcanExecute(object e, CanExecuteRoutedEventArgs r)
+        void myCommandcanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             if (this.IsVisible)
             {
-                r.CanExecute = true;
-                r.Handled = true;
+                e.CanExecute = true;
+                e.Handled = true;
             }
         }
-        void myCommandExecute(object e, ExecutedRoutedEventArgs arg)
+        void myCommandExecute(object sender, ExecutedRoutedEventArgs e)
         {
 
         }
@@ -286,7 +286,7 @@ namespace CalriRo
             spUserIMHistory.Children.Add(ActivefullIMUser.getUserControlIMHistory());
             contactName.Text = ActivefullIMUser.getUserControlIMContact().getContact().FullName;
             // Re-applies the last known height so the newly inserted history control is sized too.
-            AdjustHeight(initHeight);
+            AdjustHeight(lastHeight);
             rtbIMCurrent.Focus();
         }
 
@@ -444,13 +444,13 @@ namespace CalriRo
                 lblCommunication.Text = string.Format(UserControlMain.GetInstance().ResourceStrings["String_LastCommunication"].ToString(), DateTime.Now.ToShortDateString(), time);
                 // Notes are keyed by the displayed full name, so two contacts with the same name
                 // share one note.
-                if (htContacts.ContainsKey(contactName.Text))
+                if (contactNotes.ContainsKey(contactName.Text))
                 {
-                    htContacts[contactName.Text] = lblCommunication.Text;
+                    contactNotes[contactName.Text] = lblCommunication.Text;
                 }
                 else
                 {
-                    htContacts.Add(contactName.Text, lblCommunication.Text);
+                    contactNotes.Add(contactName.Text, lblCommunication.Text);
                 }
             }
         }
@@ -466,23 +466,23 @@ namespace CalriRo
                 // blinking and shows a preview instead of switching the view.
                 if (ActivefullIMUser != senderFullIMUser)
                 {
-                    Blinking_UserControlIMContact = senderFullIMUser;
-                    Blinking_UserControlIMContact.getUserControlIMContact().IsBlinking = true;
+                    blinkingFullIMUser = senderFullIMUser;
+                    blinkingFullIMUser.getUserControlIMContact().IsBlinking = true;
                     // The timer only disables itself after 5 seconds; it does not clear the
                     // blinking flag.
                     DispatcherTimer dt = new DispatcherTimer();
 
-                    if (Blinking_UserControlIMContact.getUserControlIMContact().contactPhoto.Visibility == Visibility.Visible)
+                    if (blinkingFullIMUser.getUserControlIMContact().contactPhoto.Visibility == Visibility.Visible)
                     {
-                        Blinking_UserControlIMContact.getUserControlIMContact().MessageControl.Width = 56;
+                        blinkingFullIMUser.getUserControlIMContact().MessageControl.Width = 56;
                         // Previews are cut to 3 characters plus "..." when a photo takes space,
                         // else 6; e.g. "Hello there" becomes "Hel..." or "Hello ...".
-                        Blinking_UserControlIMContact.getUserControlIMContact().MessageControl.Content = message.Length > 4 ? message.Substring(0, 3) + "..." : message;
+                        blinkingFullIMUser.getUserControlIMContact().MessageControl.Content = message.Length > 4 ? message.Substring(0, 3) + "..." : message;
                     }
                     else
                     {
-                        Blinking_UserControlIMContact.getUserControlIMContact().MessageControl.Width = 82;
-                        Blinking_UserControlIMContact.getUserControlIMContact().MessageControl.Content = message.Length > 7 ? message.Substring(0, 6) + "..." : message;
+                        blinkingFullIMUser.getUserControlIMContact().MessageControl.Width = 82;
+                        blinkingFullIMUser.getUserControlIMContact().MessageControl.Content = message.Length > 7 ? message.Substring(0, 6) + "..." : message;
                     }
                     dt.Interval = new TimeSpan(0, 0, 5);
                     dt.IsEnabled = true;
@@ -490,7 +490,7 @@ namespace CalriRo
                     {
                         dt.IsEnabled = false;
                     });
-                    lastCommunicatedTime = Blinking_UserControlIMContact.getUserControlIMHistory().addIMHistory(message, senderFullIMUser.getUserControlIMContact().getContact().FullName, typeface);
+                    lastCommunicatedTime = blinkingFullIMUser.getUserControlIMHistory().addIMHistory(message, senderFullIMUser.getUserControlIMContact().getContact().FullName, typeface);
                     UpdateCommunication(lastCommunicatedTime);
                 }
                 else
@@ -527,20 +527,20 @@ namespace CalriRo
                 }
                 else
                 {
-                    Blinking_UserControlIMContact = senderFullIMUserFromContactList;
-                    Blinking_UserControlIMContact.getUserControlIMContact().IsBlinking = true;
+                    blinkingFullIMUser = senderFullIMUserFromContactList;
+                    blinkingFullIMUser.getUserControlIMContact().IsBlinking = true;
 
 
-                    if (Blinking_UserControlIMContact.getUserControlIMContact().contactPhoto.Visibility == Visibility.Visible)
+                    if (blinkingFullIMUser.getUserControlIMContact().contactPhoto.Visibility == Visibility.Visible)
                     {
 
-                        Blinking_UserControlIMContact.getUserControlIMContact().MessageControl.Width = 56;
-                        Blinking_UserControlIMContact.getUserControlIMContact().MessageControl.Content = message.Length > 4 ? message.Substring(0, 3) + "..." : message;
+                        blinkingFullIMUser.getUserControlIMContact().MessageControl.Width = 56;
+                        blinkingFullIMUser.getUserControlIMContact().MessageControl.Content = message.Length > 4 ? message.Substring(0, 3) + "..." : message;
                     }
                     else
                     {
-                        Blinking_UserControlIMContact.getUserControlIMContact().MessageControl.Width = 82;
-                        Blinking_UserControlIMContact.getUserControlIMContact().MessageControl.Content = message.Length > 7 ? message.Substring(0, 6) + "..." : message;
+                        blinkingFullIMUser.getUserControlIMContact().MessageControl.Width = 82;
+                        blinkingFullIMUser.getUserControlIMContact().MessageControl.Content = message.Length > 7 ? message.Substring(0, 6) + "..." : message;
                     }
 
                     DispatcherTimer dt = new DispatcherTimer();
@@ -553,7 +553,7 @@ namespace CalriRo
 
                     if (senderFullIMUserFromContactList.getUserControlIMContact().getContact() != null)
                     {
-                        lastCommunicatedTime = Blinking_UserControlIMContact.getUserControlIMHistory().addIMHistory(message, senderFullIMUserFromContactList.getUserControlIMContact().getContact().FullName, typeface);
+                        lastCommunicatedTime = blinkingFullIMUser.getUserControlIMHistory().addIMHistory(message, senderFullIMUserFromContactList.getUserControlIMContact().getContact().FullName, typeface);
                     }
                     // Builds the same last-communication text as UpdateCommunication, but keyed by
                     // the sender's name, since contactName shows the active user rather than the
@@ -561,15 +561,15 @@ namespace CalriRo
                     string[] arg = new string[2];
                     arg[0] = DateTime.Now.ToShortDateString();
                     arg[1] = lastCommunicatedTime;
-                    if (Blinking_UserControlIMContact.getUserControlIMContact().getContact() != null)
+                    if (blinkingFullIMUser.getUserControlIMContact().getContact() != null)
                     {
-                        if (htContacts.ContainsKey(Blinking_UserControlIMContact.getUserControlIMContact().getContact().FullName))
+                        if (contactNotes.ContainsKey(blinkingFullIMUser.getUserControlIMContact().getContact().FullName))
                         {
-                            htContacts[Blinking_UserControlIMContact.getUserControlIMContact().getContact().FullName] = String.Format(UserControlMain.GetInstance().ResourceStrings["String_LastCommunication"].ToString(), arg);
+                            contactNotes[blinkingFullIMUser.getUserControlIMContact().getContact().FullName] = String.Format(UserControlMain.GetInstance().ResourceStrings["String_LastCommunication"].ToString(), arg);
                         }
                         else
                         {
-                            htContacts.Add(Blinking_UserControlIMContact.getUserControlIMContact().getContact().FullName, String.Format(UserControlMain.GetInstance().ResourceStrings["String_LastCommunication"].ToString(), arg));
+                            contactNotes.Add(blinkingFullIMUser.getUserControlIMContact().getContact().FullName, String.Format(UserControlMain.GetInstance().ResourceStrings["String_LastCommunication"].ToString(), arg));
                         }
                     }
                 }
@@ -606,10 +606,10 @@ namespace CalriRo
                 UserControlIMContact usercontrolIMContact = IMContactListView.SelectedItem as UserControlIMContact;
                 FullIMUser fullIMUser = getfullIMUserfromIMCOntact(usercontrolIMContact);
                 // Selecting the blinking contact counts as reading it, so its blinking stops.
-                if (fullIMUser == Blinking_UserControlIMContact)
+                if (fullIMUser == blinkingFullIMUser)
                 {
-                    Blinking_UserControlIMContact.getUserControlIMContact().IsBlinking = false;
-                    Blinking_UserControlIMContact = null;
+                    blinkingFullIMUser.getUserControlIMContact().IsBlinking = false;
+                    blinkingFullIMUser = null;
                 }
                 ActivefullIMUser = fullIMUser;
 
@@ -629,9 +629,9 @@ namespace CalriRo
                 ActivefullIMUser.getUserControlIMContact().MessageControl.Content = "";
 
                 setIMHistoryinStackPanel();
-                if (htContacts.ContainsKey(contactName.Text))
+                if (contactNotes.ContainsKey(contactName.Text))
                 {
-                    lblCommunication.Text = htContacts[contactName.Text].ToString();
+                    lblCommunication.Text = contactNotes[contactName.Text].ToString();
                 }
                 else
                 {
@@ -721,7 +721,7 @@ namespace CalriRo
             {
                 Everyone = null;
             }
-            htContacts.Remove(fullIMUser.getUserControlIMContact().getContact().FullName);
+            contactNotes.Remove(fullIMUser.getUserControlIMContact().getContact().FullName);
             RefreshIMContactListView();
 
             // ActivefullIMUser is null here when the last entry was removed; the item count guard
@@ -743,14 +743,14 @@ namespace CalriRo
             WindowIMSmileys wSmileys = new WindowIMSmileys(this);
             wSmileys.WindowStartupLocation = WindowStartupLocation.Manual;
 
-            System.Windows.Point p = this.ButtonContacts.PointToScreen(new System.Windows.Point(0, 0));
+            System.Windows.Point devicePoint = this.ButtonContacts.PointToScreen(new System.Windows.Point(0, 0));
             PresentationSource source = PresentationSource.FromVisual(this);
-            System.Windows.Point p2 = source.CompositionTarget.TransformFromDevice.Transform(p);
+            System.Windows.Point wpfPoint = source.CompositionTarget.TransformFromDevice.Transform(devicePoint);
 
             // Places the emoticon window up and to the left of the smiley image; the point is
             // first converted from device pixels to WPF units so the offsets hold at any DPI.
-            wSmileys.Left = p2.X - 222;
-            wSmileys.Top = p2.Y - 60;
+            wSmileys.Left = wpfPoint.X - 222;
+            wSmileys.Top = wpfPoint.Y - 60;
 
 
             wSmileys.Show();
@@ -768,7 +768,7 @@ namespace CalriRo
                 smileyOn = false;
             }
         }
-        public void addEmoticontoCurrentIM(string p)
+        public void addEmoticontoCurrentIM(string emoticon)
         {
             // Appends to the last paragraph, or adds a new one when the document has none.
             Paragraph paragraph = rtbIMCurrent.Document.Blocks.LastBlock as Paragraph;
@@ -777,7 +777,7 @@ namespace CalriRo
                 paragraph = new Paragraph();
                 rtbIMCurrent.Document.Blocks.Add(paragraph);
             }
-            paragraph.Inlines.Add(p);
+            paragraph.Inlines.Add(emoticon);
             rtbIMCurrent.Focus();
             rtbIMCurrent.CaretPosition = rtbIMCurrent.Document.ContentEnd;
         }
@@ -785,12 +785,12 @@ namespace CalriRo
         /// Returns every known emoticon key contained in the message, in dictionary order;
         /// duplicates in the message yield one entry.
         /// </summary>
-        private List<string> isPresentEmoticon(string message, out bool isPresent)
+        private List<string> getContainedEmoticons(string message, out bool isPresent)
         {
-            List<string> mPresentEmoticons = new List<string>(smileys.Keys);
+            List<string> knownEmoticons = new List<string>(smileys.Keys);
             List<string> containedEmoticons = new List<string>(2);
             isPresent = false;
-            foreach (string s in mPresentEmoticons)
+            foreach (string s in knownEmoticons)
             {
                 if (message.Contains(s))
                 {
@@ -906,7 +906,7 @@ namespace CalriRo
                 ActivefullIMUser.getUserControlIMHistory().clearIMHistory();
             }
             ActivefullIMUser = null;
-            Blinking_UserControlIMContact = null;
+            blinkingFullIMUser = null;
             rtbIMCurrent.Document.Blocks.Clear();
             RefreshIMContactListView();
             LoggedInUserName = null;
@@ -1126,7 +1126,7 @@ namespace CalriRo
             {
                 // The rendered height is kept 1 unit below the supplied height.
                 RenderSize = new Size(RenderSize.Width, height - 1);
-                initHeight = height;
+                lastHeight = height;
                 if (spUserIMHistory.Children.Count > 0)
                 {
                     ((UserControlIMHistory)spUserIMHistory.Children[0]).Height = height - 222;
@@ -1149,7 +1149,7 @@ namespace CalriRo
                 if (item.getJID() == userControlIMContact.getJID())
                 {
                     Contact contact = userControlIMContact.getContact();
-                    bool isPresent = false;
+                    bool unavailableNoteSet = false;
 
                     // Offline or logged-off telephony, or offline or unavailable chat presence,
                     // all count as offline.
@@ -1160,15 +1160,15 @@ namespace CalriRo
                         {
                             lblCommunication.Text = String.Format(UserControlMain.GetInstance().ResourceStrings["String_OfflineParticipant"].ToString(), contact.FullName);
                         }
-                        if (htContacts.ContainsKey(contact.FullName))
+                        if (contactNotes.ContainsKey(contact.FullName))
                         {
-                            htContacts[contact.FullName] = String.Format(UserControlMain.GetInstance().ResourceStrings["String_OfflineParticipant"].ToString(), contact.FullName);
+                            contactNotes[contact.FullName] = String.Format(UserControlMain.GetInstance().ResourceStrings["String_OfflineParticipant"].ToString(), contact.FullName);
                         }
                         else
                         {
-                            htContacts.Add(contact.FullName, String.Format(UserControlMain.GetInstance().ResourceStrings["String_OfflineParticipant"].ToString(), contact.FullName));
+                            contactNotes.Add(contact.FullName, String.Format(UserControlMain.GetInstance().ResourceStrings["String_OfflineParticipant"].ToString(), contact.FullName));
                         }
-                        isPresent = true;                        
+                        unavailableNoteSet = true;                        
                     }
                     // Do-not-disturb is checked after offline, so when both apply the DND note
                     // replaces the offline one.
@@ -1178,20 +1178,20 @@ namespace CalriRo
                         {
                             lblCommunication.Text = String.Format(UserControlMain.GetInstance().ResourceStrings["String_DNDParticipant"].ToString(), contact.FullName);
                         }
-                        if (htContacts.ContainsKey(contact.FullName))
+                        if (contactNotes.ContainsKey(contact.FullName))
                         {
-                            htContacts[contact.FullName] = String.Format(UserControlMain.GetInstance().ResourceStrings["String_DNDParticipant"].ToString(), contact.FullName);
+                            contactNotes[contact.FullName] = String.Format(UserControlMain.GetInstance().ResourceStrings["String_DNDParticipant"].ToString(), contact.FullName);
                         }
                         else
                         {
-                            htContacts.Add(contact.FullName, String.Format(UserControlMain.GetInstance().ResourceStrings["String_DNDParticipant"].ToString(), contact.FullName));
+                            contactNotes.Add(contact.FullName, String.Format(UserControlMain.GetInstance().ResourceStrings["String_DNDParticipant"].ToString(), contact.FullName));
                         }
-                        isPresent = true;
+                        unavailableNoteSet = true;
                     }
                     // The note is cleared only when neither case applied and the contact is
                     // available or away in chat, or available on the phone; the visible label is
                     // cleared only if it still shows an offline or DND note.
-                    if (!(isPresent || (contact.XMPPPresence != XMPPPresenceState.AVAILABLE && contact.XMPPPresence != XMPPPresenceState.AWAY
+                    if (!(unavailableNoteSet || (contact.XMPPPresence != XMPPPresenceState.AVAILABLE && contact.XMPPPresence != XMPPPresenceState.AWAY
                         && contact.TelephonyPresence != TelehonyPresenceState.AVAILABLE)))
                     {
                         if (IMContactListView.SelectedItem != null && ((UserControlIMContact)IMContactListView.SelectedItem).getJID() == item.getJID())
@@ -1202,13 +1202,13 @@ namespace CalriRo
                                 lblCommunication.Text = string.Empty;
                             }
                         }
-                        if (htContacts.ContainsKey(contact.FullName))
+                        if (contactNotes.ContainsKey(contact.FullName))
                         {
-                            htContacts[contact.FullName] = string.Empty;
+                            contactNotes[contact.FullName] = string.Empty;
                         }
                         else
                         {
-                            htContacts.Add(contact.FullName, string.Empty);
+                            contactNotes.Add(contact.FullName, string.Empty);
                         }
                     }
                     break;
