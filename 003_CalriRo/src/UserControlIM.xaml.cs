@@ -403,7 +403,7 @@ namespace CalriRo
                 {
                     sfd.DefaultExt = "txt";
                     sfd.Filter = "Text Files (*.txt)|*.txt|RTF Files (*.rtf)|*.rtf";
-                    sfd.Title = (string)UserControlMain.GetInstance().ResourceStrings["String_IMSaveToolTip"].ToString();
+                    sfd.Title = UserControlMain.GetInstance().ResourceStrings["String_IMSaveToolTip"].ToString();
                     // Nothing is written unless the user confirms and a file name is given.
                     if (sfd.ShowDialog() == System.Windows.Forms.DialogResult.OK && sfd.FileName.Length > 0)
                     {
