@@ -935,8 +935,7 @@ namespace CalriRo
                 //this is for the case where the old mybuddy contact existed on partner version of client (where there
                 //was no mybuddy picture)..and the client just got updated.(Even after updating the picture still
                 //did not show up, ergo this hack)
-                string avatarFetchURL = String.Format("pack://application:,,,/CalriRo;component/Images/mybuddy.PNG");
-                MyBuddy.getUserControlIMContact().getContact().AvatarURI = new Uri(avatarFetchURL); 
+                MyBuddy.getUserControlIMContact().getContact().AvatarURI = new Uri("pack://application:,,,/CalriRo;component/Images/mybuddy.PNG"); 
             }
             ActivefullIMUser = MyBuddy;
             setIMHistoryinStackPanel();
@@ -950,8 +949,7 @@ namespace CalriRo
             Contact buddy = new Contact(new directoryContact() { firstName = "mybuddy", sysJID = "mybuddy@" + UserControlMain.GetInstance().client.Config.server }, true, false);
                 buddy.XMPPPresence = XMPPPresenceState.AVAILABLE;//xmpp presence
                 buddy.TelephonyPresence = TelehonyPresenceState.AVAILABLE;//telephony presence
-            string avatarFetchURL = String.Format("pack://application:,,,/CalriRo;component/Images/mybuddy.PNG");
-            buddy.AvatarURI = new Uri(avatarFetchURL); 
+            buddy.AvatarURI = new Uri("pack://application:,,,/CalriRo;component/Images/mybuddy.PNG"); 
             return buddy;
         }
 
@@ -972,8 +970,7 @@ namespace CalriRo
             }
             else if (Everyone.getUserControlIMContact().getContact().AvatarURI == null)
             {
-                string avatarFetchURL = String.Format("pack://application:,,,/CalriRo;component/Images/everyone.png");
-                Everyone.getUserControlIMContact().getContact().AvatarURI = new Uri(avatarFetchURL); 
+                Everyone.getUserControlIMContact().getContact().AvatarURI = new Uri("pack://application:,,,/CalriRo;component/Images/everyone.png"); 
             }
             ActivefullIMUser = Everyone;
             setIMHistoryinStackPanel();
@@ -985,8 +982,7 @@ namespace CalriRo
             Contact everyone = new Contact(new directoryContact() { firstName = "everyone", sysJID = "everyone@" + UserControlMain.GetInstance().client.Config.server }, true, false);
                 everyone.XMPPPresence = XMPPPresenceState.AVAILABLE;//xmpp presence
                 everyone.TelephonyPresence = TelehonyPresenceState.AVAILABLE;//telephony presence
-            string avatarFetchURL = String.Format("pack://application:,,,/CalriRo;component/Images/everyone.png");
-            everyone.AvatarURI = new Uri(avatarFetchURL); 
+            everyone.AvatarURI = new Uri("pack://application:,,,/CalriRo;component/Images/everyone.png"); 
             return everyone;
         }
 
