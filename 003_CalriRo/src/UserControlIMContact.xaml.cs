@@ -106,10 +106,10 @@ namespace CalriRo
         /// </summary>
         public string Key { get { return _contact.FullName; } }
 
-        private Contact getCotactfromUserName(IMUser UserName)
+        private Contact getContactfromUserName(IMUser imUser)
         {
             // The directory is searched by display name, not by a unique ID.
-            Contact contact = UserControlMain.GetInstance().DirectoryService.ContactDirectory.Find(c => c.FullName == UserName.UName);
+            Contact contact = UserControlMain.GetInstance().DirectoryService.ContactDirectory.Find(c => c.FullName == imUser.UName);
             return contact;
         }
 
