@@ -109,8 +109,7 @@ namespace CalriRo
         private Contact getContactfromUserName(IMUser imUser)
         {
             // The directory is searched by display name, not by a unique ID.
-            Contact contact = UserControlMain.GetInstance().DirectoryService.ContactDirectory.Find(c => c.FullName == imUser.UName);
-            return contact;
+            return UserControlMain.GetInstance().DirectoryService.ContactDirectory.Find(c => c.FullName == imUser.UName);
         }
 
         /// <summary>
