@@ -133,8 +133,8 @@ namespace CalriRo
 
         public void UpdateContact(object sender, RoutedEventArgs e)
         {
-            WindowContactDetails m_ContactUpdateWindow = new WindowContactDetails((Contact)DataContext, ActionType.Update);
-            m_ContactUpdateWindow.ShowDialog();
+            WindowContactDetails updateContactWindow = new WindowContactDetails((Contact)DataContext, ActionType.Update);
+            updateContactWindow.ShowDialog();
         }
 
         public void ShowContactDetails(object sender, RoutedEventArgs e)
@@ -145,8 +145,8 @@ namespace CalriRo
 
         public void AddPersonalContact(object sender, RoutedEventArgs e)
         {
-            WindowContactDetails m_ContactUpdateWindow = new WindowContactDetails((Contact)DataContext, ActionType.Add);
-            m_ContactUpdateWindow.ShowDialog();
+            WindowContactDetails addContactWindow = new WindowContactDetails((Contact)DataContext, ActionType.Add);
+            addContactWindow.ShowDialog();
         }
 
         public void DeleteContact(object sender, RoutedEventArgs e)
