@@ -186,7 +186,7 @@ namespace CalriRo
                 {
                     // SelectedItem must be a ComboBoxItem whose Tag is a ContactGroup, or the cast
                     // throws and the catch below only logs it.
-                    if (UserControlMain.GetInstance().ContactTypeCombo.SelectedIndex.ToString() == "1" || ((ContactGroup)((ComboBoxItem)UserControlMain.GetInstance().ContactTypeCombo.SelectedItem).Tag).Type == ContactGroup.GroupType.GroupAll)
+                    if (UserControlMain.GetInstance().ContactTypeCombo.SelectedIndex == 1 || ((ContactGroup)((ComboBoxItem)UserControlMain.GetInstance().ContactTypeCombo.SelectedItem).Tag).Type == ContactGroup.GroupType.GroupAll)
                     {
                         if (System.Windows.Forms.DialogResult.No == System.Windows.Forms.MessageBox.Show(UserControlMain.GetInstance().ResourceStrings["String_QuestionDeleteContact"].ToString() + "\n" +
                                                          UserControlMain.GetInstance().ResourceStrings["String_GroupSubscriptionWarning"].ToString(), "Galdevia IP Office Plug-In", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question))
