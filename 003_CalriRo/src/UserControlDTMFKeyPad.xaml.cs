@@ -95,20 +95,20 @@ namespace CalriRo
 			}
 		}
 
-		private bool setTouchToneOption = false;
+		private bool touchTonesEnabled = false;
 
-		public bool SetTouchToneOption
+		public bool TouchTonesEnabled
 		{
 			get
 			{
-				return this.setTouchToneOption;
+				return this.touchTonesEnabled;
 			}
 			// Ticking the box hides Redial, Call and Backspace, since only tone sending applies
 			// then. The call strip takes the inlay fill at low opacity.
 			set
 			{
-				this.setTouchToneOption = value;
-				if (setTouchToneOption)
+				this.touchTonesEnabled = value;
+				if (touchTonesEnabled)
 				{
 					keyRedial.Visibility = Visibility.Hidden;
 					keyCall.Visibility = Visibility.Hidden;
@@ -196,7 +196,7 @@ namespace CalriRo
 
 			// Unchecks CheckBox option upon opening dialpad on different call
 			this.chkBoxSelectTouchTones.IsChecked = false;
-			this.SetTouchToneOption = false;
+			this.TouchTonesEnabled = false;
 		}
 
 		public void FadeOutDTMFKeyPad()
@@ -588,7 +588,7 @@ namespace CalriRo
 					// CallData is active. Close never sends a tone.
 					if (UserControlMain.GetInstance().activeCallControl != null
 						&& UserControlMain.GetInstance().activeCallControl.CallData != null
-						&& keyId != "Close" && this.SetTouchToneOption)
+						&& keyId != "Close" && this.TouchTonesEnabled)
 						UserControlMain.GetInstance().Adapter.SendDTMFDigit(
 							UserControlMain.GetInstance().activeCallControl.CallData.connectionId,
 							keyId);
@@ -602,9 +602,9 @@ namespace CalriRo
 			// restores full opacity.
 			dtmf_keypad.Opacity = 1.0;
 			if (this.chkBoxSelectTouchTones.IsChecked.Value)
-				this.SetTouchToneOption = true;
+				this.TouchTonesEnabled = true;
 			else
-				this.SetTouchToneOption = false;
+				this.TouchTonesEnabled = false;
 		}
 
 		private void chkBoxSelectTouchTones_Unchecked(object sender, RoutedEventArgs e)
@@ -613,9 +613,9 @@ namespace CalriRo
 			// the pad.
 			dtmf_keypad.Opacity = 1.0;
 			if (!this.chkBoxSelectTouchTones.IsChecked.Value)
-				this.SetTouchToneOption = false;
+				this.TouchTonesEnabled = false;
 			else
-				this.SetTouchToneOption = true;
+				this.TouchTonesEnabled = true;
 		}
 
 		private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
