@@ -123,10 +123,10 @@ namespace CalriRo
 					keyBackspace.Visibility = Visibility.Visible;
 					// This rebuilds the green call strip gradient with the same stops and points
 					// as the XAML, so unticking restores the original look.
-					GradientStopCollection gradStopColl2 = new System.Windows.Media.GradientStopCollection();
-					gradStopColl2.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Brushes.Black.Color, 1.0));
-					gradStopColl2.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Color.FromRgb((byte)91, (byte)185, (byte)71), 0.0));
-					call_icon_area_green_bg.Fill = new System.Windows.Media.LinearGradientBrush(gradStopColl2) { EndPoint = new System.Windows.Point(0.50200001001358032, 1.7349998950958252), StartPoint = new System.Windows.Point(0.49699997901916504, -0.32799980044364929) };
+					GradientStopCollection gradientStops = new System.Windows.Media.GradientStopCollection();
+					gradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Brushes.Black.Color, 1.0));
+					gradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Color.FromRgb((byte)91, (byte)185, (byte)71), 0.0));
+					call_icon_area_green_bg.Fill = new System.Windows.Media.LinearGradientBrush(gradientStops) { EndPoint = new System.Windows.Point(0.50200001001358032, 1.7349998950958252), StartPoint = new System.Windows.Point(0.49699997901916504, -0.32799980044364929) };
 				}
 			}
 		}
