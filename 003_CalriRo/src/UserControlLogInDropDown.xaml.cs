@@ -43,8 +43,8 @@ namespace CalriRo
         private string loginErrorMessage = string.Empty;
 
         // Threading for logging in
-        private Thread t;
-        private ThreadStart ts;
+        private Thread loginThread;
+        private ThreadStart loginThreadStart;
 
         // Helper for settings
         private TalriVia.Properties.Settings settings = TalriVia.Properties.Settings.Default;
@@ -261,11 +261,11 @@ namespace CalriRo
             // Set the state as logging in
             this.SetState(LogInState.LoggingIn);
             // Perform the login
-            this.ts = new ThreadStart(UserControlMain.GetInstance().Login);
+            this.loginThreadStart = new ThreadStart(UserControlMain.GetInstance().Login);
             // Login runs on its own thread so the UI stays responsive. Anything it changes on this
             // control must be marshalled through the Dispatcher.
-            this.t = new Thread(this.ts);
-            this.t.Start();
+            this.loginThread = new Thread(this.loginThreadStart);
+            this.loginThread.Start();
         }
 
         /// <summary>
