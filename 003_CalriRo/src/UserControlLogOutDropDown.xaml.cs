@@ -170,9 +170,9 @@ namespace CalriRo
             SetLoginDropDownState(LoginDropDownState.ShowLoggingOut);
             // Whatever Root.Logout touches in the UI must be marshalled back to the dispatcher by
             // that method, because this thread is not the UI thread.
-            ts = new ThreadStart(Root.Logout);
-            t = new Thread(ts);
-            t.Start();
+            logoutThreadStart = new ThreadStart(Root.Logout);
+            logoutThread = new Thread(logoutThreadStart);
+            logoutThread.Start();
 
             //now cleanup the imtabcontrol
             Root.IMTabControl.clearIMTabControl();
@@ -181,8 +181,8 @@ namespace CalriRo
 
         }
 
-        private Thread t;
-        private ThreadStart ts;
+        private Thread logoutThread;
+        private ThreadStart logoutThreadStart;
 
         private void ButtonLogoutCancel_Click(object sender, RoutedEventArgs e)
         {
