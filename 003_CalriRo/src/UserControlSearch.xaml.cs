@@ -283,7 +283,7 @@ namespace CalriRo
             subjectOfCall = (UserControlMain.GetInstance().subjectOfCall != subjectOfCall && UserControlMain.GetInstance().subjectOfCall == string.Empty) ? string.Empty : subjectOfCall;
             accountCode = (UserControlMain.GetInstance().accountCode != accountCode && UserControlMain.GetInstance().accountCode == string.Empty) ? string.Empty : accountCode;
 
-            WindowCallDetails userControlCallDetails = new WindowCallDetails(subjectOfCall, accountCode);
+            WindowCallDetails callDetailsWindow = new WindowCallDetails(subjectOfCall, accountCode);
             try
             {
                 if (UserControlMain.GetInstance().initialXPos > 0)
@@ -293,30 +293,30 @@ namespace CalriRo
                     // position.
                     if (ImageButtonMore.PointToScreen(new Point(0, 0)).X < UserControlMain.GetInstance().initialXPos + 270)
                     {
-                        userControlCallDetails.Location = new System.Drawing.Point(Convert.ToInt32(ImageButtonMore.PointToScreen(new Point(0, 0)).X - userControlCallDetails.Width + ImageButtonMore.Width), Convert.ToInt32(ImageButtonMore.PointToScreen(new Point(0, 0)).Y + ImageButtonMore.Height));
+                        callDetailsWindow.Location = new System.Drawing.Point(Convert.ToInt32(ImageButtonMore.PointToScreen(new Point(0, 0)).X - callDetailsWindow.Width + ImageButtonMore.Width), Convert.ToInt32(ImageButtonMore.PointToScreen(new Point(0, 0)).Y + ImageButtonMore.Height));
                     }
                     else
                     {
                         if (UserControlMain.GetInstance().initialXPos > 0)
-                            userControlCallDetails.Location = new System.Drawing.Point(Convert.ToInt32(UserControlMain.GetInstance().initialXPos + 50), Convert.ToInt32(UserControlMain.GetInstance().initialYPos + 78));
+                            callDetailsWindow.Location = new System.Drawing.Point(Convert.ToInt32(UserControlMain.GetInstance().initialXPos + 50), Convert.ToInt32(UserControlMain.GetInstance().initialYPos + 78));
                         else
-                            userControlCallDetails.Location = new System.Drawing.Point(1028, 201);
+                            callDetailsWindow.Location = new System.Drawing.Point(1028, 201);
                     }
                 }
                 else
                 {
-                    userControlCallDetails.Location = new System.Drawing.Point(1028, 201);
+                    callDetailsWindow.Location = new System.Drawing.Point(1028, 201);
                 }
             }
             catch
             {
-                userControlCallDetails.Location = new System.Drawing.Point(1028, 201);
+                callDetailsWindow.Location = new System.Drawing.Point(1028, 201);
             }
 
             // The handler is attached before ShowDialog because the dialog is modal. Updates
             // raised while it is open reach calldet_CallDetailsUpdatedEvent.
-            userControlCallDetails.CallDetailsUpdatedEvent += new WindowCallDetails.ButtonPressedEvent(calldet_CallDetailsUpdatedEvent);
-            userControlCallDetails.ShowDialog();
+            callDetailsWindow.CallDetailsUpdatedEvent += new WindowCallDetails.ButtonPressedEvent(calldet_CallDetailsUpdatedEvent);
+            callDetailsWindow.ShowDialog();
         }
 
         void calldet_CallDetailsUpdatedEvent(string subject, string acctCode)
