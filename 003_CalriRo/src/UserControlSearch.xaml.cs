@@ -362,9 +362,9 @@ namespace CalriRo
                     TextBoxSearch.Text = TextBoxSearch.Text.Replace(UserControlMain.GetInstance().ResourceStrings["String_TextBoxSearchPrompt"].ToString(), "");
                 }
             }
-            catch (Exception exIntialization)
+            catch (Exception ex)
             {
-                UserControlMain.GetInstance().CalriRoLogger.LogError("UserControlSearch_TextBoxSearch_KeyDown", "Exception occured in TextBoxSearch_KeyDown", "INNEREXCEPTION : " + exIntialization.InnerException, "STACKTRACE : " + exIntialization.StackTrace);
+                UserControlMain.GetInstance().CalriRoLogger.LogError("UserControlSearch_TextBoxSearch_KeyDown", "Exception occured in TextBoxSearch_KeyDown", "INNEREXCEPTION : " + ex.InnerException, "STACKTRACE : " + ex.StackTrace);
             }
         }
 
@@ -454,9 +454,9 @@ namespace CalriRo
                     TextBoxSearch.Text = string.Empty;
                 }
             }
-            catch (Exception exIntialization)
+            catch (Exception ex)
             {
-                UserControlMain.GetInstance().CalriRoLogger.LogError("UserControlSearch_TextBoxSearch_GotFocus", "Exception occured in TextBoxSearch_GotFocus", "INNEREXCEPTION : " + exIntialization.InnerException, "STACKTRACE : " + exIntialization.StackTrace);
+                UserControlMain.GetInstance().CalriRoLogger.LogError("UserControlSearch_TextBoxSearch_GotFocus", "Exception occured in TextBoxSearch_GotFocus", "INNEREXCEPTION : " + ex.InnerException, "STACKTRACE : " + ex.StackTrace);
             }
         }
 
@@ -481,9 +481,9 @@ namespace CalriRo
                 }
                 
             }
-            catch (Exception exIntialization)
+            catch (Exception ex)
             {
-                UserControlMain.GetInstance().CalriRoLogger.LogError("UserControlSearch_TextBoxSearch_LostFocus", "Exception occured in TextBoxSearch_LostFocus", "INNEREXCEPTION : " + exIntialization.InnerException, "STACKTRACE : " + exIntialization.StackTrace);
+                UserControlMain.GetInstance().CalriRoLogger.LogError("UserControlSearch_TextBoxSearch_LostFocus", "Exception occured in TextBoxSearch_LostFocus", "INNEREXCEPTION : " + ex.InnerException, "STACKTRACE : " + ex.StackTrace);
             }
         }
 
@@ -530,9 +530,9 @@ namespace CalriRo
                     SelectContactFromDirectory();
                 }
             }
-            catch (Exception exIntialization)
+            catch (Exception ex)
             {
-                UserControlMain.GetInstance().CalriRoLogger.LogError("UserControlSearch_TextBoxSearch_SelectionChanged", "Exception occured in TextBoxSearch_SelectionChanged", "INNEREXCEPTION : " + exIntialization.InnerException, "STACKTRACE : " + exIntialization.StackTrace);
+                UserControlMain.GetInstance().CalriRoLogger.LogError("UserControlSearch_TextBoxSearch_SelectionChanged", "Exception occured in TextBoxSearch_SelectionChanged", "INNEREXCEPTION : " + ex.InnerException, "STACKTRACE : " + ex.StackTrace);
             }
 
         }
