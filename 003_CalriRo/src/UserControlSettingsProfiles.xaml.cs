@@ -54,7 +54,7 @@ namespace CalriRo
         /// Code of the last failed check from ValidateProfile inside Update. ApplyFocusOnErrors()
         /// uses it to move focus to the field at fault.
         /// </summary>
-        private int retVal =0; 
+        private int validationErrorCode =0; 
         /// <summary>
         /// Set once the user changes the active profile or starts an edit. While it is true,
         /// LoadUserProfiles does nothing, so a reload cannot overwrite unsaved changes.
@@ -107,7 +107,7 @@ namespace CalriRo
                 // created by btnSave_Click instead.
                 if (p.Status == "edit")
                 {
-                    if (this.ValidateProfile(p, out retVal))
+                    if (this.ValidateProfile(p, out validationErrorCode))
                     {
                         UserControlMain.GetInstance().UpdateUserProfile(p.Settings);
                     }
@@ -566,17 +566,17 @@ namespace CalriRo
 
         #region Validation
         /// <summary>
-        /// Shows a warning and returns false on the first failed rule. retVal gets a code from 1 to
+        /// Shows a warning and returns false on the first failed rule. errorCode gets a code from 1 to
         /// 7 that ApplyFocusOnErrors maps to a control; 0 means the profile passed.
         /// </summary>
-        private bool ValidateProfile(Profile selectedUserProfile, out int retVal)
+        private bool ValidateProfile(Profile profile, out int errorCode)
         {
             int duplicateCount = 0;
-            retVal = 0;
-            if (selectedUserProfile.Name == string.Empty)
+            errorCode = 0;
+            if (profile.Name == string.Empty)
             {
                 System.Windows.Forms.MessageBox.Show(UserControlMain.GetInstance().ResourceStrings["String_ProfileNameEmpty"].ToString(), UserControlMain.GetInstance().ResourceStrings["String_ProgramName"].ToString(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
-                retVal = 1;
+                errorCode = 1;
                 return false;
             }
             // A profile being added is not yet in the list, so any match is a clash. An edited
@@ -584,51 +584,51 @@ namespace CalriRo
             // status "new".
             foreach (Profile p in userProfiles)
             {
-                if (p.Name == selectedUserProfile.Name)
+                if (p.Name == profile.Name)
                 {
                     duplicateCount++;
                     break;
                 }
             }
-            if (duplicateCount > 0 && selectedUserProfile.Status == "new")
+            if (duplicateCount > 0 && profile.Status == "new")
             {
                 System.Windows.Forms.MessageBox.Show(UserControlMain.GetInstance().ResourceStrings["String_DuplicateProfileName"].ToString(), UserControlMain.GetInstance().ResourceStrings["String_ProgramName"].ToString(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
-                retVal = 2;
+                errorCode = 2;
                 return false;
             }
-            if (selectedUserProfile.Settings.forwardingEnabled && selectedUserProfile.Settings.forwardingNumber == string.Empty)
+            if (profile.Settings.forwardingEnabled && profile.Settings.forwardingNumber == string.Empty)
             {
                 System.Windows.Forms.MessageBox.Show(UserControlMain.GetInstance().ResourceStrings["String_InvalidFwdNo"].ToString(), UserControlMain.GetInstance().ResourceStrings["String_ProgramName"].ToString(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
-                retVal = 3;
+                errorCode = 3;
                 return false;
             }
-            if (selectedUserProfile.Settings.mobileTwinningEnabled && selectedUserProfile.Settings.mobileTwinningNumber == string.Empty)
+            if (profile.Settings.mobileTwinningEnabled && profile.Settings.mobileTwinningNumber == string.Empty)
             {
                 System.Windows.Forms.MessageBox.Show(UserControlMain.GetInstance().ResourceStrings["String_InvalidTwinNo"].ToString(), UserControlMain.GetInstance().ResourceStrings["String_ProgramName"].ToString(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
-                retVal = 4;
+                errorCode = 4;
                 return false;
             }
-            if (selectedUserProfile.Settings.telecommuterEnabled && selectedUserProfile.Settings.telecommuterNumber == string.Empty)
+            if (profile.Settings.telecommuterEnabled && profile.Settings.telecommuterNumber == string.Empty)
             {
                 System.Windows.Forms.MessageBox.Show(UserControlMain.GetInstance().ResourceStrings["String_InvalidTelecommNo"].ToString(), UserControlMain.GetInstance().ResourceStrings["String_ProgramName"].ToString(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
-                retVal = 5;
+                errorCode = 5;
                 return false;
             }
-            if (selectedUserProfile.Settings.voicemailOutcallingEnabled && selectedUserProfile.Settings.voicemailOutcallingNumber == string.Empty)
+            if (profile.Settings.voicemailOutcallingEnabled && profile.Settings.voicemailOutcallingNumber == string.Empty)
             {
                 System.Windows.Forms.MessageBox.Show(UserControlMain.GetInstance().ResourceStrings["String_InvalidOutcallingNo"].ToString(), UserControlMain.GetInstance().ResourceStrings["String_ProgramName"].ToString(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
-                retVal = 6;
+                errorCode = 6;
                 return false;
             }
             // The GALDEVIA_VOIP mode needs at least one of forwarding, twinning or telecommuter
             // turned on.
-            if (selectedUserProfile.Settings.mobilityMode == UserProfileSettingsMobilityMode.GALDEVIA_VOIP &&
-                selectedUserProfile.Settings.forwardingEnabled == false &&
-                selectedUserProfile.Settings.mobileTwinningEnabled == false &&
-                selectedUserProfile.Settings.telecommuterEnabled == false)
+            if (profile.Settings.mobilityMode == UserProfileSettingsMobilityMode.GALDEVIA_VOIP &&
+                profile.Settings.forwardingEnabled == false &&
+                profile.Settings.mobileTwinningEnabled == false &&
+                profile.Settings.telecommuterEnabled == false)
             {
                 System.Windows.Forms.MessageBox.Show(UserControlMain.GetInstance().ResourceStrings["String_NoMobilityData"].ToString(), UserControlMain.GetInstance().ResourceStrings["String_ProgramName"].ToString(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
-                retVal = 7;
+                errorCode = 7;
                 return false;
             }
             return true;
@@ -640,39 +640,39 @@ namespace CalriRo
         /// </summary>
         public void ApplyFocusOnErrors()
         {
-            ApplyFocusOnErrors(retVal);
-            retVal = 0;
+            ApplyFocusOnErrors(validationErrorCode);
+            validationErrorCode = 0;
         }
 
-        private void ApplyFocusOnErrors(int output)
+        private void ApplyFocusOnErrors(int errorCode)
         {
             // Code 1 is an empty name and code 2 a duplicate; a duplicate name is selected whole
             // so it can be retyped.
-            if (output == 1 || output == 2)
+            if (errorCode == 1 || errorCode == 2)
             {
                 txtName.Focus();
-                if (output == 2)
+                if (errorCode == 2)
                 {
                     txtName.SelectAll();
                 }
             }
-            else if (output == 3)
+            else if (errorCode == 3)
             {
                 txtFwdNumber.Focus();
             }
-            else if (output == 4)
+            else if (errorCode == 4)
             {
                 txtTwinningNumber.Focus();
             }
-            else if (output == 5)
+            else if (errorCode == 5)
             {
                 txtTelecommuterNumber.Focus();
             }
-            else if (output == 6)
+            else if (errorCode == 6)
             {
                 txtOutcallingNumber.Focus();
             }
-            else if (output == 7)
+            else if (errorCode == 7)
             {
                 // Code 7 means no mobility option is on, so focus goes to the first option.
                 chkFwdUnconditional.Focus();
@@ -1043,8 +1043,8 @@ namespace CalriRo
         /// </summary>
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            int output = 0;
-            if (ValidateProfile(selectedUserProfile, out output))
+            int errorCode = 0;
+            if (ValidateProfile(selectedUserProfile, out errorCode))
             {
                 if (selectedUserProfile.Status == "new")
                 {
@@ -1072,7 +1072,7 @@ namespace CalriRo
             }
             else
             {
-                this.ApplyFocusOnErrors(output);
+                this.ApplyFocusOnErrors(errorCode);
             }
         }
 
@@ -1110,17 +1110,17 @@ namespace CalriRo
             {
                 int iSelectionStart = txt.SelectionStart;
                 int selectionLength = txt.SelectionLength;
-                string ddata = string.Empty;
-                foreach (char i in txt.Text.ToCharArray())
+                string digits = string.Empty;
+                foreach (char c in txt.Text.ToCharArray())
                 {
-                    if (char.IsDigit(i) || char.IsControl(i))
+                    if (char.IsDigit(c) || char.IsControl(c))
                     {
-                        ddata += i;
+                        digits += c;
                     }
                 }
                 // Setting Text fires this handler again; the second pass finds nothing to strip.
                 // The caret position is limited to the new length.
-                txt.Text = ddata;
+                txt.Text = digits;
                 txt.SelectionStart = iSelectionStart <= txt.Text.Length ? iSelectionStart : txt.Text.Length;
             }
         }
