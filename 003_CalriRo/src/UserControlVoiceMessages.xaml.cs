@@ -436,17 +436,17 @@ namespace CalriRo
             }
         }
 
-        private DateTime ConvertBinaryTimeToDateTime(long unixTime)
+        private DateTime ConvertBinaryTimeToDateTime(long packedTime)
         {
             // The value is read as packed bytes, not as seconds since an epoch: bits 32-39 hold
             // the year minus 2000, then month, day, hour and minute, one byte each, and seconds
             // are always 0. For example, 0x18030F0E1E gives 2024-03-15 14:30. A zero month or day
             // makes the DateTime constructor throw ArgumentOutOfRangeException.
-            int year = (int)((unixTime & 0xff00000000) >> 32) + 2000;
-            int month = (int)((unixTime & 0xff000000) >> 24);
-            int day = (int)((unixTime & 0xff0000) >> 16);
-            int hours = (int)((unixTime & 0xff00) >> 8);
-            int minutes = (int)(unixTime & 0xff);
+            int year = (int)((packedTime & 0xff00000000) >> 32) + 2000;
+            int month = (int)((packedTime & 0xff000000) >> 24);
+            int day = (int)((packedTime & 0xff0000) >> 16);
+            int hours = (int)((packedTime & 0xff00) >> 8);
+            int minutes = (int)(packedTime & 0xff);
             int second = 0;
 
             return new DateTime(year, month, day, hours, minutes, second);
