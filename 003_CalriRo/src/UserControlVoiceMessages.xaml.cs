@@ -530,7 +530,7 @@ namespace CalriRo
         {            
             // The key is the header's text, not its SortMemberPath. Every sortable column must
             // therefore have a TextBlock header.
-            sortHeader = ((TextBlock)e.Column.Header).Text as string;
+            sortHeader = ((TextBlock)e.Column.Header).Text;
             // Sorting fires before the grid flips the direction, so this records the direction the
             // column is about to take: none or Descending becomes Ascending, and Ascending becomes
             // Descending.
