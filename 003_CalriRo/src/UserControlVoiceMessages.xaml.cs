@@ -315,8 +315,7 @@ namespace CalriRo
                         {
                             if (_contact.AvatarURI == null)
                             {
-                                string fileImage2 = String.Format("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
-                                _contact.AvatarURI = new Uri(fileImage2);
+                                _contact.AvatarURI = new Uri("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
                             }
                         }
                         // The Contact setter raises no change notification, so the avatar binding
@@ -389,8 +388,7 @@ namespace CalriRo
                 selectedVoiceMessage.VoiceMailState == voicemailStates.unread &&
                 vmEntry.newState != voicemailStates.unread)
             {
-                string fileImage = String.Format("pack://application:,,,/CalriRo;component/Images/vm_read.png");
-                imageMailState.Source = new BitmapImage(new Uri(fileImage));                
+                imageMailState.Source = new BitmapImage(new Uri("pack://application:,,,/CalriRo;component/Images/vm_read.png"));                
             }
 
             ShowVoiceMessages();
