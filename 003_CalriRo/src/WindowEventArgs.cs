@@ -3,14 +3,14 @@ using System;
 namespace CalriRo
 {
     /// <summary>
-    /// Passes a WindowState to event handlers through the public field ws.
+    /// Passes a WindowState to event handlers through the public field State.
     /// </summary>
     public class WindowEventArgs:EventArgs
     {
-        public WindowState ws;
-        public WindowEventArgs(WindowState ws)
+        public WindowState State;
+        public WindowEventArgs(WindowState state)
         {
-            this.ws = ws;
+            this.State = state;
         }
     }
 }
