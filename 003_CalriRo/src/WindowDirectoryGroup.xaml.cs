@@ -87,9 +87,9 @@ namespace CalriRo
                         // The name is rejected if it exactly matches an existing group's name, the
                         // localized all-groups label, or "Outlook". The match is case-sensitive,
                         // and in Update mode the group's own current name also counts as taken.
-                        if (cGp.DirectoryGroup.groupName == NameTextBox.Text || NameTextBox.Text == UserControlMain.GetInstance().ResourceStrings[(Object)"String_Group_All"].ToString() || NameTextBox.Text == "Outlook")
+                        if (cGp.DirectoryGroup.groupName == NameTextBox.Text || NameTextBox.Text == UserControlMain.GetInstance().ResourceStrings["String_Group_All"].ToString() || NameTextBox.Text == "Outlook")
                         {
-                            System.Windows.Forms.MessageBox.Show(UserControlMain.GetInstance().ResourceStrings[(Object)"String_MsgGroupNameExists"].ToString(), "Galdevia IP Office Plug-In", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            System.Windows.Forms.MessageBox.Show(UserControlMain.GetInstance().ResourceStrings["String_MsgGroupNameExists"].ToString(), "Galdevia IP Office Plug-In", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             return false;
                         }
                     }
