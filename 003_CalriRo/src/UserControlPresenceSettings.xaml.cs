@@ -89,8 +89,7 @@ namespace CalriRo
                     // value.
                     if (contactItem.AvatarURI == null)
                     {
-                        string avatarURI = "pack://application:,,,/CalriRo;component/Images/avatar_generic.png";
-                        contactItem.AvatarURI = new Uri(avatarURI);
+                        contactItem.AvatarURI = new Uri("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
                     }
                 }
 
