@@ -13,11 +13,9 @@ namespace CalriRo
 			this.InitializeComponent();
 			this.label5.Content = UserControlMain.GetInstance().GetProductVersion(Assembly.GetExecutingAssembly().GetName().Version.ToString());
 			this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
-			String copyright=String.Empty;
 			try
 			{
-				copyright = UserControlMain.GetInstance().ResourceStrings["String_Copyright"].ToString();
-				label4.Content=copyright;
+				label4.Content=UserControlMain.GetInstance().ResourceStrings["String_Copyright"].ToString();
 			}
 			catch(Exception ex)
 			{
