@@ -133,8 +133,8 @@ namespace CalriRo
 
         public void UpdateContact(object sender, RoutedEventArgs e)
         {
-            WindowContactDetails m_ContactUpdateWindow = new WindowContactDetails((Contact)DataContext, ActionType.Update);
-            m_ContactUpdateWindow.ShowDialog();
+            WindowContactDetails updateContactWindow = new WindowContactDetails((Contact)DataContext, ActionType.Update);
+            updateContactWindow.ShowDialog();
         }
 
         public void ShowContactDetails(object sender, RoutedEventArgs e)
@@ -145,8 +145,8 @@ namespace CalriRo
 
         public void AddPersonalContact(object sender, RoutedEventArgs e)
         {
-            WindowContactDetails m_ContactUpdateWindow = new WindowContactDetails((Contact)DataContext, ActionType.Add);
-            m_ContactUpdateWindow.ShowDialog();
+            WindowContactDetails addContactWindow = new WindowContactDetails((Contact)DataContext, ActionType.Add);
+            addContactWindow.ShowDialog();
         }
 
         public void DeleteContact(object sender, RoutedEventArgs e)
@@ -186,7 +186,7 @@ namespace CalriRo
                 {
                     // SelectedItem must be a ComboBoxItem whose Tag is a ContactGroup, or the cast
                     // throws and the catch below only logs it.
-                    if (UserControlMain.GetInstance().ContactTypeCombo.SelectedIndex.ToString() == "1" || ((ContactGroup)((ComboBoxItem)UserControlMain.GetInstance().ContactTypeCombo.SelectedItem).Tag).Type == ContactGroup.GroupType.GroupAll)
+                    if (UserControlMain.GetInstance().ContactTypeCombo.SelectedIndex == 1 || ((ContactGroup)((ComboBoxItem)UserControlMain.GetInstance().ContactTypeCombo.SelectedItem).Tag).Type == ContactGroup.GroupType.GroupAll)
                     {
                         if (System.Windows.Forms.DialogResult.No == System.Windows.Forms.MessageBox.Show(UserControlMain.GetInstance().ResourceStrings["String_QuestionDeleteContact"].ToString() + "\n" +
                                                          UserControlMain.GetInstance().ResourceStrings["String_GroupSubscriptionWarning"].ToString(), "Galdevia IP Office Plug-In", System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question))

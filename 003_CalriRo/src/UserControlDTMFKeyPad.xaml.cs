@@ -95,20 +95,20 @@ namespace CalriRo
 			}
 		}
 
-		private bool setTouchToneOption = false;
+		private bool touchTonesEnabled = false;
 
-		public bool SetTouchToneOption
+		public bool TouchTonesEnabled
 		{
 			get
 			{
-				return this.setTouchToneOption;
+				return this.touchTonesEnabled;
 			}
 			// Ticking the box hides Redial, Call and Backspace, since only tone sending applies
 			// then. The call strip takes the inlay fill at low opacity.
 			set
 			{
-				this.setTouchToneOption = value;
-				if (setTouchToneOption)
+				this.touchTonesEnabled = value;
+				if (touchTonesEnabled)
 				{
 					keyRedial.Visibility = Visibility.Hidden;
 					keyCall.Visibility = Visibility.Hidden;
@@ -123,10 +123,10 @@ namespace CalriRo
 					keyBackspace.Visibility = Visibility.Visible;
 					// This rebuilds the green call strip gradient with the same stops and points
 					// as the XAML, so unticking restores the original look.
-					GradientStopCollection gradStopColl2 = new System.Windows.Media.GradientStopCollection();
-					gradStopColl2.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Brushes.Black.Color, 1.0));
-					gradStopColl2.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Color.FromRgb((byte)91, (byte)185, (byte)71), 0.0));
-					call_icon_area_green_bg.Fill = new System.Windows.Media.LinearGradientBrush(gradStopColl2) { EndPoint = new System.Windows.Point(0.50200001001358032, 1.7349998950958252), StartPoint = new System.Windows.Point(0.49699997901916504, -0.32799980044364929) };
+					GradientStopCollection gradientStops = new System.Windows.Media.GradientStopCollection();
+					gradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Brushes.Black.Color, 1.0));
+					gradientStops.Add(new System.Windows.Media.GradientStop(System.Windows.Media.Color.FromRgb((byte)91, (byte)185, (byte)71), 0.0));
+					call_icon_area_green_bg.Fill = new System.Windows.Media.LinearGradientBrush(gradientStops) { EndPoint = new System.Windows.Point(0.50200001001358032, 1.7349998950958252), StartPoint = new System.Windows.Point(0.49699997901916504, -0.32799980044364929) };
 				}
 			}
 		}
@@ -196,7 +196,7 @@ namespace CalriRo
 
 			// Unchecks CheckBox option upon opening dialpad on different call
 			this.chkBoxSelectTouchTones.IsChecked = false;
-			this.SetTouchToneOption = false;
+			this.TouchTonesEnabled = false;
 		}
 
 		public void FadeOutDTMFKeyPad()
@@ -588,7 +588,7 @@ namespace CalriRo
 					// CallData is active. Close never sends a tone.
 					if (UserControlMain.GetInstance().activeCallControl != null
 						&& UserControlMain.GetInstance().activeCallControl.CallData != null
-						&& keyId != "Close" && this.SetTouchToneOption)
+						&& keyId != "Close" && this.TouchTonesEnabled)
 						UserControlMain.GetInstance().Adapter.SendDTMFDigit(
 							UserControlMain.GetInstance().activeCallControl.CallData.connectionId,
 							keyId);
@@ -602,9 +602,9 @@ namespace CalriRo
 			// restores full opacity.
 			dtmf_keypad.Opacity = 1.0;
 			if (this.chkBoxSelectTouchTones.IsChecked.Value)
-				this.SetTouchToneOption = true;
+				this.TouchTonesEnabled = true;
 			else
-				this.SetTouchToneOption = false;
+				this.TouchTonesEnabled = false;
 		}
 
 		private void chkBoxSelectTouchTones_Unchecked(object sender, RoutedEventArgs e)
@@ -613,9 +613,9 @@ namespace CalriRo
 			// the pad.
 			dtmf_keypad.Opacity = 1.0;
 			if (!this.chkBoxSelectTouchTones.IsChecked.Value)
-				this.SetTouchToneOption = false;
+				this.TouchTonesEnabled = false;
 			else
-				this.SetTouchToneOption = true;
+				this.TouchTonesEnabled = true;
 		}
 
 		private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)

@@ -315,8 +315,7 @@ namespace CalriRo
                         {
                             if (_contact.AvatarURI == null)
                             {
-                                string fileImage2 = String.Format("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
-                                _contact.AvatarURI = new Uri(fileImage2);
+                                _contact.AvatarURI = new Uri("pack://application:,,,/CalriRo;component/Images/avatar_generic.png");
                             }
                         }
                         // The Contact setter raises no change notification, so the avatar binding
@@ -389,8 +388,7 @@ namespace CalriRo
                 selectedVoiceMessage.VoiceMailState == voicemailStates.unread &&
                 vmEntry.newState != voicemailStates.unread)
             {
-                string fileImage = String.Format("pack://application:,,,/CalriRo;component/Images/vm_read.png");
-                imageMailState.Source = new BitmapImage(new Uri(fileImage));                
+                imageMailState.Source = new BitmapImage(new Uri("pack://application:,,,/CalriRo;component/Images/vm_read.png"));                
             }
 
             ShowVoiceMessages();
@@ -436,17 +434,17 @@ namespace CalriRo
             }
         }
 
-        private DateTime ConvertBinaryTimeToDateTime(long unixTime)
+        private DateTime ConvertBinaryTimeToDateTime(long packedTime)
         {
             // The value is read as packed bytes, not as seconds since an epoch: bits 32-39 hold
             // the year minus 2000, then month, day, hour and minute, one byte each, and seconds
             // are always 0. For example, 0x18030F0E1E gives 2024-03-15 14:30. A zero month or day
             // makes the DateTime constructor throw ArgumentOutOfRangeException.
-            int year = (int)((unixTime & 0xff00000000) >> 32) + 2000;
-            int month = (int)((unixTime & 0xff000000) >> 24);
-            int day = (int)((unixTime & 0xff0000) >> 16);
-            int hours = (int)((unixTime & 0xff00) >> 8);
-            int minutes = (int)(unixTime & 0xff);
+            int year = (int)((packedTime & 0xff00000000) >> 32) + 2000;
+            int month = (int)((packedTime & 0xff000000) >> 24);
+            int day = (int)((packedTime & 0xff0000) >> 16);
+            int hours = (int)((packedTime & 0xff00) >> 8);
+            int minutes = (int)(packedTime & 0xff);
             int second = 0;
 
             return new DateTime(year, month, day, hours, minutes, second);
@@ -530,7 +528,7 @@ namespace CalriRo
         {            
             // The key is the header's text, not its SortMemberPath. Every sortable column must
             // therefore have a TextBlock header.
-            sortHeader = ((TextBlock)e.Column.Header).Text as string;
+            sortHeader = ((TextBlock)e.Column.Header).Text;
             // Sorting fires before the grid flips the direction, so this records the direction the
             // column is about to take: none or Descending becomes Ascending, and Ascending becomes
             // Descending.
