@@ -189,13 +189,10 @@ namespace TeldaLor
 
                 //Refresh the List to reflect the changes
                 //As we have updated a List<Clas> we need to implicitly refresh it
-                this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
-                {
-                    // The DataSource is reassigned to the same List instances. A plain List raises
-                    // no change notifications, so the controls only see the new contents when they
-                    // are rebound.
-                    BindCallLogsToListView();
-                }));
+                // The DataSource is reassigned to the same List instances. A plain List raises
+                // no change notifications, so the controls only see the new contents when they
+                // are rebound.
+                BindCallLogsToListView();
             }
         }
 
