@@ -172,7 +172,7 @@ namespace TeldaLor
                 url = string.Format("http://{0}:{1}/inyama/installer/desktopclient", settings.ApplicationServerAddress, settings.ApplicationServerPort);
             }
             this.downloadWebClient.DownloadFileAsync(new Uri(url), Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Galdevia\\IP Office\\GaldeviaOneXDesktopClients.exe");
-            while (this.downloadWebClient.IsBusy || !this.downloadFinished)
+            while (!this.downloadFinished)
             {
                 Thread.Sleep(100);
             }
