@@ -75,7 +75,6 @@ namespace CalriRo
         {
             // callData keeps the previously known values, so the comparisons below see what
             // changed in the incoming data before it is merged in.
-            if (callData == null) callData = data;
             if (data != null)
             {
                 bool updateButtonView = false;
