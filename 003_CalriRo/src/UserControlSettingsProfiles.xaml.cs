@@ -310,7 +310,6 @@ namespace CalriRo
                                                                                             other.active = other == setting;
                                                                                         }
                                                                                         setting.activeSpecified = true;
-                                                                                        detectedSetting.active = false;
                                                                                         matchFound = true;
                                                                                         break;
                                                                                     }
