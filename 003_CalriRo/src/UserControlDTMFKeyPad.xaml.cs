@@ -55,13 +55,9 @@ namespace CalriRo
 
 		private StringBuilder userInputText = new StringBuilder();
 		private string lastDialed = string.Empty;
-		private static readonly DependencyProperty isDialPadModePropertyShared = DependencyProperty.Register("IsDialPadMode", typeof(bool), typeof(UserControlDTMFKeyPad), new PropertyMetadata(false));
+		public static readonly DependencyProperty IsDialPadModeProperty = DependencyProperty.Register("IsDialPadMode", typeof(bool), typeof(UserControlDTMFKeyPad), new PropertyMetadata(false));
 
-		private static readonly DependencyProperty displayTextPropertyShared = DependencyProperty.Register("DisplayText", typeof(string), typeof(UserControlDTMFKeyPad), new PropertyMetadata(string.Empty));
-
-		public readonly DependencyProperty IsDialPadModeProperty;
-
-		public readonly DependencyProperty DisplayTextProperty;
+		public static readonly DependencyProperty DisplayTextProperty = DependencyProperty.Register("DisplayText", typeof(string), typeof(UserControlDTMFKeyPad), new PropertyMetadata(string.Empty));
 
 		private bool IsDialPadMode
 		{
@@ -142,12 +138,6 @@ namespace CalriRo
 			// A ZIndex of 10 keeps the pop-up above its sibling elements.
 			Panel.SetZIndex(this, 10);
 			dtmf_keypad.Focusable = true;
-
-			if (this.IsDialPadModeProperty == null)
-			{ this.IsDialPadModeProperty = isDialPadModePropertyShared; }
-
-			if (this.DisplayTextProperty == null)
-			{ this.DisplayTextProperty = displayTextPropertyShared; }
 		}
 
 		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
