@@ -407,15 +407,16 @@ namespace DrasaVex
                             // Only the newest low message is played; the older ones are stale.
                             this.lowMessagesStack.Clear();
                         }
+                        else
+                        {
+                            // An empty stack resets the event so the loop blocks on the next Wait
+                            // instead of spinning. It is reset under the lock, so a message pushed
+                            // after the check sets it again.
+                            this.lowMessageReceivedEvent.Reset();
+                        }
                     }
 
-                    if (message == null)
-                    {                        
-                        // An empty queue resets the event so the loop blocks on the next Wait
-                        // instead of spinning.
-                        this.lowMessageReceivedEvent.Reset();
-                    }
-                    else
+                    if (message != null)
                     {
                         this.lastPlayedMessage = message;
                         this.DoTTS(message);
@@ -469,11 +470,14 @@ namespace DrasaVex
                         {
                             message = this.mediumMessagesQueue.Dequeue();
                         }
+                        else
+                        {
+                            this.medMessageReceivedEvent.Reset();
+                        }
                     }
 
                     if (message == null)
                     {
-                        this.medMessageReceivedEvent.Reset();
                         // The low gate reopens only once the medium queue is empty.
                         this.medToLowMessageReceivedEvent.Set();
                     }
@@ -526,11 +530,14 @@ namespace DrasaVex
                         {
                             message = this.highMessagesQueue.Dequeue();
                         }
+                        else
+                        {
+                            this.highMessageReceivedEvent.Reset();
+                        }
                     }
 
                     if (message == null)
                     {
-                        this.highMessageReceivedEvent.Reset();
                         this.highToMedMessageReceivedEvent.Set();
                         this.highToLowMessageReceivedEvent.Set();
                     }
