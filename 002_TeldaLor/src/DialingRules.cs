@@ -550,9 +550,9 @@ namespace TeldaLor
                         if (newString.StartsWith(areaCityCode)) // Identify local number
                         {
                             if (dialAreaCode )  // Dial area code in number
-                                return dialingPrefixOutside + phoneNo;
+                                return dialingPrefixOutside + newString;
                             else
-                                return dialingPrefixOutside + phoneNo.Substring(areaCityCode.Length);
+                                return dialingPrefixOutside + newString.Substring(areaCityCode.Length);
                          }
                         else if (phoneNo.StartsWith("0" + areaCityCode))
                         {

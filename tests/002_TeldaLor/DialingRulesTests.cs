@@ -61,6 +61,8 @@ namespace Clients.Tests.TeldaLor
         [InlineData("+443001234567", false, "903001234567")]
         [InlineData("+12125551234", false, "90012125551234")]
         [InlineData("2071234567", true, "971234567")]
+        [InlineData("442071234567", false, "92071234567")]
+        [InlineData("442071234567", true, "971234567")]
         [InlineData("18005551234", false, "918005551234")]
         public void NumbersAreDialledLocalLongDistanceOrInternational(string number, bool removeAreaCode, string dialled)
         {
