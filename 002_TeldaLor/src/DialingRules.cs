@@ -444,16 +444,17 @@ namespace TeldaLor
             bool dialAreaCode = !(Properties.Settings.Default.DialingRulesRemoveAreaCityCode);
 
 
-            // Obtain the clean number
+            // Obtain the clean number. With a name beside it, the number is the part in brackets or
+            // after the hyphen; a number alone keeps its brackets and hyphens for CleanTheNo.
             string sNumber = rawPhNo;
-            if (sNumber.Contains("(") && sNumber.Contains(")"))
+            if (sNumber.Any(char.IsLetter) && sNumber.Contains("(") && sNumber.Contains(")"))
             {
-                 sNumber.Substring(sNumber.IndexOf("(") + 1, (sNumber.IndexOf(")") - (sNumber.IndexOf("(") + 1)));
+                 sNumber = sNumber.Substring(sNumber.IndexOf("(") + 1, (sNumber.IndexOf(")") - (sNumber.IndexOf("(") + 1)));
 
             }
-            else if (sNumber.Contains("-"))
+            else if (sNumber.Any(char.IsLetter) && sNumber.Contains("-"))
             {
-                 _ = sNumber.Split('-')[1];
+                 sNumber = sNumber.Split('-')[1];
             }
             string phoneNo = CleanTheNo(sNumber);       // Clean up number format
 

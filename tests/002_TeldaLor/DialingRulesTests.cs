@@ -55,6 +55,13 @@ namespace Clients.Tests.TeldaLor
             Assert.Equal("92071234567", DialingRules.ApplyDialingRules("(020) 7123-4567"));
         }
 
+        [Fact]
+        public void ANameBesideTheNumberIsLeftOut()
+        {
+            Assert.Equal("92071234567", DialingRules.ApplyDialingRules("Bob Baker (207 123 4567)"));
+            Assert.Equal("92071234567", DialingRules.ApplyDialingRules("Bob Baker - 2071234567"));
+        }
+
         [Theory]
         [InlineData("+442071234567", false, "92071234567")]
         [InlineData("+442071234567", true, "971234567")]
