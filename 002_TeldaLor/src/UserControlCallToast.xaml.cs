@@ -97,15 +97,15 @@ namespace TeldaLor
         }
         private void UpdateSessionHelper(TeldaLor.Session.CallSessionData sessionData)
         {
+            // Updates for a different call are dropped before any of them is applied: only the
+            // first item of each callId is compared, as strings.
+            if (this.sessionData.callId.Items[0].ToString() !=
+                sessionData.callId.Items[0].ToString())
+                return;
+            // The held flag is kept at once, as the answer click retrieves a held call.
+            this.sessionData.held = sessionData.held;
             try
             {
-
-
-                // Updates for a different call are dropped: only the first item of each callId is
-                // compared, as strings.
-                if (this.sessionData.callId.Items[0].ToString() !=
-                    sessionData.callId.Items[0].ToString())
-                    return;
                 // An empty name or address in an update never overwrites a value already shown, so
                 // partial updates keep the known fields.
                 if (sessionData.name != "")
@@ -208,9 +208,8 @@ namespace TeldaLor
             }
             finally
             {
-                // Runs even after an exception or the early return for a different call id, so
-                // button visibility and widths always reflect the update passed in, whichever call
-                // it belongs to.
+                // Runs even after an exception, so button visibility and widths always reflect the
+                // update passed in.
                 ButtonAnswer.Visibility = sessionData.answerbuttonvisibility;
                 ButtonIgnore.Visibility = sessionData.ignorebuttonvisibility;
 
