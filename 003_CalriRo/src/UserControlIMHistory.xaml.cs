@@ -143,7 +143,7 @@ namespace CalriRo
             string preMatch = "";
             // Matches emoticon codes and links. A link runs to the next whitespace, so trailing
             // punctuation becomes part of it.
-            Regex regex = new Regex(@"(:\)|;\)|:D|:P|:\$|\(6\)|:S|:-o|:'\(|:@|:\(|https?:\/\/\S*|www.\S*)");
+            Regex regex = new Regex(@"(:\)|;\)|:D|:P|:\$|\(6\)|:S|:-o|:'\(|:@|:\(|https?:\/\/\S*|www\.\S*)");
 
             if (prevUsername != Username)
             {
